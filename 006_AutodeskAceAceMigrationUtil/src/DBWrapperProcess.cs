@@ -1,0 +1,54 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Autodesk.Ace.AceMigrationUtil;
+
+/// <summary>
+/// Runs the external database merge utility.
+/// </summary>
+public class DBWrapperProcess
+{
+    /// <summary>
+    /// Executes the db merge.
+    /// </summary>
+    /// <param name="cmdLine">The command line.</param>
+    /// <returns>
+    /// True or false.
+    /// </returns>
+    public static bool ExecDBMerge(string cmdLine)
+    {
+        try
+        {
+            // The current language is passed first with -L, ahead of the caller's arguments.
+            cmdLine = "-L " + AceMgdUtils.General.GetCurrentLanguage() + " " + cmdLine;
+
+            Process process = new();
+            ProcessStartInfo processStartInfo = new(
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Acade\\aceDbMergeUtil.exe"))
+            {
+                UseShellExecute = false,
+                Arguments = cmdLine,
+                RedirectStandardOutput = true
+            };
+            process.StartInfo = processStartInfo;
+
+            process.Start();
+
+            // Reads all output until the tool closes it, so this blocks until the tool ends. Only
+            // output that is exactly "1", with no trailing newline, counts as success.
+            string jsonResult = process.StandardOutput.ReadToEnd();
+
+            if (jsonResult.Equals("1"))
+            {
+                return true;
+            }
+
+            return false;
+        }
+        catch
+        {
+            return false;
+        }
+    }
+}
