@@ -1,0 +1,113 @@
+// Stand-in for the CAD host's database API (Autodesk.AutoCAD.DatabaseServices): LISP values
+// (TypedValue, ResultBuffer), the drawing database and the host's file search.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public struct TypedValue
+    {
+        public TypedValue(int typeCode) : this(typeCode, null) { }
+
+        public TypedValue(int typeCode, object value)
+        {
+            TypeCode = (short)typeCode;
+            Value = value;
+        }
+
+        public short TypeCode { get; }
+        public object Value { get; }
+
+        public override string ToString()
+        {
+            return "(" + TypeCode + "," + Value + ")";
+        }
+    }
+
+    public sealed class ResultBufferEnumerator : IEnumerator
+    {
+        private readonly IList<TypedValue> _values;
+        private int _index = -1;
+
+        internal ResultBufferEnumerator(IList<TypedValue> values) { _values = values; }
+
+        public TypedValue Current { get { return _values[_index]; } }
+        object IEnumerator.Current { get { return Current; } }
+
+        public bool MoveNext() { return ++_index < _values.Count; }
+        public void Reset() { _index = -1; }
+    }
+
+    public sealed class ResultBuffer : IEnumerable, IDisposable
+    {
+        private readonly List<TypedValue> _values = new List<TypedValue>();
+
+        public ResultBuffer() { }
+
+        public ResultBuffer(params TypedValue[] values)
+        {
+            _values.AddRange(values);
+        }
+
+        public void Add(TypedValue value) { _values.Add(value); }
+
+        public TypedValue[] AsArray() { return _values.ToArray(); }
+
+        public ResultBufferEnumerator GetEnumerator() { return new ResultBufferEnumerator(_values); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+
+        public void Dispose() { }
+
+        public override string ToString()
+        {
+            return "(" + string.Concat(_values.Select(v => v.ToString())) + ")";
+        }
+    }
+
+    public enum DxfCode
+    {
+        Text = 1
+    }
+
+    public sealed class Database
+    {
+        /// <summary>The drawing's file name; empty for a drawing that was never saved.</summary>
+        public string Filename { get; internal set; } = "";
+    }
+
+    public enum FindFileHint
+    {
+        Default = 0
+    }
+
+    public class HostApplicationServices
+    {
+        public static HostApplicationServices Current { get; } = new HostApplicationServices();
+
+        /// <summary>
+        /// Finds a file as the host does: a rooted path as it is, else in the current folder, the
+        /// drawing's folder and the support paths (the ACAD environment variable, separated by
+        /// ';'). Throws when it is found nowhere.
+        /// </summary>
+        public string FindFile(string fileName, Database database, FindFileHint hint)
+        {
+            var folders = new List<string> { Directory.GetCurrentDirectory() };
+            if (database != null && database.Filename.Length > 0)
+                folders.Add(Path.GetDirectoryName(database.Filename));
+            folders.AddRange((Environment.GetEnvironmentVariable("ACAD") ?? "")
+                .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
+            if (Path.IsPathRooted(fileName))
+                folders = new List<string> { "" };
+            foreach (string folder in folders)
+            {
+                string path = Path.Combine(folder, fileName);
+                if (File.Exists(path))
+                    return Path.GetFullPath(path);
+            }
+            throw new Runtime.Exception(Runtime.ErrorStatus.FilerError, "File not found: " + fileName);
+        }
+    }
+}
