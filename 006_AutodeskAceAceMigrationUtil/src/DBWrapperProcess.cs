@@ -23,7 +23,7 @@ public class DBWrapperProcess
             // The current language is passed first with -L, ahead of the caller's arguments.
             cmdLine = "-L " + AceMgdUtils.General.GetCurrentLanguage() + " " + cmdLine;
 
-            Process process = new();
+            System.Diagnostics.Process process = new();
             ProcessStartInfo processStartInfo = new(
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Acade\\aceDbMergeUtil.exe"))
             {

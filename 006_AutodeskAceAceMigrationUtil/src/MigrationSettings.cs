@@ -860,7 +860,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 			bool recursive, bool firstFound, bool isBackup, string otherOptions, string defaultSource, string defaultDestination, ref ArrayList processes)
 		{
 			FileProcess proc;
-			ProcessFactory procFactory = new ProcessFactory(source, destination, overwrite, processType, copyMergeOption, copyType, recursive, isBackup, firstFound,otherOptions,defaultSource,defaultDestination);
+			ProcessFactory procFactory = new ProcessFactory(source, destination, overwrite, processType, copyMergeOption, copyType, recursive, firstFound, isBackup,otherOptions,defaultSource,defaultDestination);
 			// A constructor never returns null, so this check never succeeds; the real null test
 			// is on the created process.
 			if (procFactory == null)

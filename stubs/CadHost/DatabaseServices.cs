@@ -41,7 +41,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Reset() { _index = -1; }
     }
 
-    public sealed class ResultBuffer : IEnumerable, IDisposable
+    public sealed partial class ResultBuffer : IEnumerable, IDisposable
     {
         private readonly List<TypedValue> _values = new List<TypedValue>();
 

@@ -43,8 +43,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
         }
 
         /// <summary>
-        /// Hashtable order is not insertion order, so elements and features appear in hash order,
-        /// and that order can differ between runs.
+        /// Elements and features appear in the order of the settings file.
         /// </summary>
         private void InitTextBoxValue()
         {
@@ -57,7 +56,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
             richTextBox.AppendText(string.Format(CultureInfo.CurrentCulture, "{0}\r\n\r\n", user));
 
             // Migration elements
-            Hashtable elements = MigrationSettings.Instance.SettingData;
+            IDictionary elements = MigrationSettings.Instance.SettingData;
             IDictionaryEnumerator elementsEnu = (IDictionaryEnumerator)elements.GetEnumerator();
             while (elementsEnu.MoveNext())
             {
@@ -70,7 +69,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
                         // valid and visible; an element with no such step produces no heading at
                         // all.
                         bool isFirstItem = true;
-                        Hashtable features = (Hashtable)elementInfo.entryData;
+                        IDictionary features = elementInfo.entryData;
                         IDictionaryEnumerator featuresEnu = (IDictionaryEnumerator)features.GetEnumerator();
                         while (featuresEnu.MoveNext())
                         {
