@@ -1,5 +1,6 @@
 // Part of the CAD host stand-in: while a part's window is open, each line of input acts on the
-// topmost window as a user would (show, click, text, select, cell, close). At the end of input
+// topmost window as a user would (show, click, text, select, cell, close; wait: until that window
+// has closed, as for one that works on its own). At the end of input
 // the window is closed, so a scripted run always ends.
 using System;
 using System.Collections.Generic;
@@ -12,6 +13,7 @@ namespace CadHost
     internal static class UiScript
     {
         private static Timer _timer;
+        private static Form _waitFor;
 
         /// <summary>Starts the driver once, where a display can be had.</summary>
         public static void Enable()
@@ -27,22 +29,33 @@ namespace CadHost
         {
             Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
             string line;
-            if (form == null || !Host.TryReadLine(out line))
+            if (form == null || _waitFor != null && !_waitFor.IsDisposed && _waitFor.Visible || !Host.TryReadLine(out line))
                 return;
+            _waitFor = null;
             if (line == null)
             {
                 form.Close();
                 return;
             }
             Host.Echo("Window: " + line);
-            try
+            if (line.Trim() == "wait")
             {
-                Act(form, line.Trim());
+                _waitFor = form;
+                return;
             }
-            catch (Exception e)
+            // Acts after this tick, since a window that the action opens gets its lines from the
+            // ticks, which do not come while one is still running.
+            form.BeginInvoke((Action)(() =>
             {
-                Console.WriteLine("; error: " + e.GetType().Name + ": " + e.Message);
-            }
+                try
+                {
+                    Act(form, line.Trim());
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("; error: " + e.GetType().Name + ": " + e.Message);
+                }
+            }));
         }
 
         private static void Act(Form form, string line)
