@@ -41,8 +41,8 @@ namespace Autodesk.Electrical
                 removePaintFromNodes();
                 // Clear the old nodes
                 m_coll.Clear();
-                // sets a reference to the old selected nodes
-                m_coll = value;                
+                // sets a reference to the old selected nodes; none gives an empty list
+                m_coll = value ?? new ArrayList();
                 paintSelectedNodes();
             }
         }

@@ -517,7 +517,7 @@ public class NavigatorDGVUserControl : UserControl
         ((Control)trigger).Visible = false;
         ((Component)trigger).Dispose();
         ColumnRenameEventArgs columnRenameEventArgs = new ColumnRenameEventArgs(index, text, newName);
-        this.AfterEditColumnName(this, columnRenameEventArgs);
+        this.AfterEditColumnName?.Invoke(this, columnRenameEventArgs);
         // The host can cancel through the event args, and then the header keeps its old text.
         if (!columnRenameEventArgs.Cancel)
         {
@@ -887,7 +887,8 @@ public class NavigatorDGVUserControl : UserControl
         dataGridViewCellStyle.BackColor = System.Drawing.Color.FromArgb(231, 238, 250);
         this.dataGridView.AlternatingRowsDefaultCellStyle = dataGridViewCellStyle;
         resources.ApplyResources(this.dataGridView, "dataGridView");
-        this.dataGridView.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.AllCells;
+        // Not AllCells: Mono's DataGridView fails to size a column while binding adds it.
+        this.dataGridView.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.None;
         this.dataGridView.BackgroundImage = null;
         this.dataGridView.ClipboardCopyMode = System.Windows.Forms.DataGridViewClipboardCopyMode.Disable;
         this.dataGridView.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Globalization;
 using Autodesk.AutoCAD.ApplicationServices;
 
@@ -21,6 +22,13 @@ namespace AceMgdUtils
         {
             string name = CultureInfo.CurrentUICulture.Name;
             return name.Length > 0 ? name : "en-US";
+        }
+
+        /// <summary>The product's icon at the given size: a blank placeholder.</summary>
+        public static Icon GetProductIcon(int width, int height)
+        {
+            using (var bitmap = new Bitmap(width, height))
+                return Icon.FromHandle(bitmap.GetHicon());
         }
     }
 }
