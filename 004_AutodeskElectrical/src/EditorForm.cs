@@ -265,7 +265,8 @@ namespace Autodesk.Electrical
 						dbinterface.RemoveTable(tableName);
 
 						if (dataset.Tables[tableName] != null) dataset.Tables.Remove(tableName);
-						tableTree.Nodes.Remove(node);
+						// From its group: under Mono, Nodes.Remove drops only a root's own nodes.
+						node.Remove();
 						string nodeName = NameParser.getGroup(tableName);
 						// A group node is dropped once its last table is gone.
 						if (tableTree.Nodes[nodeName] != null && tableTree.Nodes[nodeName].Nodes.Count == 0)

@@ -160,6 +160,8 @@ public class NavigatorDGVUserControl : UserControl
 
     public void SetDataSource(DataTable table)
     {
+        // Unbound first: Mono's grid fails when the list it shows changes under it.
+        dataGridView.DataSource = null;
         m_bindingSource.DataSource = table;
         bindingNavigator.BindingSource = m_bindingSource;
         dataGridView.DataSource = m_bindingSource;

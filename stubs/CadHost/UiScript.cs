@@ -12,6 +12,7 @@ namespace CadHost
     internal static class UiScript
     {
         private static Timer _timer;
+        private static bool _acting;
 
         /// <summary>Starts the driver once, where a display can be had.</summary>
         public static void Enable()
@@ -27,7 +28,7 @@ namespace CadHost
         {
             Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
             string line;
-            if (form == null || !Host.TryReadLine(out line))
+            if (_acting || form == null || !Host.TryReadLine(out line))
                 return;
             if (line == null)
             {
@@ -35,14 +36,21 @@ namespace CadHost
                 return;
             }
             Host.Echo("Window: " + line);
-            try
+            // Acted on after this tick has ended, so that the timer ticks again in a window that
+            // the action opens.
+            _acting = true;
+            form.BeginInvoke((Action)(() =>
             {
-                Act(form, line.Trim());
-            }
-            catch (Exception e)
-            {
-                Console.WriteLine("; error: " + e.GetType().Name + ": " + e.Message);
-            }
+                _acting = false;
+                try
+                {
+                    Act(form, line.Trim());
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("; error: " + e.GetType().Name + ": " + e.Message);
+                }
+            }));
         }
 
         private static void Act(Form form, string line)
@@ -87,6 +95,9 @@ namespace CadHost
                     else
                         grid.CurrentCell.Value = cell.Length > 2 ? cell[2] : "";
                     grid.EndEdit();
+                    // The row is committed to its data source, as when the user leaves it.
+                    if (grid.DataSource != null)
+                        grid.BindingContext[grid.DataSource, grid.DataMember].EndCurrentEdit();
                     break;
                 default:
                     throw new ArgumentException("unknown window action: " + verb);
@@ -108,6 +119,12 @@ namespace CadHost
                     break;
                 case ComboBox combo:
                     combo.SelectedIndex = combo.FindStringExact(value);
+                    break;
+                case DataGridView grid when !int.TryParse(value, out _):
+                    // A column by name, as a click on its header selects it.
+                    grid.SelectionMode = DataGridViewSelectionMode.FullColumnSelect;
+                    grid.ClearSelection();
+                    grid.Columns[value].Selected = true;
                     break;
                 case DataGridView grid:
                     grid.ClearSelection();
