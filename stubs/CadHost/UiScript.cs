@@ -89,7 +89,8 @@ namespace CadHost
                     string[] cell = value.Split(new[] { ' ' }, 3);
                     var grid = (DataGridView)target;
                     grid.CurrentCell = grid[int.TryParse(cell[1], out int column) ? column : grid.Columns[cell[1]].Index, int.Parse(cell[0])];
-                    grid.BeginEdit(true);
+                    if (!grid.BeginEdit(true))
+                        throw new InvalidOperationException("the cell is read-only");
                     if (grid.EditingControl != null)
                         grid.EditingControl.Text = cell.Length > 2 ? cell[2] : "";
                     else
@@ -112,7 +113,7 @@ namespace CadHost
                     tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Text == value || n.FullPath == value);
                     break;
                 case TabControl tabs:
-                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(t => t.Text == value);
+                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(t => t.Text.Trim() == value);
                     break;
                 case ListBox list:
                     list.SelectedIndex = list.FindStringExact(value);
@@ -146,10 +147,10 @@ namespace CadHost
             return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(Controls));
         }
 
-        /// <summary>The controls, menu items and context menus of the window, by name or text.</summary>
+        /// <summary>The controls, menu items and context menus of the window, by name or text; the visible first.</summary>
         private static object Find(Form form, string name)
         {
-            List<Control> controls = Controls(form).ToList();
+            List<Control> controls = Controls(form).OrderBy(c => !c.Visible).ToList();
             var strips = controls.OfType<ToolStrip>().ToList();
             foreach (Control control in controls)
                 foreach (FieldInfo field in control.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
