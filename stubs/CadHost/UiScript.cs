@@ -14,6 +14,7 @@ namespace CadHost
     {
         private static Timer _timer;
         private static Form _waitFor;
+        private static bool _acting;
 
         /// <summary>Starts the driver once, where a display can be had.</summary>
         public static void Enable()
@@ -29,7 +30,7 @@ namespace CadHost
         {
             Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
             string line;
-            if (form == null || _waitFor != null && !_waitFor.IsDisposed && _waitFor.Visible || !Host.TryReadLine(out line))
+            if (_acting || form == null || _waitFor != null && !_waitFor.IsDisposed && _waitFor.Visible || !Host.TryReadLine(out line))
                 return;
             _waitFor = null;
             if (line == null)
@@ -43,10 +44,12 @@ namespace CadHost
                 _waitFor = form;
                 return;
             }
-            // Acts after this tick, since a window that the action opens gets its lines from the
-            // ticks, which do not come while one is still running.
+            // Acted on after this tick has ended, so that the timer ticks again in a window that
+            // the action opens.
+            _acting = true;
             form.BeginInvoke((Action)(() =>
             {
+                _acting = false;
                 try
                 {
                     Act(form, line.Trim());
@@ -94,12 +97,16 @@ namespace CadHost
                     string[] cell = value.Split(new[] { ' ' }, 3);
                     var grid = (DataGridView)target;
                     grid.CurrentCell = grid[int.TryParse(cell[1], out int column) ? column : grid.Columns[cell[1]].Index, int.Parse(cell[0])];
-                    grid.BeginEdit(true);
+                    if (!grid.BeginEdit(true))
+                        throw new InvalidOperationException("the cell is read-only");
                     if (grid.EditingControl != null)
                         grid.EditingControl.Text = cell.Length > 2 ? cell[2] : "";
                     else
                         grid.CurrentCell.Value = cell.Length > 2 ? cell[2] : "";
                     grid.EndEdit();
+                    // The row is committed to its data source, as when the user leaves it.
+                    if (grid.DataSource != null)
+                        grid.BindingContext[grid.DataSource, grid.DataMember].EndCurrentEdit();
                     break;
                 default:
                     throw new ArgumentException("unknown window action: " + verb);
@@ -114,13 +121,19 @@ namespace CadHost
                     tree.SelectedNode = Nodes(tree.Nodes).First(n => n.Text == value || n.FullPath == value);
                     break;
                 case TabControl tabs:
-                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(t => t.Text == value);
+                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(t => t.Text.Trim() == value);
                     break;
                 case ListBox list:
                     list.SelectedIndex = list.FindStringExact(value);
                     break;
                 case ComboBox combo:
                     combo.SelectedIndex = combo.FindStringExact(value);
+                    break;
+                case DataGridView grid when !int.TryParse(value, out _):
+                    // A column by name, as a click on its header selects it.
+                    grid.SelectionMode = DataGridViewSelectionMode.FullColumnSelect;
+                    grid.ClearSelection();
+                    grid.Columns[value].Selected = true;
                     break;
                 case DataGridView grid:
                     grid.ClearSelection();
@@ -142,10 +155,10 @@ namespace CadHost
             return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(Controls));
         }
 
-        /// <summary>The controls, menu items and context menus of the window, by name or text.</summary>
+        /// <summary>The controls, menu items and context menus of the window, by name or text; the visible first.</summary>
         private static object Find(Form form, string name)
         {
-            List<Control> controls = Controls(form).ToList();
+            List<Control> controls = Controls(form).OrderBy(c => !c.Visible).ToList();
             var strips = controls.OfType<ToolStrip>().ToList();
             foreach (Control control in controls)
                 foreach (FieldInfo field in control.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
