@@ -1,3 +1,4 @@
+using System;
 using Autodesk.Ace.AceMigrationUtil.Dialog;
 using Autodesk.Ace.AceMigrationUtil.Process;
 
@@ -43,28 +44,10 @@ public class ProcessFactory
     /// <summary>The process of the named class; null for a name that is no process.</summary>
     public FileProcess CreateProcessByType(string processType)
     {
-        switch (processType)
-        {
-            case nameof(FileProcess):
-                return new FileProcess(m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption, m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
-            case nameof(TextFileProcess):
-                return new TextFileProcess(m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption, m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
-            case nameof(WdEnvProcess):
-                return new WdEnvProcess(m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption, m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
-            case nameof(LineTypeProcess):
-                return new LineTypeProcess(m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption, m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
-            case nameof(SymbolMenuProcess):
-                return new SymbolMenuProcess(m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption, m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
-            case nameof(TableStyleProcess):
-                return new TableStyleProcess(m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption, m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
-            case nameof(DefaultCatalogDBProcess):
-                return new DefaultCatalogDBProcess(m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption, m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
-            case nameof(FootprintLookupDBProcess):
-                return new FootprintLookupDBProcess(m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption, m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
-            case nameof(PlcDBProcess):
-                return new PlcDBProcess(m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption, m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
-            default:
-                return null;
-        }
+        Type type = typeof(FileProcess).Assembly.GetType(typeof(FileProcess).Namespace + "." + processType);
+        if (type == null || type.IsAbstract || !typeof(FileProcess).IsAssignableFrom(type))
+            return null;
+        return (FileProcess)Activator.CreateInstance(type, m_source, m_destination, m_overwrite, m_processType, m_copyMergeOption,
+            m_copyType, m_recursive, m_firstFound, m_isBackup, m_otherOptions, m_defaultSource, m_defaultDestination);
     }
 }
