@@ -74,9 +74,6 @@ public sealed class Common
                 validExts = string.Empty;
             }
 
-            // Lowercasing once makes the extension check below case-insensitive, provided
-            // validExts is itself lower case. Paths reported later keep this lowercase form.
-            files = files.ToLower(CultureInfo.CurrentCulture);
             string fileName = string.Empty;
             string tempDir = string.Empty;
 
@@ -107,7 +104,9 @@ public sealed class Common
                 }
                 else
                 {
-                    string extType = Path.GetExtension(fileName).TrimStart('.');
+                    // Lowercasing the extension only makes the check case-insensitive, provided validExts is
+                    // itself lower case; the path keeps its case for file systems that are not.
+                    string extType = Path.GetExtension(fileName).TrimStart('.').ToLower(CultureInfo.CurrentCulture);
 
                     // A '*' anywhere in validExts accepts every extension, even none. Otherwise
                     // the check is a substring match, so "dw" passes against a list holding "dwg".

@@ -28,7 +28,8 @@ public class DBWrapperProcess
                 Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Acade\\aceDbMergeUtil.exe"))
             {
                 UseShellExecute = false,
-                Arguments = cmdLine,
+                // The folders end in '\'; where that is no separator the argument parser drops it.
+                Arguments = cmdLine.Replace('\\', Path.DirectorySeparatorChar),
                 RedirectStandardOutput = true
             };
             process.StartInfo = processStartInfo;

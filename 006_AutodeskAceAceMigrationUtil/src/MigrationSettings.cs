@@ -833,12 +833,12 @@ namespace Autodesk.Ace.AceMigrationUtil
 					if (rollbackInfo != null && !string.IsNullOrEmpty(rollbackInfo.envCustomizedPath))
 					{
 						itemNamesWithEnv.Append(Autodesk.Ace.AceMigrationUtil.Properties.Resources.ResourceManager.GetString(iter.Key.ToString()));
-						itemNamesWithEnv.Append(" ,");
+						itemNamesWithEnv.Append(", ");
 					}
 				}
 			}
 			if (itemNamesWithEnv.Length > 0)
-				itemNamesWithEnv = itemNamesWithEnv.Remove(itemNamesWithEnv.Length - 1, 1);
+				itemNamesWithEnv = itemNamesWithEnv.Remove(itemNamesWithEnv.Length - 2, 2);
 			return itemNamesWithEnv.ToString();
 		}
 

@@ -10,10 +10,11 @@ namespace Autodesk.Ace.AceMigrationUtil;
 /// </summary>
 public static class TaskDlg
 {
-    /// <summary>Shows a named dialog and gives back the DialogResult of the chosen button.</summary>
-    public static int Show(IWin32Window owner, string name)
+    /// <summary>Shows a named dialog, whose text may name the parameters as %name%, and gives back
+    /// the DialogResult of the chosen button.</summary>
+    public static int Show(IWin32Window owner, string name, Dictionary<string, string> parameters = null)
     {
-        return TaskDialog.CreateFromFile(AceTaskDialogsRef.Source(), name, null).Show(owner);
+        return TaskDialog.CreateFromFile(AceTaskDialogsRef.Source(), name, parameters).Show(owner);
     }
 
     /// <summary>Shows a plain message, such as an error's.</summary>

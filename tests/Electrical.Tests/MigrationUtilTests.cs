@@ -83,6 +83,21 @@ namespace Electrical.Tests
         }
 
         [Fact]
+        public void ACatalogFolderCustomizedInTheOlderWdEnvIsTheOneMigratedInto()
+        {
+            string mine = Path.Combine(Path.GetDirectoryName(_old), "mine");
+            Directory.CreateDirectory(mine);
+            File.Copy(Path.Combine(_old, "Data", "default_cat.mdb"), Path.Combine(mine, "default_cat.mdb"));
+            File.AppendAllLines(Path.Combine(_old, "Data", "wd.env"), new[] { "WD_CAT," + mine + "/" });
+            CadHost.Host.Type("OK", "click okButton", "click okButton", "wait", "show", "click doneButton");
+            string output = HostSession.Run("ACEMIGRATION");
+
+            Assert.Contains("customized folders for: 信息查阅", output);
+            Assert.Equal("2025", AccessDatabase.Open(Path.Combine(mine, "default_cat.mdb")).Data.Tables["MOTORS"].Rows.Find("M1")["DESCRIPTION"]);
+            Assert.Null(AccessDatabase.Open(Path.Combine(_new, "Data", "default_cat.mdb")).Data.Tables["MOTORS"].Rows.Find("M2"));
+        }
+
+        [Fact]
         public void PreviewShowsTheMergedText()
         {
             CadHost.Host.Type("select entriesListBox 线型", "click previewButton", "show", "click doneButton", "click cancelButton");
