@@ -31,10 +31,7 @@ namespace Autodesk.AutoCAD.Windows
         public DialogResult ShowDialog()
         {
             Console.WriteLine("[" + _title + "] " + _defaultName + " (*." + _extension + ")");
-            string answer = CadHost.Host.ReadLine();
-            if (answer != null)
-                CadHost.Host.Echo("Answer: " + answer);
-            Filename = answer?.Trim() ?? "";
+            Filename = CadHost.Host.ReadAnswer();
             return Filename.Length == 0 ? DialogResult.Cancel : DialogResult.OK;
         }
     }

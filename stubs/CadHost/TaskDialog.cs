@@ -50,10 +50,7 @@ namespace Autodesk.Windows
         {
             Console.WriteLine(_text);
             Console.WriteLine(string.Join("  ", _buttons.Select(b => "<" + b.Key + " " + b.Value + ">")));
-            string answer = CadHost.Host.ReadLine();
-            if (answer != null)
-                CadHost.Host.Echo("Answer: " + answer);
-            answer = answer?.Trim() ?? "";
+            string answer = CadHost.Host.ReadAnswer();
             return _buttons.Where(b => b.Key.ToString() == answer || b.Value.Equals(answer, StringComparison.OrdinalIgnoreCase)
                 || ((DialogResult)b.Key).ToString().Equals(answer, StringComparison.OrdinalIgnoreCase))
                 .DefaultIfEmpty(_buttons[0]).First().Key;
