@@ -16,6 +16,7 @@ namespace Autodesk.Electrical
             {
                 ed.ShowDialog();
             }
+            ed.Dispose();
         }
     }
 }

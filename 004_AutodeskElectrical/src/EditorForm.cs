@@ -274,7 +274,11 @@ namespace Autodesk.Electrical
 							tableTree.Nodes.Remove(tableTree.Nodes[nodeName]);
 						}
 						TableTabPage page = tableTab.getTab(wrapString(tableName));
-						if (page != null) tableTab.TabPages.Remove(page);
+						if (page != null)
+						{
+							tableTab.TabPages.Remove(page);
+							page.Dispose();
+						}
 					}
 				}
 				catch (Exception)
@@ -522,6 +526,7 @@ namespace Autodesk.Electrical
 						dataset.Tables.Remove(name);
 						page.GridView.Modified = false;
 						strip.TabPages.Remove(page);
+						page.Dispose();
 					}
 					catch (Exception)
 					{
@@ -537,6 +542,7 @@ namespace Autodesk.Electrical
 					page.GridView.Modified = false;
 					dataset.Tables.Remove(name);
 					strip.TabPages.Remove(page);
+					page.Dispose();
 				}
 				else
 				{
@@ -549,6 +555,7 @@ namespace Autodesk.Electrical
 				dataset.Tables[name].Dispose();
 				dataset.Tables.Remove(name);
 				strip.TabPages.Remove(page);
+				page.Dispose();
 			}
 		}
 
