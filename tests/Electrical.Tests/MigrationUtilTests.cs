@@ -98,6 +98,31 @@ namespace Electrical.Tests
         }
 
         [Fact]
+        public void ACatalogSetToCopyStartsFromTheShippedTemplateBesideTheHost()
+        {
+            AccessDatabase catalog = AccessDatabase.Open(Path.Combine(_new, "Data", "default_cat.mdb"));
+            catalog.Data.Tables["MOTORS"].Rows.Add("M3", "2025");
+            catalog.Save();
+            string folder = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            try
+            {
+                CadHost.Host.Type("select entriesListBox 信息查阅", "click optionsButton", "click copyRadioButton", "click copyOverwriteCheckBox",
+                    "click okButton", "click okButton", "click okButton", "wait", "click doneButton");
+                HostSession.Run("ACEMIGRATION");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(folder);
+            }
+
+            DataTable motors = AccessDatabase.Open(Path.Combine(_new, "Data", "default_cat.mdb")).Data.Tables["MOTORS"];
+            Assert.Equal("2024", motors.Rows.Find("M1")["DESCRIPTION"]);
+            Assert.NotNull(motors.Rows.Find("M2"));
+            Assert.Null(motors.Rows.Find("M3"));
+        }
+
+        [Fact]
         public void PreviewShowsTheMergedText()
         {
             CadHost.Host.Type("select entriesListBox 线型", "click previewButton", "show", "click doneButton", "click cancelButton");

@@ -47,7 +47,10 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                     string aceExeFullPath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
                     int iIndex = aceExeFullPath.LastIndexOf('\\');
                     string exedir = aceExeFullPath.Substring(0, iIndex + 1);
-                    m_TemplateFilePath = exedir + @"Acade\" + currentLanguage + @"\DB\" + CATALOG_FILE_NAME;
+                    // Under Mono the process is the runtime, whose path holds no '\', so exedir is
+                    // empty and the path is relative to the current folder; made full, so that its
+                    // '\' separators are mapped.
+                    m_TemplateFilePath = Path.GetFullPath(exedir + @"Acade\" + currentLanguage + @"\DB\" + CATALOG_FILE_NAME);
                 }
 
                 return m_TemplateFilePath;
