@@ -1,11 +1,28 @@
 // Stand-in for the CAD host's core application API (Autodesk.AutoCAD.ApplicationServices.Core):
-// LISP calls answered by the host's LISP environment (CadHost.Lisp).
+// LISP calls answered by the host's LISP environment (CadHost.Lisp), the main window and the
+// drawings of the application API, and WPF windows shown modally.
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.ApplicationServices.Core
 {
     public static class Application
     {
+        public static DocumentCollection DocumentManager
+        {
+            get { return ApplicationServices.Application.DocumentManager; }
+        }
+
+        public static Windows.Window MainWindow
+        {
+            get { return ApplicationServices.Application.MainWindow; }
+        }
+
+        /// <summary>Shows a WPF window modally (WPF can't run under Mono).</summary>
+        public static bool? ShowModalWindow(System.Windows.Window window)
+        {
+            return window.ShowDialog();
+        }
+
         /// <summary>Calls a LISP function: the first value names it, the others are its arguments.</summary>
         public static ResultBuffer Invoke(ResultBuffer args)
         {

@@ -55,6 +55,7 @@ namespace CadHost
             return Eval(expression);
         }
 
+        /// <summary>Calls a LISP function; a nil value comes back as a buffer holding one nil.</summary>
         public static ResultBuffer Invoke(ResultBuffer args)
         {
             TypedValue[] values = args.AsArray();
@@ -63,7 +64,7 @@ namespace CadHost
             var call = new List<object> { new Symbol((string)values[0].Value) };
             call.AddRange(FromValues(values.Skip(1)).Select(Quote));
             object result = Eval(call);
-            return result == null ? null : ToBuffer(result is List<object> list ? list : new List<object> { result });
+            return ToBuffer(result is List<object> list ? list : new List<object> { result });
         }
 
         private static object Quote(object value)

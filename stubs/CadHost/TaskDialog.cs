@@ -31,6 +31,9 @@ namespace Autodesk.Windows
                 _buttons.Add(new KeyValuePair<int, string>((int)DialogResult.OK, "OK"));
         }
 
+        /// <summary>Called on the dialog's notifications; the console dialog has no links, so it raises none.</summary>
+        public TaskDialogCallback Callback { get; set; }
+
         public static TaskDialog CreateFromFile(string source, string dialogName, Dictionary<string, string> parameters)
         {
             XElement definition = XDocument.Load(source).Root.Elements("TaskDialog")
@@ -55,5 +58,23 @@ namespace Autodesk.Windows
                 || ((DialogResult)b.Key).ToString().Equals(answer, StringComparison.OrdinalIgnoreCase))
                 .DefaultIfEmpty(_buttons[0]).First().Key;
         }
+    }
+
+    public delegate bool TaskDialogCallback(ActiveTaskDialog taskDialog, TaskDialogCallbackArgs args, object callbackData);
+
+    /// <summary>The dialog being shown, as a callback gets it.</summary>
+    public class ActiveTaskDialog
+    {
+    }
+
+    public class TaskDialogCallbackArgs
+    {
+        public TaskDialogNotification Notification { get; set; }
+        public string Hyperlink { get; set; }
+    }
+
+    public enum TaskDialogNotification
+    {
+        HyperlinkClicked
     }
 }
