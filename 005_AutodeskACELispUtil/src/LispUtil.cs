@@ -167,6 +167,13 @@ namespace Autodesk.ACE.LispUtil
             return getCatalogDatabaseFilePath();
         }
 
+        /// <summary>(ace_cb_figure_mccdb_fnam_int): the catalog database's path; "" when none is found.</summary>
+        [LispFunction("ace_cb_figure_mccdb_fnam_int")]
+        public static String AceCbFigureMccdbFnamInt(ResultBuffer args)
+        {
+            return getCatalogFile();
+        }
+
         internal static String getCatalogDatabaseFilePath()
         {
             String filepath = String.Empty;

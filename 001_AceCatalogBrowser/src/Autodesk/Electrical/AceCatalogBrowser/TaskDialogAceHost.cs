@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Autodesk.Electrical.SharedControl;
 using Autodesk.Electrical.SharedControl.Resources;
 
 namespace Autodesk.Electrical.AceCatalogBrowser
