@@ -12,11 +12,13 @@ namespace CadHost
 {
     internal static class UiScript
     {
+        // One a thread: a timer ticks only in the message loop of the thread that made it.
+        [ThreadStatic]
         private static Timer _timer;
         private static Form _waitFor;
         private static bool _acting;
 
-        /// <summary>Starts the driver once, where a display can be had.</summary>
+        /// <summary>Starts the driver once a thread, where a display can be had.</summary>
         public static void Enable()
         {
             if (_timer != null || Environment.OSVersion.Platform == PlatformID.Unix && Environment.GetEnvironmentVariable("DISPLAY") == null)
