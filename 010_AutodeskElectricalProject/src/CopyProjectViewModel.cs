@@ -198,7 +198,7 @@ namespace Autodesk.Electrical.Project
                     return false;
                 }
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 // Null input surfaces as ArgumentNullException, an ArgumentException, and returns
                 // false. Exceptions of other types propagate.

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace AceMgdUtils
 {
@@ -25,13 +27,29 @@ namespace AceMgdUtils
             foreach (string line in File.ReadAllLines(project))
             {
                 int equals = line.IndexOf('=');
-                if (equals > 0 && string.Equals(line.Substring(0, equals).Trim(), name, StringComparison.OrdinalIgnoreCase))
+                if (IsProjectSetting(line) && string.Equals(line.Substring(0, equals).Trim(), name, StringComparison.OrdinalIgnoreCase))
                 {
                     value = line.Substring(equals + 1).Trim();
                     return true;
                 }
             }
             return false;
+        }
+
+        /// <summary>True for a NAME=value settings line of a project file.</summary>
+        public static bool IsProjectSetting(string line)
+        {
+            return line.IndexOf('=') > 0;
+        }
+
+        /// <summary>
+        /// The drawings that a project file lists, in its order: each line that is neither blank nor
+        /// a setting names one, relative to the project's folder or as a full path.
+        /// </summary>
+        public static List<string> GetProjectDrawings(string project)
+        {
+            return File.ReadAllLines(project).Select(line => line.Trim())
+                .Where(line => line.Length > 0 && !IsProjectSetting(line)).ToList();
         }
 
         public static bool GetProjectSetting(string name, ref int value)

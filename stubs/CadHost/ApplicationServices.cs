@@ -3,6 +3,7 @@
 // standard output, system variables kept in memory, and LISP calls answered by the host's
 // LISP environment (CadHost.Lisp).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
@@ -12,7 +13,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public static class Application
     {
         private static readonly Dictionary<string, object> _systemVariables =
-            new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "DBMOD", (short)0 } };
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
 
@@ -43,9 +44,26 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
     }
 
-    public sealed class DocumentCollection
+    public sealed class DocumentCollection : IEnumerable
     {
-        public Document MdiActiveDocument { get; internal set; } = new Document("Drawing1.dwg");
+        private readonly List<Document> _documents = new List<Document> { new Document("Drawing1.dwg") };
+        private Document _active;
+
+        /// <summary>The document the user works in; setting it activates another open document.</summary>
+        public Document MdiActiveDocument
+        {
+            get { return _active ?? _documents[0]; }
+            set { _active = value; }
+        }
+
+        /// <summary>The open documents.</summary>
+        public IEnumerator GetEnumerator() { return _documents.GetEnumerator(); }
+    }
+
+    /// <summary>A document's lock; disposing it unlocks the document.</summary>
+    public sealed class DocumentLock : IDisposable
+    {
+        public void Dispose() { }
     }
 
     public sealed class Document
@@ -55,6 +73,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public string Name { get; }
         public Database Database { get; } = new Database();
         public Editor Editor { get; } = new Editor();
+
+        public DocumentLock LockDocument() { return new DocumentLock(); }
+
+        /// <summary>Queues the text as if typed at the prompt, to run after the current command returns.</summary>
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
+        {
+            CadHost.Host.SendString(command, echoCommand);
+        }
 
         /// <summary>The value of a LISP global: null for nil, a ResultBuffer for a list.</summary>
         public object GetLispSymbol(string name)

@@ -1,15 +1,25 @@
 // Stand-in for the CAD host's core application API (Autodesk.AutoCAD.ApplicationServices.Core):
-// LISP calls answered by the host's LISP environment (CadHost.Lisp).
+// the same application as ApplicationServices.Application: its documents, main window, system
+// variables, and LISP calls answered by the host's LISP environment (CadHost.Lisp).
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.ApplicationServices.Core
 {
     public static class Application
     {
+        public static DocumentCollection DocumentManager { get { return ApplicationServices.Application.DocumentManager; } }
+
+        public static Windows.Window MainWindow { get { return ApplicationServices.Application.MainWindow; } }
+
         /// <summary>Calls a LISP function: the first value names it, the others are its arguments.</summary>
         public static ResultBuffer Invoke(ResultBuffer args)
         {
             return CadHost.Lisp.Invoke(args);
+        }
+
+        public static object GetSystemVariable(string name)
+        {
+            return ApplicationServices.Application.GetSystemVariable(name);
         }
     }
 }

@@ -76,6 +76,33 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         /// <summary>The drawing's file name; empty for a drawing that was never saved.</summary>
         public string Filename { get; internal set; } = "";
+
+        public SecurityParameters SecurityParameters { get; } = new SecurityParameters();
+
+        /// <summary>
+        /// Writes the drawing to the file (a copy of its own file, or an empty drawing when it has
+        /// none), which becomes its file name; the drawing is then unmodified (DBMOD 0).
+        /// </summary>
+        public void SaveAs(string fileName, bool bBakAndRename, DwgVersion version, SecurityParameters security)
+        {
+            string target = Path.GetFullPath(fileName);
+            if (File.Exists(Filename) && !string.Equals(Path.GetFullPath(Filename), target, StringComparison.Ordinal))
+                File.Copy(Filename, target, true);
+            else if (!File.Exists(target))
+                File.WriteAllText(target, "");
+            Filename = target;
+            ApplicationServices.Application.SetSystemVariable("DBMOD", (short)0);
+        }
+    }
+
+    public enum DwgVersion
+    {
+        Current = 0
+    }
+
+    /// <summary>A drawing's password and signature settings: none in the stand-in.</summary>
+    public sealed class SecurityParameters
+    {
     }
 
     public enum FindFileHint

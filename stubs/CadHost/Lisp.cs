@@ -102,7 +102,8 @@ namespace CadHost
             Func<ResultBuffer, object> function;
             if (!_functions.TryGetValue(head.Name, out function))
                 throw new InvalidOperationException("no function definition: " + head.Name.ToUpperInvariant());
-            ResultBuffer args = ToBuffer(list.Skip(1).Select(Eval));
+            // A call without arguments hands the function no buffer at all, as the CAD host does.
+            ResultBuffer args = list.Count > 1 ? ToBuffer(list.Skip(1).Select(Eval)) : null;
             return FromObject(function(args));
         }
 
