@@ -55,8 +55,9 @@ namespace AceMgdUtils
         /// project: the new project file lists the old one's drawings, copied into the new folder at
         /// their place under the old project's folder (or at its top, for a drawing from elsewhere).
         /// With template non-nil (the old project used as template) the new project also takes the
-        /// old one's settings; else it starts without settings. Gives the new project file, or nil
-        /// when the old one does not exist.
+        /// old one's settings; else it starts without settings (mode, which the command passes as
+        /// the template flag's opposite, adds nothing). Gives the new project file, or nil when the
+        /// old one does not exist.
         /// </summary>
         [LispFunction("wd_cpyprj_execute")]
         public static ResultBuffer CopyProject(ResultBuffer args)
