@@ -1,6 +1,7 @@
 // Stand-in for the CAD host's core application API (Autodesk.AutoCAD.ApplicationServices.Core):
-// LISP calls answered by the host's LISP environment (CadHost.Lisp), the main window and the
-// drawings of the application API, and WPF windows shown modally.
+// the same application as ApplicationServices.Application: its documents, main window, system
+// variables, LISP calls answered by the host's LISP environment (CadHost.Lisp), and WPF windows
+// shown modally.
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.ApplicationServices.Core
@@ -27,6 +28,11 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static ResultBuffer Invoke(ResultBuffer args)
         {
             return CadHost.Lisp.Invoke(args);
+        }
+
+        public static object GetSystemVariable(string name)
+        {
+            return ApplicationServices.Application.GetSystemVariable(name);
         }
     }
 }
