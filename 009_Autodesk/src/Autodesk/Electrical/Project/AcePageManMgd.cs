@@ -13,7 +13,7 @@ namespace Autodesk.Electrical.Project
     /// Process-wide hub for project events; callers obtain it through GetInstance and subscribe
     /// with the On* events, while the internal Fire* methods raise them.
     /// </summary>
-    public class ProjectManager
+    public partial class ProjectManager
     {
         // Delegates definition
         public delegate void ProjectSetActiveEventHandler(object sender, EventArgs e);

@@ -41,7 +41,7 @@ namespace Autodesk
 	{
 		namespace Project
 		{
-			public class AceProjData : System.IDisposable
+			public partial class AceProjData : System.IDisposable
 			{
 				public enum ProjDataType : int
 				{
@@ -552,7 +552,7 @@ namespace Autodesk
 	{
 		namespace Project
 		{
-			public class NavManager
+			public partial class NavManager
 			{
 				/// <summary>
 				/// Numeric values are fixed because the enum is an int exchanged with other code;
@@ -1197,7 +1197,7 @@ namespace Autodesk
 	{
 		namespace Project
 		{
-			public class Project
+			public partial class Project
 			{
 				private unsafe AcePrmProject* m_pProject;
 
