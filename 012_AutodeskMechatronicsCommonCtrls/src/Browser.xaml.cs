@@ -1925,7 +1925,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
             }
 
             var selectedCellInfos = _detailDataGrid.SelectedCells;
-            if (selectedCellInfos == null && 0 >= selectedCellInfos.Count)
+            if (selectedCellInfos == null || 0 >= selectedCellInfos.Count)
             {
                 return null;
             }
@@ -2021,7 +2021,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
             }
 
             var selectedCellInfos = _wireDataGrid.SelectedCells;
-            if (selectedCellInfos == null && 0 >= selectedCellInfos.Count)
+            if (selectedCellInfos == null || 0 >= selectedCellInfos.Count)
             {
                 return null;
             }

@@ -11,7 +11,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
     /// <summary>Helpers of the browser: the running application, markers, images, natural sort, windows.</summary>
     internal static class Util
     {
-        private const string ImageFolder = "pack://application:,,,/Autodesk.Mechatronics.CommonCtrls;component/Resources/Images/";
+        private const string ImageFolder = "pack://application:,,,/Autodesk.Mechatronics.CommonCtrls;component/src/Resources/Images/";
 
         /// <summary>True when the active application is the electrical one.</summary>
         public static bool IsAceRunning
