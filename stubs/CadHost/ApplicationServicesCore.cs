@@ -34,5 +34,17 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         {
             return ApplicationServices.Application.GetSystemVariable(name);
         }
+
+        /// <summary>The value of a system variable; null when there is none of that name.</summary>
+        public static object TryGetSystemVariable(string name)
+        {
+            return ApplicationServices.Application.TryGetSystemVariable(name);
+        }
+
+        public static event SystemVariableChangedEventHandler SystemVariableChanged
+        {
+            add { ApplicationServices.Application.SystemVariableChanged += value; }
+            remove { ApplicationServices.Application.SystemVariableChanged -= value; }
+        }
     }
 }
