@@ -1,7 +1,7 @@
 using Autodesk.Electrical.Eclass.Common;
 using Autodesk.Electrical.Eclass.Common.Constants;
 using Autodesk.Electrical.Eclass.Common.Enums;
-using Autodesk.Electrical.Eclass.Common.ReportWriter;
+using Autodesk.Electrical.Eclass.Importer.Utils;
 using Autodesk.Electrical.Eclass.Importer.Models;
 using Autodesk.Electrical.Eclass.Importer.Utils.ConfigHelpers;
 using Autodesk.Electrical.Eclass.Importer.Utils.Creators;

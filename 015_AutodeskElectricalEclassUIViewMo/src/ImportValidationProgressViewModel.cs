@@ -308,7 +308,7 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
                 string extractPath = Path.Combine(path, Path.GetFileNameWithoutExtension(zipFile));
                 try
                 {
-                    ZipFile.ExtractToDirectory(zipFile, extractPath, true);
+                    ZipFileHelper.ExtractToDirectory(zipFile, extractPath, true);
                 }
                 catch (Exception ex)
                 {

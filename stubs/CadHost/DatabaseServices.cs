@@ -72,7 +72,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         Text = 1
     }
 
-    public sealed class Database
+    public sealed partial class Database
     {
         /// <summary>The drawing's file name; empty for a drawing that was never saved.</summary>
         public string Filename { get; internal set; } = "";
@@ -86,6 +86,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class HostApplicationServices
     {
         public static HostApplicationServices Current { get; } = new HostApplicationServices();
+
+        /// <summary>The drawing that database operations work on: the open document's, unless set.</summary>
+        public static Database WorkingDatabase
+        {
+            get { return _workingDatabase ?? ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database; }
+            set { _workingDatabase = value; }
+        }
+
+        private static Database _workingDatabase;
+
+        /// <summary>The host's key under HKEY_LOCAL_MACHINE, where its installer writes AcadLocation.</summary>
+        public string MachineRegistryProductRootKey => @"Software\CadHost\R1";
 
         /// <summary>
         /// Finds a file as the host does: a rooted path as it is, else in the current folder, the

@@ -37,7 +37,7 @@ internal abstract class AceDbEntityBase
             try
             {
                 // Before getting the property value, we need to fix the attribute MaxLenght if that's lower then the column name definition.
-                _ = DatabaseHelper.SetDBTableColumnMaxLenght(tableName, [attribute]);
+                DatabaseHelper.SetDBTableColumnMaxLenght(tableName, [attribute]);
 
                 string columnName = attribute.ColumnName;
                 string value = property.GetValue(this) as string;

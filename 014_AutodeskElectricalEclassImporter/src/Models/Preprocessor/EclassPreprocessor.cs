@@ -326,7 +326,7 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.Preprocessor
                 Logger.Info($"Extracting {Path.GetFileName(zipPath)}...");
 
                 // Extract the zip file with overwrite capability
-                ZipFile.ExtractToDirectory(zipPath, extractPath, overwrite);
+                Common.Helpers.ZipFileHelper.ExtractToDirectory(zipPath, extractPath, overwrite);
 
                 Logger.Info($"Successfully extracted to: {extractPath}");
 
@@ -480,7 +480,7 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.Preprocessor
             try
             {
                 // Check if the input path exists (can be either a file or directory)
-                if (!Path.Exists(inputPath))
+                if (!File.Exists(inputPath) && !Directory.Exists(inputPath))
                 {
                     OnProgressUpdated(string.Format(Localizable.Properties.Resources.PROGRESS_INPUT_PATH_NOT_EXIST_FORMAT, inputPath));
                     return string.Empty;
@@ -1038,7 +1038,7 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.Preprocessor
                     try
                     {
                         // Wait for the process to exit, honouring cancellation
-                        await process.WaitForExitAsync(combinedCts.Token).ConfigureAwait(false);
+                        await Task.Run(() => { while (!process.WaitForExit(100)) combinedCts.Token.ThrowIfCancellationRequested(); }).ConfigureAwait(false);
                     }
                     catch (OperationCanceledException)
                     {

@@ -10,7 +10,7 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.Extensions
         /// Matches on local name only, ignoring the namespace, and searches direct children only;
         /// the first match wins.
         /// </summary>
-        public static XElement GetChildByName(XElement parent, string name)
+        public static XElement GetChildByName(this XElement parent, string name)
         {
             if (parent == null)
             {
@@ -25,7 +25,7 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.Extensions
         /// Returns null rather than an empty sequence for a null parent, so callers must check
         /// before enumerating.
         /// </summary>
-        public static IEnumerable<XElement> GetAllChildrenByName(XElement parent, string name)
+        public static IEnumerable<XElement> GetAllChildrenByName(this XElement parent, string name)
         {
             if (parent == null)
             {

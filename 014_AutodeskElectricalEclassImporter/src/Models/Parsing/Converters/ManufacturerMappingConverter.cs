@@ -45,7 +45,7 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.Parsing.Converters
                 {
                     var doc = new XmlDocument();
                     // A missing registry value falls back to the user's Documents folder.
-                    string path = (Registry.GetValue(Constants.FileConstants.CatalogsPathKey, "RoamingUserMyDocsAcadeFolder", null) as string
+                    string path = (Registry.GetValue(Common.Constants.FileConstants.CatalogsPathKey, "RoamingUserMyDocsAcadeFolder", null) as string
                         ?? Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments));
                     path = Path.Combine(path, "Eclass");
                     string fileName = Path.GetFileName(_mappingFilePath);
