@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using AccessEngine;
+using Autodesk.Electrical.Eclass.Common;
+using Autodesk.Electrical.Eclass.Common.Enums;
+using Autodesk.Electrical.Eclass.Importer;
+using Autodesk.Electrical.Eclass.Importer.Components;
+using Autodesk.Electrical.Eclass.Importer.Models;
+using Autodesk.Electrical.Eclass.Importer.Models.Preprocessor;
+using Autodesk.Electrical.Eclass.Importer.Utils.Creators;
+using Autodesk.Electrical.Eclass.Importer.Utils.Helpers;
+using Xunit;
+
+namespace Electrical.Tests
+{
+    /// <summary>
+    /// The ECLASS importer (014) on packages that the tests lay out, with the host loaded. Its
+    /// StartImport names WPF's MessageBoxButton, which Mono can't load, so the import runs here
+    /// through the steps that StartImport joins: the validated components, their entities and the
+    /// catalog and footprint transactions.
+    /// </summary>
+    public class EclassImporterTests
+    {
+        public EclassImporterTests()
+        {
+            HostSession.Run("");
+            EclassPackage.NewDatabases();
+        }
+
+        private static EclassFileInfo Validate(string folder)
+        {
+            EclassImporter.InitializeMappingFiles();
+            var file = new EclassFileInfo(Path.Combine(folder, "products.xml"));
+            var cache = ImportValidation.PreValidateDWGFiles(folder, null);
+            Assert.True(ImportValidation.ValidateXMLData(file, CancellationToken.None, false, cache));
+            return file;
+        }
+
+        /// <summary>What StartImport imports: the Correct components' products, as entities.</summary>
+        private static List<ImportObject> ImportObjects(EclassFileInfo file)
+        {
+            return BMEcatParser.Parse(file.FilePath)
+                .Select(p => (product: p, component: file.Components.First(c => c.UniquePIDNumber == p.SupplierPID)))
+                .Where(x => x.component.Status == ValidationStatus.Correct)
+                .Select(x => new ImportObject(ACADeEntityCreator.CreateEntity(x.product, x.component.Category, x.component.PartFilePath), x.component))
+                .ToList();
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PackageIsValidatedAndImportedIntoTheCatalogFootprintsAndPanelLibrary(bool zipped)
+        {
+            string package = EclassPackage.Lay(zipped);
+            string folder = new EclassPreprocessor().ProcessEclassPackagePath(package);
+
+            EclassFileInfo file = Validate(folder);
+            List<ImportObject> objects = ImportObjects(file);
+            Assert.True(EclassImporter.ImportEclassProductsWithTransaction(objects, CancellationToken.None));
+            Assert.True(EclassImporter.ImportFootprintsWithTransaction(objects, CancellationToken.None));
+
+            ComponentInfo p1 = file.Components.Single(c => c.UniquePIDNumber == "P1");
+            Assert.Equal(ValidationStatus.Correct, p1.Status);
+            Assert.Equal("CB", p1.Category);
+            Assert.Equal(ValidationStatus.Correct, p1.FootprintMmValidationStatus);
+            DataRow row = AccessDatabase.Open(EclassPackage.CatalogDb).Data.Tables["CB"].Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { "MCB-16", "ACME", "BREAKER 16 A", "16 A", "RATING1=16A", "P1.ipt" },
+                new[] { "CATALOG", "MANUFACTURER", "DESCRIPTION", "RATING", "TEXTVALUE", "SYMBOL3D" }.Select(c => row[c]));
+            DataRow footprint = AccessDatabase.Open(EclassPackage.FootprintDb).Data.Tables["ACME"].Rows.Cast<DataRow>().Single();
+            Assert.Equal("ACME/Circuit Breakers/P1", footprint["BLKNAM"]);
+            Assert.Equal("MCB-16", footprint["CATALOG"]);
+            Assert.Contains("50.8,0", File.ReadAllText(Path.Combine(EclassPackage.Libs, "panel_mm", "ACME", "Circuit Breakers", "P1.dwg")));
+            Assert.True(File.Exists(Path.Combine(EclassPackage.Libs, "panel", "ACME", "Circuit Breakers", "P1.dwg")));
+        }
+
+        [Fact]
+        public void ProductWithoutAMandatoryPropertyIsReportedAndNotImported()
+        {
+            EclassFileInfo file = Validate(EclassPackage.Lay(false));
+
+            ComponentInfo p2 = file.Components.Single(c => c.UniquePIDNumber == "P2");
+            Assert.Equal(ValidationStatus.Incorrect, p2.Status);
+            Assert.Contains("MANUFACTURER", p2.Errors);
+            Assert.DoesNotContain(ImportObjects(file), o => o.Entity.Catalog == "MCB-32");
+        }
+
+        [Fact]
+        public void ImportOfARepeatedProductUpdatesItsRow()
+        {
+            EclassFileInfo file = Validate(EclassPackage.Lay(false));
+            Assert.True(EclassImporter.ImportEclassProductsWithTransaction(ImportObjects(file), CancellationToken.None));
+            Assert.True(EclassImporter.ImportEclassProductsWithTransaction(ImportObjects(file), CancellationToken.None));
+
+            Assert.Single(AccessDatabase.Open(EclassPackage.CatalogDb).Data.Tables["CB"].Rows);
+            Assert.Contains("CATALOG='MCB-16', MANUFACTURER='ACME'", Validate(Path.GetDirectoryName(file.FilePath)).Components.Single(c => c.UniquePIDNumber == "P1").Warnings);
+        }
+
+        [Fact]
+        public void InvalidCategoryMapIsRefusedWithItsMessage()
+        {
+            string mappings = Path.Combine(EclassPackage.Documents, "Eclass");
+            Directory.CreateDirectory(mappings);
+            File.WriteAllText(Path.Combine(mappings, "CategoryMap.xml"),
+                "<CategoryMap><Category CategoryName=\"CB\" CategoryDescription=\"\" EclassIdentifiers=\"27141901\" /></CategoryMap>");
+
+            var error = Assert.Throws<EclassImportException>(() => EclassImporter.InitializeMappingFiles());
+
+            Assert.Equal(ImportErrorCode.CategoryMapInvalid, error.ErrorCode);
+            Assert.Contains("CategoryMap.xml", error.Message);
+            Assert.Contains("CategoryDescription", error.Message);
+            Assert.True(File.Exists(Path.Combine(mappings, "ManufacturerMappingConfig.xml")));
+        }
+
+        [Fact]
+        public void BackupsKeepThePreImportDatabaseAndRenewTheSessionCopy()
+        {
+            BackupHelper.CreateImportBackups(EclassPackage.CatalogDb, EclassPackage.FootprintDb);
+            string before = File.ReadAllText(EclassPackage.CatalogDb);
+            File.AppendAllText(EclassPackage.CatalogDb, " ");
+            BackupHelper.CreateImportBackups(EclassPackage.CatalogDb, EclassPackage.FootprintDb);
+
+            Assert.Equal(before, File.ReadAllText(EclassPackage.CatalogDb + ".eclass_pre.bak"));
+            Assert.Equal(before + " ", File.ReadAllText(EclassPackage.CatalogDb + ".eclass_session.bak"));
+            Assert.True(File.Exists(EclassPackage.FootprintDb + ".eclass_pre.bak"));
+            Assert.Throws<FileNotFoundException>(() => BackupHelper.CreatePreBackupIfMissing(EclassPackage.CatalogDb + ".missing"));
+        }
+    }
+}
