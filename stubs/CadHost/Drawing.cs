@@ -20,6 +20,9 @@ using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.Geometry;
 
+// The host's console program (stubs/AcadConsole) edits drawings through the members below.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("accoreconsole")]
+
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum DwgVersion
@@ -254,6 +257,29 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>The entities of model space.</summary>
         public IEnumerable<Entity> Entities => ModelSpace.Entities;
+
+        internal IEnumerable<string> LayerNames => _layers.Records.Select(l => l.Name);
+
+        internal void Remove(IEnumerable<Entity> entities)
+        {
+            foreach (Entity entity in entities)
+                ModelSpace.Entities.Remove(entity);
+        }
+
+        /// <summary>Moves the layer's entities to the other layer and drops the layer.</summary>
+        internal void MergeLayer(string from, string to)
+        {
+            foreach (Entity entity in ModelSpace.Entities.Where(e => e.Layer.Equals(from, StringComparison.OrdinalIgnoreCase)))
+                entity.Layer = to;
+            _layers.Records.RemoveAll(l => l.Name.Equals(from, StringComparison.OrdinalIgnoreCase) && !l.Name.Equals("0"));
+        }
+
+        /// <summary>Drops the layers that no entity is on (but 0) and the blocks that no reference names.</summary>
+        internal void Purge()
+        {
+            _layers.Records.RemoveAll(l => l.Name != "0" && !ModelSpace.Entities.Any(e => e.Layer.Equals(l.Name, StringComparison.OrdinalIgnoreCase)));
+            _blocks.Records.RemoveAll(b => !b.Name.StartsWith("*") && !ModelSpace.Entities.OfType<BlockReference>().Any(r => r.Name.Equals(b.Name, StringComparison.OrdinalIgnoreCase)));
+        }
 
         /// <summary>Reads a drawing file of this stand-in; throws when it is missing.</summary>
         public void ReadDwgFile(string fileName, FileShare sharing, bool allowCPConversion, string password)

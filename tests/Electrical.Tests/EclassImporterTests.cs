@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using AccessEngine;
 using Autodesk.Electrical.Eclass.Common;
 using Autodesk.Electrical.Eclass.Common.Enums;
@@ -13,6 +14,7 @@ using Autodesk.Electrical.Eclass.Importer.Models;
 using Autodesk.Electrical.Eclass.Importer.Models.Preprocessor;
 using Autodesk.Electrical.Eclass.Importer.Utils.Creators;
 using Autodesk.Electrical.Eclass.Importer.Utils.Helpers;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Electrical.Tests
@@ -127,6 +129,25 @@ namespace Electrical.Tests
             Assert.Equal(before + " ", File.ReadAllText(EclassPackage.CatalogDb + ".eclass_session.bak"));
             Assert.True(File.Exists(EclassPackage.FootprintDb + ".eclass_pre.bak"));
             Assert.Throws<FileNotFoundException>(() => BackupHelper.CreatePreBackupIfMissing(EclassPackage.CatalogDb + ".missing"));
+        }
+
+        [Fact]
+        public async Task InchFootprintGetsItsMetricCopyFromTheHostConsoleProgram()
+        {
+            Registry.LocalMachine.CreateSubKey(@"Software\CadHost\R1").SetValue("AcadLocation", AppDomain.CurrentDomain.BaseDirectory);
+            string folder = HostSession.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "P1.dwg"), EclassPackage.Drawing(2, 1, "LAYER UNUSED", "BLOCK B1", "INSERT 0 B1 1,1"));
+            var preprocessor = new EclassPreprocessor();
+
+            Assert.True(preprocessor.ValidateAutocadInstallation());
+            Assert.True(await preprocessor.CreateMmDwgFromInchDwgAsync(folder));
+
+            string inch = Path.Combine(folder, "P1-inch.dwg"), metric = Path.Combine(folder, "P1-mm.dwg");
+            Assert.Contains("LINE 0 2,0 2,1", File.ReadAllLines(inch));
+            Assert.Contains("LINE 0 50.8,0 50.8,25.4", File.ReadAllLines(metric));
+            Assert.DoesNotContain("INSERT 0 B1 1,1", File.ReadAllLines(inch));
+            Assert.DoesNotContain("LAYER UNUSED", File.ReadAllLines(metric));
+            Assert.True(Autodesk.Electrical.Eclass.ValidationRealDWG.ValidateDWG.ValidateDWGfile(metric, true, out string errors), errors);
         }
     }
 }
