@@ -149,5 +149,17 @@ namespace Electrical.Tests
             Assert.DoesNotContain("LAYER UNUSED", File.ReadAllLines(metric));
             Assert.True(Autodesk.Electrical.Eclass.ValidationRealDWG.ValidateDWG.ValidateDWGfile(metric, true, out string errors), errors);
         }
+
+        [Fact]
+        public async Task PostProcessingMakesFootprintsUnitlessAndPurgesThem()
+        {
+            Registry.LocalMachine.CreateSubKey(@"Software\CadHost\R1").SetValue("AcadLocation", AppDomain.CurrentDomain.BaseDirectory);
+            string drawing = Path.Combine(HostSession.NewFolder(), "P1-mm.dwg");
+            File.WriteAllText(drawing, EclassPackage.Drawing(50.8, 25.4, "$INSUNITS 4", "LAYER UNUSED"));
+
+            Assert.True(await new EclassPreprocessor().PostProcessDwgFilesAsync(Path.GetDirectoryName(drawing)));
+
+            Assert.True(Autodesk.Electrical.Eclass.ValidationRealDWG.ValidateDWG.ValidateDWGfile(drawing, true, out string errors), errors);
+        }
     }
 }

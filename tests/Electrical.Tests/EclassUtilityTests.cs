@@ -2,30 +2,31 @@ using System;
 using System.IO;
 using Autodesk.Electrical.Eclass.Common;
 using Autodesk.Electrical.Eclass.Importer;
+using Autodesk.Electrical.Eclass.Utility;
 using Xunit;
 
 namespace Electrical.Tests
 {
     /// <summary>
-    /// 016 as the host loads it: ImporterUtility opens the importer's log at the start and closes
-    /// it at the end; AEECLASSIMPORT opens the WPF importer window, which Mono can't load.
+    /// 016 as the host loads it: ImporterUtility opens the importer's log at the host's start, and
+    /// Terminate closes it; AEECLASSIMPORT opens the WPF importer window, which Mono can't load.
     /// </summary>
     public class EclassUtilityTests
     {
         [Fact]
-        public void HostStartOpensTheLogAndItsEndClosesIt()
+        public void HostStartOpensTheLogAndTerminateClosesIt()
         {
             HostSession.Run("");
             Assert.Equal(Path.Combine(EclassImporter.TempFolder, "EclassImporter.log"), Logger.LogFile);
             Logger.Info("before the end");
             try
             {
-                CadHost.Host.Stop();
+                new ImporterUtility().Terminate();
                 Logger.Info("after the end");
             }
             finally
             {
-                CadHost.Host.Start(AppDomain.CurrentDomain.BaseDirectory);
+                Logger.InitializeLogger();
             }
 
             string log = File.ReadAllText(Logger.LogFile);
