@@ -36,11 +36,13 @@ namespace Electrical.Tests
         {
             Directory.CreateDirectory(Catalogs);
             Directory.CreateDirectory(Libs);
-            RegistryKey key = Registry.CurrentUser.CreateSubKey(Key);
-            key.SetValue("RoamingUserMyDocsAcadeFolder", Documents);
-            key.SetValue("LastLaunchedLanguage", "en-US");
-            key.SetValue("SharedSymbol", 1);
-            key.SetValue("PublicAeLibsFolder", Path.Combine(Root, "public"));
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Key))
+            {
+                key.SetValue("RoamingUserMyDocsAcadeFolder", Documents);
+                key.SetValue("LastLaunchedLanguage", "en-US");
+                key.SetValue("SharedSymbol", 1);
+                key.SetValue("PublicAeLibsFolder", Path.Combine(Root, "public"));
+            }
         }
 
         /// <summary>New databases: the catalog with a CB table, the footprint database with none.</summary>
