@@ -1,6 +1,7 @@
 // Stand-in for the CAD host's core application API (Autodesk.AutoCAD.ApplicationServices.Core):
-// LISP calls answered by the host's LISP environment (CadHost.Lisp), the main window and the
-// drawings of the application API, and WPF windows shown modally; system variables and alert boxes.
+// the same application as ApplicationServices.Application: its documents, main window, system
+// variables, LISP calls answered by the host's LISP environment (CadHost.Lisp), WPF windows
+// shown modally, and alert boxes.
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.ApplicationServices.Core
@@ -29,9 +30,15 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
             return CadHost.Lisp.Invoke(args);
         }
 
-        public static object GetSystemVariable(string name) => ApplicationServices.Application.GetSystemVariable(name);
+        public static object GetSystemVariable(string name)
+        {
+            return ApplicationServices.Application.GetSystemVariable(name);
+        }
 
-        public static void SetSystemVariable(string name, object value) => ApplicationServices.Application.SetSystemVariable(name, value);
+        public static void SetSystemVariable(string name, object value)
+        {
+            ApplicationServices.Application.SetSystemVariable(name, value);
+        }
 
         /// <summary>The host's alert box, shown on the console.</summary>
         public static void ShowAlertDialog(string message)

@@ -25,14 +25,6 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum DwgVersion
-    {
-        AC1024 = 29,
-        AC1027 = 31,
-        AC1032 = 33,
-        Current = AC1032
-    }
-
     public enum UnitsValue
     {
         Undefined = 0,
