@@ -1,7 +1,7 @@
 // Stand-in for the CAD host's core application API (Autodesk.AutoCAD.ApplicationServices.Core):
 // the same application as ApplicationServices.Application: its documents, main window, system
-// variables, LISP calls answered by the host's LISP environment (CadHost.Lisp), and WPF windows
-// shown modally.
+// variables, LISP calls answered by the host's LISP environment (CadHost.Lisp), WPF windows
+// shown modally, and alert boxes.
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.ApplicationServices.Core
@@ -45,6 +45,17 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         {
             add { ApplicationServices.Application.SystemVariableChanged += value; }
             remove { ApplicationServices.Application.SystemVariableChanged -= value; }
+        }
+
+        public static void SetSystemVariable(string name, object value)
+        {
+            ApplicationServices.Application.SetSystemVariable(name, value);
+        }
+
+        /// <summary>The host's alert box, shown on the console.</summary>
+        public static void ShowAlertDialog(string message)
+        {
+            System.Console.WriteLine("[Alert] " + message);
         }
     }
 }

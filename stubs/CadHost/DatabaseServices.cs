@@ -72,7 +72,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         Text = 1
     }
 
-    public sealed class Database
+    public sealed partial class Database
     {
         /// <summary>The drawing's file name; empty for a drawing that was never saved.</summary>
         public string Filename { get; internal set; } = "";
@@ -136,10 +136,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override string ToString() { return Value.ToString("X"); }
     }
 
-    /// <summary>An object of an open drawing: its database, handle and class.</summary>
+    /// <summary>
+    /// An object of an open drawing: its database, handle and class, or the object itself for the
+    /// entities and tables of a drawing file that the stand-in reads (Drawing.cs).
+    /// </summary>
     public struct ObjectId : IEquatable<ObjectId>
     {
         private readonly Database _database;
+
+        internal ObjectId(DBObject target) : this() { Target = target; }
+
+        internal DBObject Target { get; }
 
         internal ObjectId(Database database, Handle handle, Runtime.RXClass objectClass)
         {
@@ -153,11 +160,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Handle Handle { get; }
         public Runtime.RXClass ObjectClass { get; }
         public Database Database { get { return _database; } }
-        public bool IsNull { get { return _database == null; } }
+        public bool IsNull { get { return _database == null && Target == null; } }
         public bool IsValid { get { return _database != null && Handle.Value != 0; } }
         public bool IsErased { get { return false; } }
 
-        public bool Equals(ObjectId other) { return _database == other._database && Handle.Equals(other.Handle); }
+        public bool Equals(ObjectId other) { return _database == other._database && Handle.Equals(other.Handle) && Target == other.Target; }
         public override bool Equals(object obj) { return obj is ObjectId && Equals((ObjectId)obj); }
         public override int GetHashCode() { return Handle.GetHashCode(); }
         public static bool operator ==(ObjectId a, ObjectId b) { return a.Equals(b); }
@@ -165,14 +172,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override string ToString() { return "(" + Handle + ")"; }
     }
 
-    /// <summary>An insert of a block (a symbol).</summary>
-    public class BlockReference
-    {
-    }
 
     public enum DwgVersion
     {
-        Current = 0
+        AC1024 = 29,
+        AC1027 = 31,
+        AC1032 = 33,
+        Current = AC1032
     }
 
     /// <summary>A drawing's password and signature settings: none in the stand-in.</summary>
@@ -189,8 +195,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public static HostApplicationServices Current { get; } = new HostApplicationServices();
 
-        /// <summary>The host's key under HKEY_LOCAL_MACHINE, where its install location is kept.</summary>
-        public string MachineRegistryProductRootKey { get { return @"Software\CadHost"; } }
+        /// <summary>The drawing that database operations work on: the open document's, unless set.</summary>
+        public static Database WorkingDatabase
+        {
+            get { return _workingDatabase ?? ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database; }
+            set { _workingDatabase = value; }
+        }
+
+        private static Database _workingDatabase;
+
+        /// <summary>The host's key under HKEY_LOCAL_MACHINE, where its installer writes AcadLocation.</summary>
+        public string MachineRegistryProductRootKey => @"Software\CadHost\R1";
 
         /// <summary>
         /// Finds a file as the host does: a rooted path as it is, else in the current folder, the
