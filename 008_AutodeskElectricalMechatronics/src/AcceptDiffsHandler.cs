@@ -7,7 +7,6 @@ using Autodesk.ACE.LispUtil;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
-using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Windows;
 using Autodesk.Mechatronics.CommonCtrls;
@@ -427,7 +426,7 @@ namespace Autodesk.Electrical.Mechatronics
         private EditComponentData GetEditComponentData(CompPropToExchange compPropsToAccept, Autodesk.Mechatronics.Core.Component peerComp)
         {
             var editCompData = new EditComponentData();
-            editCompData.Context = EditComponentData.EditContext.eSIMPLE;
+            editCompData.Context = EditComponentData.EditContext.EMXAccept;
 
             // Catalog number, manufacturer and assembly code are always sent together when any one
             // of them is flagged. Fields whose flag is clear keep EditComponentData's defaults.

@@ -6,6 +6,8 @@ namespace Autodesk.Electrical.Mechatronics
     internal enum AcceptDiffsMode
     {
         Single,
-        Bulk
+        Bulk,
+        Schematic = Bulk,
+        Report = Single
     }
 }

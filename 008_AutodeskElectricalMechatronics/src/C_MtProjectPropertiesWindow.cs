@@ -344,7 +344,7 @@ namespace Autodesk.Electrical.Mechatronics
             {
                 helpTopic = "MechatronicsLinkSetupDialog_InaccessibleLinkFile";
             }
-            Autodesk.AutoCAD.ApplicationServices.Application.InvokeHelp(AceCommon.AceCommonWrapper.Common.ACE_HELPFILENAME, helpTopic);
+            Autodesk.AutoCAD.ApplicationServices.Application.InvokeHelp(AceCommonWrapper.Common.ACE_HELPFILENAME, helpTopic);
         }
 
 
@@ -940,7 +940,7 @@ namespace Autodesk.Electrical.Mechatronics
 
         private void HelpExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            Autodesk.AutoCAD.ApplicationServices.Application.InvokeHelp(AceCommon.AceCommonWrapper.Common.ACE_HELPFILENAME, "CreateLinkMechatronicsLinkDialog");
+            Autodesk.AutoCAD.ApplicationServices.Application.InvokeHelp(AceCommonWrapper.Common.ACE_HELPFILENAME, "CreateLinkMechatronicsLinkDialog");
         }
     }
 
@@ -1016,7 +1016,7 @@ namespace Autodesk.Electrical.Mechatronics
         /// </summary>
         private void HelpExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            Autodesk.AutoCAD.ApplicationServices.Application.InvokeHelp(AceCommon.AceCommonWrapper.Common.ACE_HELPFILENAME, "SelectConnectorTypeDialog");
+            Autodesk.AutoCAD.ApplicationServices.Application.InvokeHelp(AceCommonWrapper.Common.ACE_HELPFILENAME, "SelectConnectorTypeDialog");
         }
     }
 

@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.Electrical.DataStore;
-using Autodesk.Electrical.DataStore.DbExtension;
 using Autodesk.Electrical.Project;
 
 using Autodesk.AutoCAD.EditorInput;
 
 using Autodesk.Mechatronics.Core;
-using Autodesk.Mechatronics.Engine;
 
-using Autodesk.Mechatronics.Utilities;
 
 namespace Autodesk.Electrical.Mechatronics
 {

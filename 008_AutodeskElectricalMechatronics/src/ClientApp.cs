@@ -17,13 +17,9 @@ using Autodesk.AutoCAD.Runtime;
 
 // Mechatronics related includes
 using Autodesk.Mechatronics.Core;
-using Autodesk.Mechatronics.Core.Navigation;
-using Autodesk.Mechatronics.Core.UI;
-using Autodesk.Mechatronics.Core.UI.Navigation;
 using Autodesk.Electrical.Data;
 using Autodesk.Electrical.Drawing;
 using Autodesk.Electrical.AceCatalogBrowser;
-using Autodesk.Electrical.ProjectsManager;
 using Autodesk.Electrical.Project;
 using Autodesk.Electrical.SharedControl;
 using AceMgdUtils;
@@ -41,6 +37,8 @@ namespace Autodesk.Electrical.Mechatronics
         public enum ErrorCode
         {
             OK = 0,
+            Success = OK,
+            NoError = OK,
             InvalidFileName,
             InvalidFolderName,
             FailToCreateMechatronicsProjectLink,

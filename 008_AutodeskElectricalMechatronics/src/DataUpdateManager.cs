@@ -15,14 +15,6 @@ using Autodesk.Mechatronics.EMXElectrical.Common;
 
 namespace Autodesk.Electrical.Mechatronics
 {
-    // Enum for conpletion status
-    public enum EMXCommandReturnStatus
-    {
-        Success = 0,
-        Canceled = 1,
-        Failed = 2
-    }
-
     public class EMXDataCmdManager
     {
         #region Nested class
@@ -253,7 +245,7 @@ namespace Autodesk.Electrical.Mechatronics
 
                         // The project is captured before the await. Background results are brought
                         // into the foreground only if the same project is still active afterwards.
-                        Project previousPrj = ClientGlobalData.GetInstance().GetClientActiveProject();
+                        Autodesk.Electrical.Project.Project previousPrj = ClientGlobalData.GetInstance().GetClientActiveProject();
 
                         using (new PerfDebugMessager(PerfMessageType.EMXBackgroundPerf))
                         {
@@ -292,7 +284,7 @@ namespace Autodesk.Electrical.Mechatronics
                             }
                         }
 
-                        Project currentPrj = ClientGlobalData.GetInstance().GetClientActiveProject();
+                        Autodesk.Electrical.Project.Project currentPrj = ClientGlobalData.GetInstance().GetClientActiveProject();
 
                         if (currentPrj != null && previousPrj != null &&
                             ApplicationMgr.Instance != null &&
@@ -378,7 +370,7 @@ namespace Autodesk.Electrical.Mechatronics
             EMXDataUpdateCommand dataUpdateCmd = null;
             switch (cmdType)
             {
-                case EMXDataUpdateCommandType.REFRESH:
+                case EMXDataUpdateCommandType.LOCALREFRESH:
                     dataUpdateCmd = new RefreshUpdateCommand(cmdMode);
                     break;
                 case EMXDataUpdateCommandType.SHARESYNC:
@@ -464,7 +456,7 @@ namespace Autodesk.Electrical.Mechatronics
                         if (updateCmd.IsCheckVeto)
                         {
                             TaskDialogUtils.TaskDialogType alertType = TaskDialogUtils.TaskDialogType.MechatronicsSyncInProgress;
-                            if (updateCmd.CommandType == EMXDataUpdateCommandType.REFRESH)
+                            if (updateCmd.CommandType == EMXDataUpdateCommandType.LOCALREFRESH)
                             {
                                 alertType = TaskDialogUtils.TaskDialogType.MechatronicsRefreshInProgress;
                             }
@@ -663,7 +655,7 @@ namespace Autodesk.Electrical.Mechatronics
             try
             {
                 tempFile = GetTempFileName(Path.GetExtension(fileFullPath));
-                Project activePrj = ClientGlobalData.GetInstance().GetClientActiveProject();
+                Autodesk.Electrical.Project.Project activePrj = ClientGlobalData.GetInstance().GetClientActiveProject();
                 // The active project's own copy is preferred. A plain file copy is made only if
                 // there is no active project or its copy reports false.
                 if (activePrj != null && activePrj.CopyWDPWithAbsoluteFilePath(tempFile))

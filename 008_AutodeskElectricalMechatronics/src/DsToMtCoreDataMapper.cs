@@ -17,13 +17,13 @@ namespace Autodesk.Electrical.Mechatronics
     {
         class DrawingProperties
         {
-            public DrawingProperties(Drawing dg, InstallationLocation il)
+            public DrawingProperties(Autodesk.Electrical.Data.Drawing dg, InstallationLocation il)
             {
                 Drawing = dg;
                 InstallationLocation = il;
             }
 
-            public Drawing Drawing { get; private set; }
+            public Autodesk.Electrical.Data.Drawing Drawing { get; private set; }
             public InstallationLocation InstallationLocation { get; private set; }
         }
 
@@ -136,13 +136,13 @@ namespace Autodesk.Electrical.Mechatronics
         {
             if (projStore != null)
             {
-                Collection<Drawing> dwgs = projStore.getAllDrawings();
+                Collection<Autodesk.Electrical.Data.Drawing> dwgs = projStore.getAllDrawings();
                 if (dwgs != null && dwgs.Count > 0)
                 {
                     // Grouping Drawings, Components by Drawing name from MDB
                     OrderedDictionary dwgNameMap = new OrderedDictionary();
                     OrderedDictionary compOccsGrpByDwgMap = null;
-                    foreach (Drawing dwg in dwgs)
+                    foreach (Autodesk.Electrical.Data.Drawing dwg in dwgs)
                     {
                         CheckCancelToken();
                         if (dwg != null && dwg.ID != null && string.IsNullOrEmpty(dwg.ID.DrawingPath) == false && 

@@ -1,4 +1,3 @@
-using Autodesk.Electrical.Forms;
 using Autodesk.Electrical.Project;
 using System;
 using System.Collections.Generic;

@@ -38,7 +38,7 @@ namespace Autodesk.Electrical.Mechatronics
         /// </summary>
         public static void ClearCommandEditor()
         {
-            Document doc = Application.DocumentManager.MdiActiveDocument;
+            Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             // Without an active document or editor, nothing is sent.
             if (doc != null && doc.Editor != null)
             {

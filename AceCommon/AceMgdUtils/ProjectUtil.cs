@@ -16,6 +16,23 @@ namespace AceMgdUtils
             return General.GetCachedGblValue("GBL_wd_prj");
         }
 
+        /// <summary>The path of the project's alternate catalog database.</summary>
+        public const string ALTCATALOGPATH = "ALTCATALOGPATH";
+
+        /// <summary>The active project's database: beside its project file, of its name, with the extension .mdb; empty when none is active.</summary>
+        public static string GetActiveProjectDbFileName()
+        {
+            string project = GetActiveProjectFileName();
+            return project.Length == 0 ? string.Empty : Path.ChangeExtension(project, ".mdb");
+        }
+
+        /// <summary>The alternate catalog database that the active project names (ALTCATALOGPATH); empty when it names none.</summary>
+        public static string GetAltCatalogFile()
+        {
+            string path = string.Empty;
+            return GetProjectSetting(ALTCATALOGPATH, ref path) ? path : string.Empty;
+        }
+
         /// <summary>Reads a NAME=value line of the active project's file; false when there is none.</summary>
         public static bool GetProjectSetting(string name, ref string value)
         {

@@ -98,6 +98,12 @@ namespace CadHost
                 case "list":
                     List<object> items = list.Skip(1).Select(Eval).ToList();
                     return items.Count == 0 ? null : items;
+                case "setvar":
+                    object setting = Eval(list[2]);
+                    Autodesk.AutoCAD.ApplicationServices.Application.SetSystemVariable((string)Eval(list[1]), setting);
+                    return setting;
+                case "getvar":
+                    return Autodesk.AutoCAD.ApplicationServices.Application.TryGetSystemVariable((string)Eval(list[1]));
             }
             Func<ResultBuffer, object> function;
             if (!_functions.TryGetValue(head.Name, out function))

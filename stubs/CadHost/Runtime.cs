@@ -28,6 +28,8 @@ namespace Autodesk.AutoCAD.Runtime
     public enum CommandFlags
     {
         Modal = 0,
+        Transparent = 1,
+        NoHistory = 0x40000,
         Session = 0x200000
     }
 
@@ -79,6 +81,61 @@ namespace Autodesk.AutoCAD.Runtime
         DottedPair = 5018,
         Nil = 5019,
         T_atom = 5021
+    }
+
+    /// <summary>The runtime class of a host object type.</summary>
+    public sealed class RXClass
+    {
+        internal RXClass(string name) { Name = name; }
+        public string Name { get; }
+    }
+
+    public class RXObject
+    {
+        private static readonly System.Collections.Generic.Dictionary<Type, RXClass> _classes =
+            new System.Collections.Generic.Dictionary<Type, RXClass>();
+
+        /// <summary>The one runtime class of the type.</summary>
+        public static RXClass GetClass(Type type)
+        {
+            lock (_classes)
+            {
+                RXClass rxClass;
+                if (!_classes.TryGetValue(type, out rxClass))
+                    _classes[type] = rxClass = new RXClass(type.Name);
+                return rxClass;
+            }
+        }
+    }
+
+    /// <summary>The host's loader of native modules (ARX). The stand-in has none to load: it keeps their names.</summary>
+    public sealed class DynamicLinker
+    {
+        private readonly System.Collections.Generic.List<string> _loaded = new System.Collections.Generic.List<string>();
+
+        internal DynamicLinker() { }
+
+        public bool LoadModule(string fileName, bool printIt, bool asCmd)
+        {
+            if (!_loaded.Contains(fileName))
+                _loaded.Add(fileName);
+            return true;
+        }
+
+        public bool UnloadModule(string fileName, bool printIt)
+        {
+            return _loaded.Remove(fileName);
+        }
+
+        public bool IsModuleLoaded(string fileName)
+        {
+            return _loaded.Contains(fileName);
+        }
+    }
+
+    public static class SystemObjects
+    {
+        public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();
     }
 
     public enum ErrorStatus

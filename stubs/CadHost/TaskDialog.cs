@@ -9,6 +9,18 @@ using System.Xml.Linq;
 
 namespace Autodesk.Windows
 {
+    /// <summary>The results of a task dialog's buttons, as Show gives them.</summary>
+    public enum TaskDialogResult
+    {
+        None = 0,
+        Ok = 1,
+        Cancel = 2,
+        Retry = 4,
+        Yes = 6,
+        No = 7,
+        Close = 8
+    }
+
     /// <summary>
     /// The definitions file: &lt;TaskDialogs&gt;&lt;TaskDialog Name="..."&gt; with WindowTitle,
     /// MainInstruction, ContentText and Button Result="Yes|No|OK|Cancel|..." elements, whose text
