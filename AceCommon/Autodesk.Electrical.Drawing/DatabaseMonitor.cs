@@ -7,7 +7,7 @@ namespace Autodesk.Electrical.Drawing
     public class DatabaseMonitor
     {
         private readonly List<ObjectId> _dirty = new List<ObjectId>();
-        private Database _database;
+        private Autodesk.AutoCAD.DatabaseServices.Database _database;
 
         /// <summary>The objects added or changed since monitoring began or was last cleared, each once.</summary>
         public IEnumerable<ObjectId> DirtyEntitIds
@@ -15,7 +15,7 @@ namespace Autodesk.Electrical.Drawing
             get { return _dirty; }
         }
 
-        public void BeginMonitoring(Database database)
+        public void BeginMonitoring(Autodesk.AutoCAD.DatabaseServices.Database database)
         {
             EndMonitoring();
             _database = database;
