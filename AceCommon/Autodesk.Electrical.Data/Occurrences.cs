@@ -126,7 +126,38 @@ namespace Autodesk.Electrical.Data
         public OccType OccurrenceType { get; set; }
         public OccGenericType OccurrenceGenericType { get; set; }
         public ComponentTag Tag { get; set; }
+
+        [JsonConverter(typeof(AttributesJsonConverter))]
         public OrderedDictionary Attributes { get; set; } = new OrderedDictionary();
+    }
+
+    /// <summary>Writes attributes as a JSON object and reads them back with their text as text, so that a copy made through JSON keeps them.</summary>
+    internal sealed class AttributesJsonConverter : JsonConverter<OrderedDictionary>
+    {
+        public override OrderedDictionary Read(ref System.Text.Json.Utf8JsonReader reader, Type typeToConvert, System.Text.Json.JsonSerializerOptions options)
+        {
+            var attributes = new OrderedDictionary();
+            while (reader.Read() && reader.TokenType == System.Text.Json.JsonTokenType.PropertyName)
+            {
+                string name = reader.GetString();
+                reader.Read();
+                attributes[name] = reader.TokenType == System.Text.Json.JsonTokenType.String ? reader.GetString()
+                    : reader.TokenType == System.Text.Json.JsonTokenType.Null ? null
+                    : (object)System.Text.Json.JsonDocument.ParseValue(ref reader).RootElement.ToString();
+            }
+            return attributes;
+        }
+
+        public override void Write(System.Text.Json.Utf8JsonWriter writer, OrderedDictionary value, System.Text.Json.JsonSerializerOptions options)
+        {
+            writer.WriteStartObject();
+            foreach (System.Collections.DictionaryEntry entry in value)
+            {
+                writer.WritePropertyName(Convert.ToString(entry.Key, CultureInfo.InvariantCulture));
+                System.Text.Json.JsonSerializer.Serialize(writer, entry.Value, options);
+            }
+            writer.WriteEndObject();
+        }
     }
 
     /// <summary>An occurrence of a component: a symbol or footprint in a drawing, with its pins.</summary>
