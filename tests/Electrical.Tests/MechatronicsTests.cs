@@ -180,6 +180,26 @@ namespace Electrical.Tests
         }
 
         [Fact]
+        public void InTheBackgroundModeTheRefreshMapsACopyAndTakesItWhenDone()
+        {
+            Run("(setvar \"*AELOCATIONVIEW\" 1)");
+            Assert.Empty(Active.CurrentDesign.LocalComponents);
+            Run("(setvar \"AEEMXDATAUPDATEMODE\" 1)");
+            try
+            {
+                Assert.Equal("", Run("AEMTRELOAD"));
+                for (int wait = 0; wait < 100 && Active.CurrentDesign.LocalComponents.Count() < 3; wait++)
+                    System.Threading.Thread.Sleep(100);
+                System.Threading.Thread.Sleep(300);
+                Assert.Equal(new[] { "K1", "M1", "TB1-1" }, Active.CurrentDesign.LocalComponents.Select(c => c.Name).OrderBy(n => n));
+            }
+            finally
+            {
+                Run("(setvar \"AEEMXDATAUPDATEMODE\" 0)");
+            }
+        }
+
+        [Fact]
         public void LispFunctionsAnswerFromTheProjectAndTheDesign()
         {
             EnterAndRefresh();
