@@ -6,6 +6,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using AccessEngine;
+using Autodesk.Electrical.Database;
 
 namespace Autodesk.Electrical.Data
 {
@@ -244,7 +245,7 @@ namespace Autodesk.Electrical.Data
                 if (!OccColumns.Contains(column.ColumnName))
                     occ.Attributes[column.ColumnName] = Text(row, column.ColumnName);
             if (propNames != null && propNames.Contains(CatalogCategory))
-                occ.Attributes[CatalogCategory] = EvaluateCategory(Text(row, "MFG"), Text(row, "CAT"));
+                occ.Attributes[CatalogCategory] = EvaluateCategory(Text(row, "MFG"), Text(row, "CAT"), Text(row, "ASSYCODE"));
             occ.Component = ComponentOf(occ.Tag, occ is TerminalOcc);
             if (withPins)
                 foreach (DataRow pin in Rows("PINS").Where(p => Number(p, "DWGIX") == drawing
@@ -299,28 +300,30 @@ namespace Autodesk.Electrical.Data
         }
 
         /// <summary>
-        /// The catalog category of a part: the name of the first catalog table that lists its
-        /// manufacturer and catalog number (MANUFACTURER, CATALOG); null when none does.
+        /// The catalog category of a part: the first category table of the catalog databases (the
+        /// catalog store's) that lists its manufacturer, catalog number and assembly code; null
+        /// when none does.
         /// </summary>
-        private string EvaluateCategory(string manufacturer, string catalog)
+        private string EvaluateCategory(string manufacturer, string catalog, string assemblyCode)
         {
             if (string.IsNullOrEmpty(catalog))
                 return null;
+            var item = new CatalogItemID(manufacturer ?? "", catalog, assemblyCode ?? "");
             foreach (string path in _catalogs)
             {
-                DataSet catalogData;
+                ICatalogStore store = CatalogStoreFactory.Instance.CreateCatalogStore(path);
                 try
                 {
-                    catalogData = AccessDatabase.Open(path).Data;
+                    if (!store.DbStore.connect())
+                        continue;
                 }
-                catch (InvalidDataException)
+                catch (Autodesk.Electrical.AceDataStore.Common.AceDataAccessException)
                 {
                     continue;
                 }
-                foreach (DataTable table in catalogData.Tables)
-                    if (table.Columns.Contains("CATALOG") && table.Rows.Cast<DataRow>().Any(r => string.Equals(Text(r, "CATALOG"), catalog, StringComparison.OrdinalIgnoreCase)
-                        && (!table.Columns.Contains("MANUFACTURER") || string.Equals(Text(r, "MANUFACTURER"), manufacturer ?? "", StringComparison.OrdinalIgnoreCase))))
-                        return table.TableName;
+                string category = store.getCategoryNames().FirstOrDefault(table => store.getCatalogEntries(table, new[] { item }).Rows.Count > 0);
+                if (category != null)
+                    return category;
             }
             return null;
         }
