@@ -147,8 +147,17 @@ namespace Electrical.Tests
             app.Initialize();
             Assert.NotSame(hostsApplication, ApplicationMgr.Instance.ActiveApplication);
             app.Terminate();
-            Assert.Null(ApplicationMgr.Instance.ActiveApplication);
-            ApplicationMgr.Instance.activateApplication(hostsApplication);
+            try
+            {
+                Assert.Null(ApplicationMgr.Instance.ActiveApplication);
+                Assert.False(Autodesk.AutoCAD.Runtime.SystemObjects.DynamicLinker.IsModuleLoaded("AcePageMan.arx"));
+            }
+            finally
+            {
+                // The host's own instance goes on: its application and the page-manager module it loaded.
+                ApplicationMgr.Instance.activateApplication(hostsApplication);
+                Autodesk.AutoCAD.Runtime.SystemObjects.DynamicLinker.LoadModule("AcePageMan.arx", false, false);
+            }
         }
 
         [Fact]
