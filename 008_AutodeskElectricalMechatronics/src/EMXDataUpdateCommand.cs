@@ -144,7 +144,9 @@ namespace Autodesk.Electrical.Mechatronics
                 return false;
             string consolePath = EMXDataCmdManager.GetAcCoreConsolePath();
             string acadPath = string.IsNullOrEmpty(consolePath) ? string.Empty : Path.GetDirectoryName(consolePath);
-            _tempScriptPath = EMXDataCmdManager.CreateScriptFile(EMXDataCmdManager.BuildScriptContent(acadPath, _tempDbPath, _tempPrjPath));
+            // The console reads its script with non-ASCII characters written as \U+XXXX.
+            _tempScriptPath = EMXDataCmdManager.CreateScriptFile(
+                EMXDataCmdManager.GetUnicodePointString(EMXDataCmdManager.BuildScriptContent(acadPath, _tempDbPath, _tempPrjPath)));
             IsInProgress = true;
             return true;
         }
