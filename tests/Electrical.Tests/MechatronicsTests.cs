@@ -189,6 +189,21 @@ namespace Electrical.Tests
         }
 
         [Fact]
+        public void APairedConnectorIsMappedAsPlugAndJackWithTheirCatalogValues()
+        {
+            AccessDatabase database = AccessDatabase.Open(Path.Combine(_folder, "Job1.mdb"));
+            database.Data.Tables["COMP"].Rows.Add(1, "1F", "Schematic", "ConnectorFemale", "X1", "A", "CAB1", "", 0, "X1-CAT", "MFG", "", "");
+            database.Data.Tables["COMP"].Rows.Add(1, "1E", "Schematic", "PARAM", "X1", "A", "CAB1", "", 0, "X1-CAT", "MFG", "", "");
+            database.Data.Tables["PINS"].Rows.Add(1, "21", "1E", "1", "1P,J", "", "");
+            database.Save();
+            Assert.Contains("LOCALREFRESH: Successful", EnterAndRefresh());
+            Component[] connectors = Active.CurrentDesign.LocalComponents.Where(c => c.Name == "X1").ToArray();
+            // The connector's own symbol, then the plug and the jack copied from the paired one.
+            Assert.Equal(3, connectors.Length);
+            Assert.All(connectors, c => Assert.Equal("X1-CAT", c.CatalogNumber));
+        }
+
+        [Fact]
         public void InTheBackgroundModeTheRefreshMapsACopyAndTakesItWhenDone()
         {
             Run("(setvar \"*AELOCATIONVIEW\" 1)");
