@@ -77,9 +77,9 @@ namespace Autodesk.Mechatronics.Core
             get { return _levels; }
         }
 
-        public uint LevelCount
+        public int LevelCount
         {
-            get { return (uint)_levels.Count; }
+            get { return _levels.Count; }
         }
 
         public TerminalLevel get_LevelAt(uint index)
