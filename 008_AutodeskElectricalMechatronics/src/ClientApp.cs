@@ -595,9 +595,6 @@ namespace Autodesk.Electrical.Mechatronics
                 return;
 
             var mtLinkData = ClientApp.GetActiveMtProjectLinkFilePath();
-            // Without an active project there is no link data, and no link file to list.
-            if (null == mtLinkData)
-                return;
             mtApp.GetSharedFiles(ref emxFiles);
 
             // Check for existence of shared files

@@ -59,6 +59,10 @@ namespace Electrical.Tests
             try
             {
                 manager.FireOnProjectRemoveDrawings(new RemoveDrawingsEventArgs { Project = "No such project", Drawings = new Collection<string> { "a.dwg", "b.dwg" } });
+                // The page manager asks for a linked project's files: the plug-ins (008) answer too.
+                string folder = HostSession.NewFolder();
+                File.WriteAllLines(Path.Combine(folder, "Job1.aepx"), new[] { "EmxFilePath=" + Path.Combine(folder, "Link1"), "EmxGUID=" + Guid.NewGuid() });
+                ActivateProject(folder, "a.dwg");
                 var given = new Collection<string>();
                 Collection<string> emxFiles = given;
                 manager.FireOnAddinQueryEMXFiles(ref emxFiles);
@@ -72,6 +76,7 @@ namespace Electrical.Tests
                 manager.OnProjectRemoveDrawings -= onRemove;
                 manager.OnAddinQueryEMXFiles -= first;
                 manager.OnAddinQueryEMXFiles -= second;
+                HostSession.Run("(setq GBL_wd_prj nil)");
             }
 
             manager.FireOnProjectRemoveDrawings(new RemoveDrawingsEventArgs { Project = "No such project", Drawings = new Collection<string>() });
