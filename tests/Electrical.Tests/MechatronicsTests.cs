@@ -309,6 +309,71 @@ namespace Electrical.Tests
         }
 
         [Fact]
+        public void InsertFromTheCatalogBrowserMakesItsRunnerForThePeerAndStopsAtWpf()
+        {
+            EnterAndRefresh();
+            Run("OPEN " + _sheet);
+            Component motor = Active.CurrentDesign.PeerComponents.Single(c => c.Name == "M1");
+            // The palette's insert makes the runner for the peer; its catalog browser is WPF.
+            Autodesk.Electrical.Project.NavManager palette = ClientGlobalData.GetInstance().ClientNavMgr;
+            Assert.ThrowsAny<Exception>(() => palette.raise_OnLocationPaletteInsertFromCB(null, new Autodesk.Electrical.Project.ComponentEventArgsWrapper(
+                new Autodesk.Mechatronics.CommonCtrls.ComponentEventArgs(UIntPtr.Zero, motor.Id.PeerId))));
+            object runner = typeof(ClientApp).GetField("_insertFromCBRunner", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.Same(motor, runner.GetType().GetField("m_peerComp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(runner));
+            object browser = runner.GetType().GetField("m_emxDlg", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(runner);
+            var inserted = (Delegate)browser.GetType().GetField("OnInsertionComplete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(browser);
+            Assert.Same(runner, inserted.Target);
+            // The browser closes having inserted M1's symbol (handle 1C, a block reference of a schematic
+            // parent): the runner's handler and the command it queues show task dialogs whose signature
+            // names a WPF window, so Mono compiles neither and the link is not made.
+            Autodesk.AutoCAD.DatabaseServices.Database drawing = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            Exception stopped = Record.Exception(() => inserted.DynamicInvoke(new System.Collections.ObjectModel.Collection<Autodesk.AutoCAD.DatabaseServices.ObjectId> {
+                drawing.GetObjectId(false, new Autodesk.AutoCAD.DatabaseServices.Handle(0x1C), 0) }));
+            Assert.IsType<TypeLoadException>(stopped as TypeLoadException ?? stopped.InnerException);
+            Assert.Contains("TypeLoadException", Run("AEMTCONTINUECBINSERT"));
+            Assert.False(motor.Id.IsLinked);
+        }
+
+        [Fact]
+        public void InTheBackgroundModeAnUpdateAskedWhileAnotherRunsCancelsTheRunningOne()
+        {
+            Run("(setvar \"*AELOCATIONVIEW\" 1)");
+            Run("(setvar \"AEEMXDATAUPDATEMODE\" 1)");
+            // The register of open project data, which the background refresh takes to read its copy
+            // of the project database, is held: the refresh stays in progress meanwhile.
+            object register = typeof(Autodesk.Electrical.Data.ProjectDataManager).GetField("_open", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            TextWriter console = Console.Out;
+            var reported = new StringWriter();
+            try
+            {
+                lock (register)
+                {
+                    Assert.Equal("", Run("AEMTRELOAD"));
+                    Assert.Equal("", Run("AEMTSYNC"));
+                    var queue = (System.Collections.IList)typeof(EMXDataCmdManager).GetField("CommandQueue", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .GetValue(EMXDataCmdManager.GetInstance());
+                    var running = (EMXDataUpdateCommand)queue[0];
+                    Assert.Equal(EMXDataUpdateCommandType.LOCALREFRESH, running.CommandType);
+                    Assert.True(running.IsInProgress);
+                    Assert.False(running.CanExecute());
+                    Assert.IsType<SyncUpdateCommand>(queue[1]);
+                    Console.SetOut(reported);
+                }
+                for (int wait = 0; wait < 100 && !reported.ToString().Contains(":"); wait++)
+                    System.Threading.Thread.Sleep(100);
+                System.Threading.Thread.Sleep(300);
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Run("(setvar \"AEEMXDATAUPDATEMODE\" 0)");
+            }
+            // The refresh was cancelled and its result dropped; the sync ran after it.
+            Assert.Equal("SHARESYNC: Successful", reported.ToString().Trim());
+            Assert.Equal(3, Active.CurrentDesign.LocalComponents.Count());
+        }
+
+        [Fact]
         public void LinkSetupStopsAtItsWindowsAndInsertWithoutBrowserDoesNothing()
         {
             Assert.Contains("PresentationFramework", Run("AEINVLINKSETUP"));
