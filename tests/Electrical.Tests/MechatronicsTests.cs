@@ -349,10 +349,13 @@ namespace Electrical.Tests
                 lock (register)
                 {
                     Assert.Equal("", Run("AEMTRELOAD"));
-                    Assert.Equal("", Run("AEMTSYNC"));
                     var queue = (System.Collections.IList)typeof(EMXDataCmdManager).GetField("CommandQueue", BindingFlags.Instance | BindingFlags.NonPublic)
                         .GetValue(EMXDataCmdManager.GetInstance());
                     var running = (EMXDataUpdateCommand)queue[0];
+                    // The second is asked once the first has begun in the background.
+                    for (int wait = 0; wait < 100 && !running.IsInProgress; wait++)
+                        System.Threading.Thread.Sleep(50);
+                    Assert.Equal("", Run("AEMTSYNC"));
                     Assert.Equal(EMXDataUpdateCommandType.LOCALREFRESH, running.CommandType);
                     Assert.True(running.IsInProgress);
                     Assert.False(running.CanExecute());
