@@ -16,13 +16,16 @@ namespace CadHost
         [ThreadStatic]
         private static Timer _timer;
         private static Form _waitFor;
-        private static bool _acting;
+        // The window a line is being acted on; a window that closed first drops the line.
+        private static Form _acting;
 
-        /// <summary>Starts the driver once a thread, where a display can be had.</summary>
+        /// <summary>Starts the driver on this thread, where a display can be had.</summary>
         public static void Enable()
         {
-            if (_timer != null || Environment.OSVersion.Platform == PlatformID.Unix && Environment.GetEnvironmentVariable("DISPLAY") == null)
+            if (Environment.OSVersion.Platform == PlatformID.Unix && Environment.GetEnvironmentVariable("DISPLAY") == null)
                 return;
+            // Anew at each command: the timer of an earlier one may no longer tick in this thread's loop.
+            _timer?.Dispose();
             _timer = new Timer { Interval = 50 };
             _timer.Tick += (s, e) => Step();
             _timer.Start();
@@ -32,7 +35,7 @@ namespace CadHost
         {
             Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
             string line;
-            if (_acting || form == null || _waitFor != null && !_waitFor.IsDisposed && _waitFor.Visible || !Host.TryReadLine(out line))
+            if (_acting != null && !_acting.IsDisposed && _acting.Visible || form == null || _waitFor != null && !_waitFor.IsDisposed || !Host.TryReadLine(out line))
                 return;
             _waitFor = null;
             if (line == null)
@@ -43,15 +46,17 @@ namespace CadHost
             Host.Echo("Window: " + line);
             if (line.Trim() == "wait")
             {
+                // Until the window is closed: one that hides itself while it works is still waited for.
                 _waitFor = form;
+                form.FormClosed += (s, e) => { if (_waitFor == s) _waitFor = null; };
                 return;
             }
             // Acted on after this tick has ended, so that the timer ticks again in a window that
             // the action opens.
-            _acting = true;
+            _acting = form;
             form.BeginInvoke((Action)(() =>
             {
-                _acting = false;
+                _acting = null;
                 try
                 {
                     Act(form, line.Trim());
