@@ -458,6 +458,12 @@ namespace Autodesk.Electrical
 
 					dbinterface.LoadTable(tableName, dataset);
 					page.GridView.DGV.DataError += new DataGridViewDataErrorEventHandler(dataGridView_DataError);
+					page.GridView.DGV.CellBeginEdit += new DataGridViewCellCancelEventHandler(dataGridView_CellBeginEdit);
+					if (tableName.Contains("MOTOR_I_MAP"))
+					{
+						page.GridView.DGV.ColumnAdded += new DataGridViewColumnEventHandler(dataGridView_AddComboBoxColumn);
+						page.GridView.DGV.DataError += new DataGridViewDataErrorEventHandler(Motor_I_Map_ComboColDataError);
+					}
 					page.GridView.SetDataSource(dataset.Tables[tableName]);
 
 					// Tables with fixed content open read-only, and their rows cannot be deleted.

@@ -1,6 +1,7 @@
 // Part of the CAD host stand-in: while a part's window is open, each line of input acts on the
 // topmost window as a user would (show, click, text, select, cell, close; wait: until that window
-// has closed, as for one that works on its own). At the end of input
+// has closed, as for one that works on its own; wait NAME: until the topmost window holds the
+// control NAME, as for one that comes after others). At the end of input
 // the window is closed, so a scripted run always ends.
 using System;
 using System.Collections.Generic;
@@ -16,6 +17,7 @@ namespace CadHost
         [ThreadStatic]
         private static Timer _timer;
         private static Form _waitFor;
+        private static string _waitName;
         // The window a line is being acted on; a window that closed first drops the line.
         private static Form _acting;
 
@@ -35,9 +37,11 @@ namespace CadHost
         {
             Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
             string line;
-            if (_acting != null && !_acting.IsDisposed && _acting.Visible || form == null || _waitFor != null && !_waitFor.IsDisposed || !Host.TryReadLine(out line))
+            if (_acting != null && !_acting.IsDisposed && _acting.Visible || form == null || _waitFor != null && !_waitFor.IsDisposed
+                || _waitName != null && Find(form, _waitName) == null || !Host.TryReadLine(out line))
                 return;
             _waitFor = null;
+            _waitName = null;
             if (line == null)
             {
                 form.Close();
@@ -49,6 +53,11 @@ namespace CadHost
                 // Until the window is closed: one that hides itself while it works is still waited for.
                 _waitFor = form;
                 form.FormClosed += (s, e) => { if (_waitFor == s) _waitFor = null; };
+                return;
+            }
+            if (line.Trim().StartsWith("wait ", StringComparison.Ordinal))
+            {
+                _waitName = line.Trim().Substring(5).Trim();
                 return;
             }
             // Acted on after this tick has ended, so that the timer ticks again in a window that
@@ -84,7 +93,7 @@ namespace CadHost
             }
             if (words.Length < 2)
                 throw new ArgumentException("usage: show | close | click NAME | text NAME VALUE | select NAME ITEM | cell NAME ROW COLUMN VALUE");
-            object target = Find(form, words[1]);
+            object target = Find(form, words[1]) ?? throw new ArgumentException("no control named " + words[1]);
             string value = words.Length > 2 ? words[2] : "";
             switch (verb)
             {
@@ -104,13 +113,17 @@ namespace CadHost
                     string[] cell = value.Split(new[] { ' ' }, 3);
                     var grid = (DataGridView)target;
                     grid.CurrentCell = grid[int.TryParse(cell[1], out int column) ? column : grid.Columns[cell[1]].Index, int.Parse(cell[0])];
-                    if (!grid.BeginEdit(true))
+                    if (grid.BeginEdit(true))
+                    {
+                        if (grid.EditingControl != null)
+                            grid.EditingControl.Text = cell.Length > 2 ? cell[2] : "";
+                        else
+                            grid.CurrentCell.Value = cell.Length > 2 ? cell[2] : "";
+                        grid.EndEdit();
+                    }
+                    // Otherwise refused: a handler that gives the value itself (by a window of its own) is let be.
+                    else if (grid.CurrentCell.ReadOnly)
                         throw new InvalidOperationException("the cell is read-only");
-                    if (grid.EditingControl != null)
-                        grid.EditingControl.Text = cell.Length > 2 ? cell[2] : "";
-                    else
-                        grid.CurrentCell.Value = cell.Length > 2 ? cell[2] : "";
-                    grid.EndEdit();
                     // The row is committed to its data source, as when the user leaves it.
                     if (grid.DataSource != null)
                         grid.BindingContext[grid.DataSource, grid.DataMember].EndCurrentEdit();
@@ -162,7 +175,7 @@ namespace CadHost
             return new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(Controls));
         }
 
-        /// <summary>The controls, menu items and context menus of the window, by name or text; the visible first.</summary>
+        /// <summary>The controls, menu items and context menus of the window, by name or text; the visible first; null for none.</summary>
         private static object Find(Form form, string name)
         {
             List<Control> controls = Controls(form).OrderBy(c => !c.Visible).ToList();
@@ -173,8 +186,7 @@ namespace CadHost
                         strips.Add(menu);
             var items = strips.SelectMany(s => Items(s.Items)).ToList();
             return (object)controls.FirstOrDefault(c => c.Name == name) ?? items.FirstOrDefault(i => i.Name == name)
-                ?? (object)controls.FirstOrDefault(c => c.Text == name && (c is ButtonBase)) ?? items.FirstOrDefault(i => i.Text.Replace("&", "") == name)
-                ?? throw new ArgumentException("no control named " + name);
+                ?? (object)controls.FirstOrDefault(c => c.Text == name && (c is ButtonBase)) ?? items.FirstOrDefault(i => i.Text.Replace("&", "") == name);
         }
 
         private static IEnumerable<ToolStripItem> Items(ToolStripItemCollection items)

@@ -1,5 +1,10 @@
 using System;
+using System.Data;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using AccessEngine;
 using CadHost;
 using Xunit;
 
@@ -104,6 +109,66 @@ namespace Electrical.Tests
             string deleted = Editor("select tableTree FILL_JIC", "click Delete", "Yes", "show");
             Assert.DoesNotContain("FILL_JIC", deleted.Substring(deleted.LastIndexOf("tableTree", StringComparison.Ordinal)));
             Assert.DoesNotContain("FILL_JIC", File.ReadAllText(_database));
+        }
+
+        [Fact]
+        public void DefaultCellTakesTheCatalogLookupsChoiceAndCancelLeavesIt()
+        {
+            string user = HostSession.NewFolder();
+            AccessDatabase catalog = AccessDatabase.Create(Path.Combine(user, "default_cat.mdb"));
+            DataTable buttons = catalog.Data.Tables.Add("PB");
+            foreach (string column in new[] { "CATALOG", "MANUFACTURER", "ASSEMBLYCODE", "DESCRIPTION" })
+                buttons.Columns.Add(column);
+            buttons.Rows.Add("800T-A1A", "AB", "", "push button");
+            buttons.Rows.Add("XB4BA31", "SQUARED", "", "push button green");
+            catalog.Save();
+            HostSession.Run("(setq GBL_wd_usr \"" + user + "\")");
+            try
+            {
+                // The cell's edit opens the table codes (PB is row 8), then the catalog lookup on the chosen one.
+                Editor("select tableTree FILL_NEC", "click Open", "click insertColumnToolStripMenuItem", "text newColName_tbox DEFAULT",
+                    "select dataType_cbox Text", "click ok_btn", "cell dataGridView 0 DEFAULT", "select tablesGridView 8", "click ok_btn",
+                    "select catalogGrid 1", "click okButton", "cell dataGridView 1 DEFAULT", "click cancel_btn", "close", "Yes");
+            }
+            finally
+            {
+                HostSession.Run("(setq GBL_wd_usr nil)");
+            }
+            string shown = Editor("select tableTree FILL_NEC", "click Open", "show");
+            Assert.Contains(Lines("    1 | 53 | WDBLKNAM=PB;MFG=SQUARED;CAT=XB4BA31", "    2 | 31 | "), shown);
+        }
+
+        [Fact]
+        public void MotorMapCodeOffersTheCalcTablesColumnsAndAStrayCodeIsToldOnce()
+        {
+            File.WriteAllText(_database, File.ReadAllText(_database).Replace("<CODE>V460</CODE>", "<CODE>V575</CODE>"));
+            object offered = null;
+            EventHandler idle = null;
+            idle = (s, e) =>
+            {
+                var grid = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.Find("dataGridView", true)).OfType<DataGridView>().FirstOrDefault();
+                if (!(grid?.Columns["CODE"] is DataGridViewComboBoxColumn code))
+                    return;
+                Application.Idle -= idle;
+                offered = code.DataSource;
+                // As WinForms' grid does at each paint of a value that isn't in the list; Mono's never does.
+                MethodInfo dataError = typeof(DataGridView).GetMethod("OnDataError", BindingFlags.Instance | BindingFlags.NonPublic);
+                for (int i = 0; i < 2; i++)
+                    dataError.Invoke(grid, new object[] { false, new DataGridViewDataErrorEventArgs(new ArgumentException(), code.Index, 1, DataGridViewDataErrorContexts.Display) });
+            };
+            Application.Idle += idle;
+            string shown;
+            try
+            {
+                shown = Editor("select tableTree MOTOR_I_MAP_NEC", "click Open", "OK", "show");
+            }
+            finally
+            {
+                Application.Idle -= idle;
+            }
+            Assert.Equal(new[] { "", "HP", "V230", "V460" }, offered);
+            Assert.Single(shown.Split('\n'), line => line.Contains("The reference in CODE was not found."));
+            Assert.Contains(Lines("    CODE | VOLTS", "    V230 | 230", "     | 460"), shown);
         }
 
         [Fact]

@@ -65,7 +65,7 @@ namespace Electrical.Tests
         [Fact]
         public void MigrationCopiesMergesAndWritesTheLogThatTheCompleteDialogShows()
         {
-            CadHost.Host.Type("click okButton", "click okButton", "wait", "show", "click doneButton");
+            CadHost.Host.Type("click okButton", "click okButton", "wait doneButton", "show", "click doneButton");
             string output = HostSession.Run("ACEMIGRATION");
 
             Assert.Contains("WD_MYFOLDER,c:/mine/", New("Data", "wd.env"));
@@ -89,7 +89,7 @@ namespace Electrical.Tests
             Directory.CreateDirectory(mine);
             File.Copy(Path.Combine(_old, "Data", "default_cat.mdb"), Path.Combine(mine, "default_cat.mdb"));
             File.AppendAllLines(Path.Combine(_old, "Data", "wd.env"), new[] { "WD_CAT," + mine + "/" });
-            CadHost.Host.Type("OK", "click okButton", "click okButton", "wait", "show", "click doneButton");
+            CadHost.Host.Type("OK", "click okButton", "click okButton", "wait doneButton", "show", "click doneButton");
             string output = HostSession.Run("ACEMIGRATION");
 
             Assert.Contains("customized folders for: 信息查阅", output);
@@ -108,7 +108,7 @@ namespace Electrical.Tests
             try
             {
                 CadHost.Host.Type("select entriesListBox 信息查阅", "click optionsButton", "click copyRadioButton", "click copyOverwriteCheckBox",
-                    "click okButton", "click okButton", "click okButton", "wait", "click doneButton");
+                    "click okButton", "click okButton", "click okButton", "wait doneButton", "click doneButton");
                 HostSession.Run("ACEMIGRATION");
             }
             finally

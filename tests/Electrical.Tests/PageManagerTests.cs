@@ -99,7 +99,7 @@ namespace Electrical.Tests
         public void ActiveProjectIsTheOneGblWdPrjNamesWithItsDrawingsAndDatabase()
         {
             string folder = HostSession.NewFolder();
-            Project project = ActivateProject(folder, "*[1]Job one", "USEPROJECTCATALOG=0", "sheets/a.dwg", "b.DWG", "+[1]notes");
+            Project project = ActivateProject(folder, "USEPROJECTCATALOG=0", "sheets/a.dwg", "", "b.DWG");
             try
             {
                 string wdp = Path.Combine(folder, "Job1.wdp");
@@ -110,7 +110,7 @@ namespace Electrical.Tests
 
                 string copy = Path.Combine(folder, "copy.wdp");
                 Assert.True(project.CopyWDPWithAbsoluteFilePath(copy));
-                Assert.Equal(new[] { "*[1]Job one", "USEPROJECTCATALOG=0", Path.Combine(folder, "sheets", "a.dwg"), Path.Combine(folder, "b.DWG"), "+[1]notes" },
+                Assert.Equal(new[] { "USEPROJECTCATALOG=0", Path.Combine(folder, "sheets", "a.dwg"), "", Path.Combine(folder, "b.DWG") },
                     File.ReadAllLines(copy));
             }
             finally

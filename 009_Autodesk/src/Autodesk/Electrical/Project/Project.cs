@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using AceMgdUtils;
 
 namespace Autodesk.Electrical.Project
 {
@@ -106,8 +107,9 @@ namespace Autodesk.Electrical.Project
             try
             {
                 string folder = Path.GetDirectoryName(m_projectFile);
+                List<string> drawings = ProjectUtil.GetProjectDrawings(m_projectFile);
                 IEnumerable<string> lines = File.ReadAllLines(m_projectFile)
-                    .Select(line => IsDrawingLine(line) ? Path.GetFullPath(Path.Combine(folder, line.Trim())) : line);
+                    .Select(line => drawings.Contains(line.Trim()) ? Path.GetFullPath(Path.Combine(folder, line.Trim())) : line);
                 File.WriteAllLines(targetFile, lines.ToArray());
                 return true;
             }
@@ -133,17 +135,9 @@ namespace Autodesk.Electrical.Project
                 return Enumerable.Empty<string>();
 
             string folder = Path.GetDirectoryName(m_projectFile);
-            return File.ReadAllLines(m_projectFile)
-                .Where(IsDrawingLine)
-                .Select(line => Path.GetFullPath(Path.Combine(folder, line.Trim())))
+            return ProjectUtil.GetProjectDrawings(m_projectFile)
+                .Select(drawing => Path.GetFullPath(Path.Combine(folder, drawing)))
                 .ToList();
-        }
-
-        /// <summary>A line of the project file that names a drawing, not a NAME=value setting.</summary>
-        private static bool IsDrawingLine(string line)
-        {
-            string text = line.Trim();
-            return text.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase) && text.IndexOf('=') < 0;
         }
     }
 }
