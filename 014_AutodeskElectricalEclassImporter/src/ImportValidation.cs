@@ -80,14 +80,14 @@ namespace Autodesk.Electrical.Eclass.Importer
             {
                 if (cancelToken.IsCancellationRequested)
                     return false;
-                file.Components.Add(ValidateProduct(file, product, packageFiles, dwgCache ?? _dwgValidationCache));
+                file.Components.Add(ValidateProduct(file, product, packageFiles, isInventorInstalled, dwgCache ?? _dwgValidationCache));
             }
 
             file.IsXMLValid = true;
             return true;
         }
 
-        private static ComponentInfo ValidateProduct(EclassFileInfo file, Models.Parsing.BMEcatProduct product, string[] packageFiles,
+        private static ComponentInfo ValidateProduct(EclassFileInfo file, Models.Parsing.BMEcatProduct product, string[] packageFiles, bool isInventorInstalled,
             Dictionary<string, (bool IsValid, string Warnings)> dwgCache)
         {
             string version = product.FeatureSystem.FeatureSystemName;
@@ -138,7 +138,9 @@ namespace Autodesk.Electrical.Eclass.Importer
             if (component.FootprintValidationStatus == ValidationStatus.Incorrect || component.FootprintMmValidationStatus == ValidationStatus.Incorrect)
                 errors.AppendLine(string.Format(Resources.VALIDATION_REPORT_FOOTPRINT_INVALID_FORMAT, product.SupplierPID));
 
-            component.PartFilePath = FindFile(packageFiles, product.SupplierPID, ".ipt") ?? FindFile(packageFiles, product.SupplierPID, ".iam");
+            // Without the 3-D modeller there is no part library to copy a part file into.
+            if (isInventorInstalled)
+                component.PartFilePath = FindFile(packageFiles, product.SupplierPID, ".ipt") ?? FindFile(packageFiles, product.SupplierPID, ".iam");
             if (component.PartFilePath != null)
                 component.PartValidationStatus = ValidationStatus.Correct;
 

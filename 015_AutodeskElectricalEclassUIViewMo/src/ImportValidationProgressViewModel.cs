@@ -114,6 +114,9 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
         }
 
         public List<EclassFileInfo> EclassFiles { get; }
+
+        /// <summary>The stage's cancellation, which its Cancel command sets.</summary>
+        public CancellationToken CancellationToken => cancellationTokenSource.Token;
         public Progress<double> ProgressReporter { get; private set; }
 
         /// <summary>

@@ -26,6 +26,9 @@ namespace Autodesk.Electrical.Eclass.Common.Constants
         /// <summary>The folder, under the imported folder, of the validation reports.</summary>
         public const string PathToValidationReports = "Validation Reports";
 
+        /// <summary>The folder, under the imported folder, of the import reports.</summary>
+        public const string PathToImportReports = "Import Reports";
+
         /// <summary>
         /// The category map of each classification release, by the name that a BMEcat file gives
         /// in REFERENCE_FEATURE_SYSTEM_NAME (upper-cased as the parser reads it).

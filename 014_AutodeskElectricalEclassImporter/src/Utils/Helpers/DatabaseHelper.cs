@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using static Autodesk.Electrical.Eclass.Importer.ImporterCommands;
 using DbLib = Autodesk.Electrical.Database;
 
 namespace Autodesk.Electrical.Eclass.Importer.Utils.Helpers
