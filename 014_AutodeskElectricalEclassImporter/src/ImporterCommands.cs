@@ -26,7 +26,7 @@ namespace Autodesk.Electrical.Eclass.Importer
         public static List<EclassImportArgs> GetImportArgs(IEnumerable<EclassFileInfo> files, CancellationToken token, Action progressReport, ReportWriter reportWriter)
         {
             return files
-                .Where(f => f.IsXMLValid && f.Components.Any(c => c.Status == ValidationStatus.Correct))
+                .Where(f => f.Components.Any(c => c.Status == ValidationStatus.Correct))
                 .Select(f => new EclassImportArgs { File = f, CancellationToken = token, ProgressReport = progressReport, ReportWriter = reportWriter })
                 .ToList();
         }

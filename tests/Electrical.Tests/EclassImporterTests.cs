@@ -12,6 +12,7 @@ using Autodesk.Electrical.Eclass.Importer;
 using Autodesk.Electrical.Eclass.Importer.Components;
 using Autodesk.Electrical.Eclass.Importer.Models;
 using Autodesk.Electrical.Eclass.Importer.Models.Preprocessor;
+using Autodesk.Electrical.Eclass.Importer.Utils;
 using Autodesk.Electrical.Eclass.Importer.Utils.Creators;
 using Autodesk.Electrical.Eclass.Importer.Utils.Helpers;
 using Microsoft.Win32;
@@ -22,8 +23,9 @@ namespace Electrical.Tests
     /// <summary>
     /// The ECLASS importer (014) on packages that the tests lay out, with the host loaded. Its
     /// StartImport names WPF's MessageBoxButton, which Mono can't load, so the import runs here
-    /// through the steps that StartImport joins: the validated components, their entities and the
-    /// catalog and footprint transactions.
+    /// from the arguments that ImporterCommands makes for the window through the steps that
+    /// StartImport joins: the validated components, their entities and the catalog and footprint
+    /// transactions.
     /// </summary>
     public class EclassImporterTests
     {
@@ -33,12 +35,12 @@ namespace Electrical.Tests
             EclassPackage.NewDatabases();
         }
 
-        private static EclassFileInfo Validate(string folder)
+        private static EclassFileInfo Validate(string folder, bool isInventorInstalled = true, string name = "products.xml")
         {
             EclassImporter.InitializeMappingFiles();
-            var file = new EclassFileInfo(Path.Combine(folder, "products.xml"));
+            var file = new EclassFileInfo(Path.Combine(folder, name));
             var cache = ImportValidation.PreValidateDWGFiles(folder, null);
-            Assert.True(ImportValidation.ValidateXMLData(file, CancellationToken.None, false, cache));
+            Assert.True(ImportValidation.ValidateXMLData(file, CancellationToken.None, isInventorInstalled, cache));
             return file;
         }
 
@@ -60,7 +62,12 @@ namespace Electrical.Tests
             string package = EclassPackage.Lay(zipped);
             string folder = new EclassPreprocessor().ProcessEclassPackagePath(package);
 
-            EclassFileInfo file = Validate(folder);
+            var cancel = new CancellationTokenSource();
+            string reportPath = ImporterCommands.GetImportReportPath(folder);
+            EclassImportArgs args;
+            using (var writer = new ReportWriter(reportPath))
+                args = ImporterCommands.GetImportArgs(new[] { Validate(folder) }, cancel.Token, () => { }, writer).Single();
+            EclassFileInfo file = args.File;
             List<ImportObject> objects = ImportObjects(file);
             Assert.True(EclassImporter.ImportEclassProductsWithTransaction(objects, CancellationToken.None));
             Assert.True(EclassImporter.ImportFootprintsWithTransaction(objects, CancellationToken.None));
@@ -77,6 +84,30 @@ namespace Electrical.Tests
             Assert.Equal("MCB-16", footprint["CATALOG"]);
             Assert.Contains("50.8,0", File.ReadAllText(Path.Combine(EclassPackage.Libs, "panel_mm", "ACME", "Circuit Breakers", "P1.dwg")));
             Assert.True(File.Exists(Path.Combine(EclassPackage.Libs, "panel", "ACME", "Circuit Breakers", "P1.dwg")));
+            Assert.Equal(Path.Combine(folder, "Import Reports"), Path.GetDirectoryName(args.ReportWriter.FilePath));
+            Assert.StartsWith(Path.GetFileName(folder) + "_", Path.GetFileName(reportPath));
+            Assert.True(File.Exists(reportPath));
+            cancel.Cancel();
+            Assert.True(args.CancellationToken.IsCancellationRequested);
+        }
+
+        [Fact]
+        public void FileWithoutACorrectComponentIsNotImported()
+        {
+            string folder = EclassPackage.Lay(false);
+            File.WriteAllText(Path.Combine(folder, "p2.xml"), EclassPackage.BMEcat(EclassPackage.Product("P2", "Breaker 32 A", EclassPackage.Feature("AAO676", "MCB-32"))));
+            var files = new[] { Validate(folder), Validate(folder, name: "p2.xml") };
+
+            Assert.Equal(new[] { files[0] }, ImporterCommands.GetImportArgs(files, CancellationToken.None, () => { }, null).Select(a => a.File));
+        }
+
+        [Fact]
+        public void WithoutThe3DModellerNoPartFileIsTaken()
+        {
+            ComponentInfo p1 = Validate(EclassPackage.Lay(false), false).Components.Single(c => c.UniquePIDNumber == "P1");
+
+            Assert.Equal(ValidationStatus.Correct, p1.Status);
+            Assert.Null(p1.PartFilePath);
         }
 
         [Fact]
