@@ -143,32 +143,41 @@ namespace Electrical.Tests
         {
             File.WriteAllText(_database, File.ReadAllText(_database).Replace("<CODE>V460</CODE>", "<CODE>V575</CODE>"));
             object offered = null;
-            EventHandler idle = null;
-            idle = (s, e) =>
+            // At the first show, once the table is open: as WinForms' grid does at each paint of a
+            // value that isn't in the list (Mono's never does), twice.
+            var output = new LineHook(line =>
             {
-                var grid = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.Find("dataGridView", true)).OfType<DataGridView>().FirstOrDefault();
-                if (!(grid?.Columns["CODE"] is DataGridViewComboBoxColumn code))
+                if (line != "Window: show" || offered != null)
                     return;
-                Application.Idle -= idle;
+                var grid = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.Find("dataGridView", true)).OfType<DataGridView>().First();
+                var code = (DataGridViewComboBoxColumn)grid.Columns["CODE"];
                 offered = code.DataSource;
-                // As WinForms' grid does at each paint of a value that isn't in the list; Mono's never does.
                 MethodInfo dataError = typeof(DataGridView).GetMethod("OnDataError", BindingFlags.Instance | BindingFlags.NonPublic);
                 for (int i = 0; i < 2; i++)
                     dataError.Invoke(grid, new object[] { false, new DataGridViewDataErrorEventArgs(new ArgumentException(), code.Index, 1, DataGridViewDataErrorContexts.Display) });
-            };
-            Application.Idle += idle;
-            string shown;
-            try
-            {
-                shown = Editor("select tableTree MOTOR_I_MAP_NEC", "click Open", "OK", "show");
-            }
-            finally
-            {
-                Application.Idle -= idle;
-            }
+            });
+            Host.Type("select tableTree MOTOR_I_MAP_NEC", "click Open", "show", "OK", "show");
+            string shown = HostSession.Run("AEDBEDITOR", output);
+
             Assert.Equal(new[] { "", "HP", "V230", "V460" }, offered);
             Assert.Single(shown.Split('\n'), line => line.Contains("The reference in CODE was not found."));
             Assert.Contains(Lines("    CODE | VOLTS", "    V230 | 230", "     | 460"), shown);
+        }
+
+        private sealed class LineHook : StringWriter
+        {
+            private readonly Action<string> _written;
+
+            public LineHook(Action<string> written)
+            {
+                _written = written;
+            }
+
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                _written(value);
+            }
         }
 
         [Fact]

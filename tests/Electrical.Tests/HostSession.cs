@@ -20,11 +20,11 @@ namespace Electrical.Tests
             return new object();
         }
 
-        public static string Run(string line)
+        public static string Run(string line, StringWriter output = null)
         {
             _ = _started;
             TextWriter console = Console.Out;
-            var output = new StringWriter();
+            output = output ?? new StringWriter();
             Console.SetOut(output);
             try
             {
