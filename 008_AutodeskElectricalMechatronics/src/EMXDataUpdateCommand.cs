@@ -28,6 +28,7 @@ namespace Autodesk.Electrical.Mechatronics
         private string _tempPrjPath = string.Empty;
         private string _tempScriptPath = string.Empty;
         private DsToMtCoreDataMapper _backgroundData;
+        private Task _task;
 
         protected EMXDataUpdateCommand(EMXDataUpdateCommandType commandType, EMXCommandRunningMode mode)
         {
@@ -57,7 +58,7 @@ namespace Autodesk.Electrical.Mechatronics
             return !_ended && !_cancel.IsCancellationRequested;
         }
 
-        /// <summary>Cancels the command: a running background task stops at its next check, and the command ends as cancelled.</summary>
+        /// <summary>Cancels the command: a running background task stops at its next check, and the command ends as cancelled when it has stopped.</summary>
         public void CancelCmd()
         {
             if (_ended)
@@ -66,6 +67,8 @@ namespace Autodesk.Electrical.Mechatronics
             _cancel.Cancel();
             if (!IsInProgress)
                 EndCmd();
+            else
+                _task?.ContinueWith(task => EndCmd(), TaskContinuationOptions.ExecuteSynchronously);
         }
 
         /// <summary>Ends the command once: stops the palette's animation, reports the outcome and calls the end callback.</summary>
@@ -159,7 +162,7 @@ namespace Autodesk.Electrical.Mechatronics
             string dbPath = _tempDbPath;
             string scriptPath = _tempScriptPath;
             bool showConsole = EMXDataCmdManager.ShowConsoleWindow();
-            return Task.Run(() =>
+            return _task = Task.Run(() =>
             {
                 if (fromToRequired)
                     RunConsole(dbPath, scriptPath, showConsole, token);

@@ -340,10 +340,13 @@ namespace Electrical.Tests
             Run("(setvar \"*AELOCATIONVIEW\" 1)");
             Run("(setvar \"AEEMXDATAUPDATEMODE\" 1)");
             // The register of open project data, which the background refresh takes to read its copy
-            // of the project database, is held: the refresh stays in progress meanwhile.
+            // of the project database, is held: the refresh can't end before the sync is asked.
             object register = typeof(Autodesk.Electrical.Data.ProjectDataManager).GetField("_open", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             TextWriter console = Console.Out;
-            var reported = new StringWriter();
+            var reported = new SharedWriter();
+            var ended = new System.Collections.Concurrent.BlockingCollection<EMXCommandReturnStatus>();
+            string asked;
+            EMXCommandReturnStatus status;
             try
             {
                 lock (register)
@@ -351,29 +354,43 @@ namespace Electrical.Tests
                     Assert.Equal("", Run("AEMTRELOAD"));
                     var queue = (System.Collections.IList)typeof(EMXDataCmdManager).GetField("CommandQueue", BindingFlags.Instance | BindingFlags.NonPublic)
                         .GetValue(EMXDataCmdManager.GetInstance());
-                    var running = (EMXDataUpdateCommand)queue[0];
-                    // The second is asked once the first has begun in the background.
-                    for (int wait = 0; wait < 100 && !running.IsInProgress; wait++)
-                        System.Threading.Thread.Sleep(50);
-                    Assert.Equal("", Run("AEMTSYNC"));
-                    Assert.Equal(EMXDataUpdateCommandType.LOCALREFRESH, running.CommandType);
-                    Assert.True(running.IsInProgress);
-                    Assert.False(running.CanExecute());
-                    Assert.IsType<SyncUpdateCommand>(queue[1]);
+                    var refresh = (EMXDataUpdateCommand)queue[0];
+                    Assert.Equal(EMXDataUpdateCommandType.LOCALREFRESH, refresh.CommandType);
+                    refresh.CommandEndCallback = ended.Add;
+                    // What the background prints from now on goes to reported.
                     Console.SetOut(reported);
+                    asked = Run("AEMTSYNC");
                 }
-                for (int wait = 0; wait < 100 && !reported.ToString().Contains(":"); wait++)
+                Assert.True(ended.TryTake(out status, 10000));
+                for (int wait = 0; wait < 100 && !reported.ToString().Contains("SHARESYNC"); wait++)
                     System.Threading.Thread.Sleep(100);
-                System.Threading.Thread.Sleep(300);
             }
             finally
             {
                 Console.SetOut(console);
                 Run("(setvar \"AEEMXDATAUPDATEMODE\" 0)");
             }
-            // The refresh was cancelled and its result dropped; the sync ran after it.
-            Assert.Equal("SHARESYNC: Successful", reported.ToString().Trim());
+            // The refresh ended once, as cancelled, with its report and end callback; the sync ran after it.
+            Assert.Equal(EMXCommandReturnStatus.Cancel, status);
+            Assert.Empty(ended);
+            Assert.Equal("LOCALREFRESH: Cancel\nSHARESYNC: Successful", (asked + "\n" + reported).Trim());
             Assert.Equal(3, Active.CurrentDesign.LocalComponents.Count());
+        }
+
+        /// <summary>Text printed from any thread, read whole while another may print.</summary>
+        private sealed class SharedWriter : StringWriter
+        {
+            public override void Write(string value)
+            {
+                lock (this)
+                    base.Write(value);
+            }
+
+            public override string ToString()
+            {
+                lock (this)
+                    return base.ToString();
+            }
         }
 
         [Fact]
