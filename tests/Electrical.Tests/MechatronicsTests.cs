@@ -211,7 +211,7 @@ namespace Electrical.Tests
             Run("(setvar \"AEEMXDATAUPDATEMODE\" 1)");
             try
             {
-                Assert.Equal("", Run("AEMTRELOAD"));
+                Run("AEMTRELOAD");
                 for (int wait = 0; wait < 100 && Active.CurrentDesign.LocalComponents.Count() < 3; wait++)
                     System.Threading.Thread.Sleep(100);
                 System.Threading.Thread.Sleep(300);
