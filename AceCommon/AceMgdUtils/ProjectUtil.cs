@@ -65,8 +65,14 @@ namespace AceMgdUtils
         /// </summary>
         public static List<string> GetProjectDrawings(string project)
         {
-            return File.ReadAllLines(project).Select(line => line.Trim())
-                .Where(line => line.Length > 0 && !IsProjectSetting(line)).ToList();
+            return File.ReadAllLines(project).Where(IsProjectDrawing).Select(line => line.Trim()).ToList();
+        }
+
+        /// <summary>True for a line of a project file that names a drawing: neither blank nor a setting.</summary>
+        public static bool IsProjectDrawing(string line)
+        {
+            line = line.Trim();
+            return line.Length > 0 && !IsProjectSetting(line);
         }
 
         public static bool GetProjectSetting(string name, ref int value)

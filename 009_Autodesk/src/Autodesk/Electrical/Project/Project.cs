@@ -107,9 +107,8 @@ namespace Autodesk.Electrical.Project
             try
             {
                 string folder = Path.GetDirectoryName(m_projectFile);
-                List<string> drawings = ProjectUtil.GetProjectDrawings(m_projectFile);
                 IEnumerable<string> lines = File.ReadAllLines(m_projectFile)
-                    .Select(line => drawings.Contains(line.Trim()) ? Path.GetFullPath(Path.Combine(folder, line.Trim())) : line);
+                    .Select(line => ProjectUtil.IsProjectDrawing(line) ? Path.GetFullPath(Path.Combine(folder, line.Trim())) : line);
                 File.WriteAllLines(targetFile, lines.ToArray());
                 return true;
             }
