@@ -48,16 +48,17 @@ namespace CadHost
                 return;
             }
             Host.Echo("Window: " + line);
-            if (line.Trim() == "wait")
+            line = line.Trim();
+            if (line == "wait")
             {
                 // Until the window is closed: one that hides itself while it works is still waited for.
                 _waitFor = form;
                 form.FormClosed += (s, e) => { if (_waitFor == s) _waitFor = null; };
                 return;
             }
-            if (line.Trim().StartsWith("wait ", StringComparison.Ordinal))
+            if (line.StartsWith("wait ", StringComparison.Ordinal))
             {
-                _waitName = line.Trim().Substring(5).Trim();
+                _waitName = line.Substring(5).Trim();
                 return;
             }
             // Acted on after this tick has ended, so that the timer ticks again in a window that
@@ -68,7 +69,7 @@ namespace CadHost
                 _acting = null;
                 try
                 {
-                    Act(form, line.Trim());
+                    Act(form, line);
                 }
                 catch (Exception e)
                 {
