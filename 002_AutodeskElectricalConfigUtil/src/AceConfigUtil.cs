@@ -385,7 +385,9 @@ namespace Autodesk.Electrical.ConfigUtil
             Type type = Type.GetType(type_name);
             if (null == type)
             {
-                obj = Activator.CreateInstance("AceCatalogBrowserCommonCtrl", type_name).Unwrap()
+                int comma = type_name.LastIndexOf(',');
+                string full_name = comma < 0 ? type_name : type_name.Substring(0, comma).Trim();
+                obj = Activator.CreateInstance("AceCatalogBrowserCommonCtrl", full_name).Unwrap()
                     as PersistentObjectBase;
             }
             else
