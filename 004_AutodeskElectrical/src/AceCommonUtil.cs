@@ -37,6 +37,8 @@ namespace Autodesk.Electrical
             // Result text of nine characters or fewer counts as no match and gives null.
             ResultBuffer res = Application.Invoke(rb);
             //if the invoke return nothing.
+            if (res == null)
+                return null;
             if (res.ToString().Length <= 9)
             {
                 res.Dispose();
@@ -56,6 +58,8 @@ namespace Autodesk.Electrical
             rb.Add(new TypedValue(RTSTR, "ace_cb_figure_mccdb_fnam_int"));
 
             ResultBuffer result = Application.Invoke(rb);
+            if (result == null)
+                return res;
 
             // Only the first value is read, and only when it is a string; any other result gives
             // an empty path.
