@@ -136,7 +136,7 @@ namespace Autodesk.Electrical
                 for (int i = 0; i < TabCount; i++)
                 {
                     RectangleF rect = this.GetTabRect(i);
-                    rect = new RectangleF(rect.X + rect.Width - 15, 8, 8, 8);
+                    rect = new RectangleF(rect.X + rect.Width - (int)(15 * m_scaleFactor.Width), (int)(8 * m_scaleFactor.Height), (int)(8 * m_scaleFactor.Width), (int)(8 * m_scaleFactor.Height));
 
                     Point p = new Point(e.X, e.Y);
                     if(rect.Contains(p))
