@@ -645,7 +645,7 @@ namespace Autodesk.Electrical
 			{
 				Dictionary<string, string> map = new Dictionary<string, string>();
 				TaskDialog.CreateFromFile(AceTaskDialogsRef.Source(), "AceDBEditor.DataError", map).Show(this);
-				dgv.EditingControl.Text = dgv.OldValue.ToString();
+				if (dgv.EditingControl != null) dgv.EditingControl.Text = dgv.OldValue.ToString();
 			}
 		}
 
@@ -883,6 +883,11 @@ namespace Autodesk.Electrical
 						if (!newColName.Trim().Equals("") && !columnNameExist(table, newColName))
 						{
 							InsertColumn(table.TableName, newColName, columnType);
+							if (!columnNameExist(table, newColName))
+							{
+								exit = true;
+								break;
+							}
 
 							dataGridView.SelectionMode = DataGridViewSelectionMode.RowHeaderSelect;
 							((NavigatorDGVUserControl)sender).SetDataSource(null);
