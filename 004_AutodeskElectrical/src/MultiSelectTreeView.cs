@@ -40,7 +40,10 @@ namespace Autodesk.Electrical
                 // In case we must clear the old selection
                 removePaintFromNodes();
                 // Clear the old nodes
-                m_coll.Clear();
+                if (!ReferenceEquals(m_coll, value))
+                {
+                    m_coll.Clear();
+                }
                 // sets a reference to the old selected nodes; none gives an empty list
                 m_coll = value ?? new ArrayList();
                 paintSelectedNodes();
