@@ -346,7 +346,7 @@ public class NavigatorDGVUserControl : UserControl
             string[] array = text.Split(clipboardDelimiter, StringSplitOptions.None);
             dataGridView.CurrentCell = dataGridView.Rows[0].Cells[0];
             // Only the text between the first and second "::" is pasted, one record per line.
-            if (array[1] != null && !array[1].Equals(""))
+            if (array.Length > 1 && array[1] != null && !array[1].Equals(""))
             {
                 string[] array2 = array[1].Split('\n');
                 int num = array2.Length;
@@ -368,9 +368,9 @@ public class NavigatorDGVUserControl : UserControl
 
     private void pasteString(string rs, DataGridViewRow row)
     {
-        // Surrounding tabs and a trailing CR from Windows line endings are stripped before
+        // Trailing tabs and a trailing CR from Windows line endings are stripped before
         // splitting into fields.
-        rs = rs.Trim('\t');
+        rs = rs.TrimEnd('\t');
         rs = rs.Trim('\r');
         string[] array = rs.Split('\t');
         int num = array.Length;
