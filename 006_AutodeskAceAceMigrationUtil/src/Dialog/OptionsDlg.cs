@@ -103,6 +103,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
          // CheckedChanged handlers, which read m_dlgCopyType.
          m_dlgCopyType = copyType;
          m_catSettings = catSettings;
+         m_dbOption = dbOption;
          InitControls(m_dlgCopyType, overwrite, copyMergeOption, dbOption, catSettings);
       }
 
