@@ -116,7 +116,7 @@ public sealed class EnvFileInfo
     private void ExtractPaths(Collection<string> srcFile)
     {
         // Lines are "KEY,value". Lines starting with "* " or "**", a lone "*", and empty lines are
-        // skipped. A key with no value makes fields[1] throw.
+        // skipped. A key with no value is ignored.
         for (int i = 0; i < srcFile.Count; i++)
         {
             string aux = srcFile[i];
@@ -127,7 +127,7 @@ public sealed class EnvFileInfo
             {
                 string[] fields = aux.Split([','], StringSplitOptions.RemoveEmptyEntries);
 
-                switch (fields[0])
+                switch (fields.Length > 1 ? fields[0] : string.Empty)
                 {
                     case "WD_CAT":
                         {
@@ -229,12 +229,16 @@ public sealed class EnvFileInfo
             }
 
             int lastPostion = path.LastIndexOf("%", StringComparison.Ordinal);
-            // When nothing follows the last '%' except one character, path stays unresolved and
-            // keeps its '%' tokens.
+            // When nothing follows the last '%' except one character, the resolved values alone
+            // are used.
             if (lastPostion + 2 < path.Length)
             {
                 string lastPath = path[(lastPostion + 2)..];
                 path = Path.Combine(fullPath, lastPath).ToLower(CultureInfo.CurrentCulture);
+            }
+            else if (fullPath.Length != 0)
+            {
+                path = fullPath;
             }
         }
 
