@@ -491,14 +491,14 @@ namespace Autodesk.Ace.AceMigrationUtil
 
 				Autodesk.Ace.AceMigrationUtil.Dialog.CopyType copyType = (Autodesk.Ace.AceMigrationUtil.Dialog.CopyType)Enum.Parse(typeof(Autodesk.Ace.AceMigrationUtil.Dialog.CopyType), entries.CopyType);
 
-				// The Dictionary indexer throws KeyNotFoundException for a missing key instead of
-				// returning null, so a group absent from the first version ends the rebuild at
-				// this point.
-				EntriesInfo entrie1 = m_entriesMap[entries.EntriesName];
-				if (entrie1 == null)
+				// A group absent from the first version is created here and added to the map.
+				EntriesInfo entrie1;
+				if (!m_entriesMap.TryGetValue(entries.EntriesName, out entrie1) || entrie1 == null)
 				{
 					entrie1 = new EntriesInfo();
 					entrie1.entryData = new Dictionary<string, EntryInfo>();
+					entrie1.name = entries.EntriesName;
+					m_entriesMap[entries.EntriesName] = entrie1;
 				}
                 entrie1.selected = (!m_isCustom) ? entries.Selected : false;
                 entrie1.copyType = copyType;
@@ -506,11 +506,12 @@ namespace Autodesk.Ace.AceMigrationUtil
 				foreach (Entry entry in entries.AllEntry)
 				{
 					// Collection contains different types processes.
-					EntryInfo entry1 = entrie1.entryData[entry.EntryName];
-					if (entry1 == null)
+					EntryInfo entry1;
+					if (!entrie1.entryData.TryGetValue(entry.EntryName, out entry1) || entry1 == null)
 					{
 						entry1 = new EntryInfo();
 						entry1.processes = new ArrayList();
+						entrie1.entryData[entry.EntryName] = entry1;
 					}
 					ArrayList processes = entry1.processes;
 					entry1.selected = (!m_isCustom) ? entry.Selected : false;
@@ -616,7 +617,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 				if (0 == string.Compare(key, "%WD_DIR%", StringComparison.OrdinalIgnoreCase))
 				{
 					//Check for the Language folder.
-					string[] allLanguage = Directory.GetDirectories(aliasPathValue);
+					string[] allLanguage = Directory.Exists(aliasPathValue) ? Directory.GetDirectories(aliasPathValue) : new string[0];
 					string currLanguage = AceMgdUtils.General.GetCurrentLanguage();
 					string totalPath = string.Empty;
 					foreach (string name in allLanguage)
@@ -1268,9 +1269,9 @@ namespace Autodesk.Ace.AceMigrationUtil
 				{
 					var rollbackInfo = iter.Value as RollBackInfo;
 
-					// Stops at the first entry with a null value, which may skip later entries.
+					// Entries with a null value are skipped.
 					if (rollbackInfo == null)
-						break;
+						continue;
 
 					string entryName = iter.Key.ToString();
 					string entriesName = m_rollBackEntryMap[entryName];
