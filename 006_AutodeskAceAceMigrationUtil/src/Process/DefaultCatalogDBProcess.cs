@@ -163,7 +163,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                 bool bShouldMaintainWebLink = false;
                 bool bForceIndependentModuleCopy = false;
                 bCopy = DBWrapperProcess.ExecDBMerge("MergeDatabase  -C  " + Resources.IDS_CATLOG_MERGE_STATUS_TITLE +
-                "  " + this.Source + "  " + destFile + "  " + bShouldMaintainUser + "  " + bShouldMaintainTextValue + "  " + bShouldMaintainWebLink + "  " + bForceIndependentModuleCopy);
+                "  " + this.Source + "  " + destFile + "  " + this.Overwrite.ToString() + "  " + bShouldMaintainUser + "  " + bShouldMaintainTextValue + "  " + bShouldMaintainWebLink + "  " + bForceIndependentModuleCopy);
             }
             catch (Exception ex)
             {
