@@ -332,7 +332,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
         /// <summary>
         /// Copies the source file(s) into the destination folder and records where backups went in
         /// m_backupPath. It returns false only if a folder is missing or an exception escapes.
-        /// Per-file failures inside CopyFilesToFolder are recorded in ErrMsg only.
+        /// Per-file failures inside CopyFilesToFolder are recorded in ErrMsg and make it return false.
         /// </summary>
         public virtual bool Copy()
         {
@@ -517,6 +517,10 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                                 // The backup is taken before the overwrite, so the previous
                                 // content survives under a .bak name.
                                 string backupFile = BackupFile(dstFile);
+                                if (IsBackup && !File.Exists(backupFile))
+                                {
+                                    throw new IOException(ErrMsg);
+                                }
                                 if (isRecordBackupFile && !string.IsNullOrEmpty(backupFile))
                                 {
                                     // The first recorded backup is prefixed with the folder path.
@@ -555,8 +559,9 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
             catch (Exception ex)
             {
                 // One exception ends the whole loop. Files after the failing one are not copied,
-                // and only the message is kept.
+                // and the message is kept before the exception is passed on.
                 ErrMsg = ex.Message;
+                throw;
             }
 
             return isOperated;
@@ -603,8 +608,9 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
             catch (Exception ex)
             {
                 // A failure in one folder stops that folder's remaining work and overwrites
-                // ErrMsg. Sibling folders are still processed.
+                // ErrMsg. The exception is passed on to the caller.
                 ErrMsg = ex.Message;
+                throw;
             }
         }
 
