@@ -161,8 +161,8 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                         continue;
                     }
 
-                    // The text before the first comma, such as "A" or "*LineType", is the key used
-                    // to look for a same-named definition.
+                    // The text before the first comma, such as "*LineType", is the key used to look
+                    // for a same-named definition; a line of "A" takes the field after it too.
                     string[] sourceValues = sourceText[i].Split(',');
                     int index = 0;
                     sameName = false;
@@ -170,10 +170,11 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                     //linetype name are same text, but line description or other property are diff.
                     for (; index < destTextCount; index++)
                     {
-                        // This is a substring test on the whole line. A key of "A" therefore
-                        // matches almost any definition line, so later source lines are usually
-                        // treated as changed and not added.
-                        if (destText[index].Contains(sourceValues[0]))
+                        // The key must match exactly, and for a line of "A" the field after it too.
+                        string[] destValues = destText[index].Split(',');
+                        if (String.Equals(destValues[0], sourceValues[0], StringComparison.Ordinal) &&
+                            (sourceValues.Length < 2 || sourceValues[0].StartsWith("*", StringComparison.Ordinal) ||
+                             (destValues.Length > 1 && String.Equals(destValues[1], sourceValues[1], StringComparison.Ordinal))))
                         {
                             // Without Overwrite, a same-named line is neither replaced nor added.
                             if (Overwrite)
