@@ -300,7 +300,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                                 continue;
                             }
 
-                            if (changedContents[2].Equals(contentText[2], StringComparison.CurrentCultureIgnoreCase))
+                            if (changedContents[2].Trim().Equals(contentText[2].Trim(), StringComparison.CurrentCultureIgnoreCase))
                             {
                                 destLines[index] = changedValue + " IDS_MERGE_CHANGED_LINE";
                                 break;
