@@ -129,9 +129,9 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                         foundAndChanged = false;
                         for (j = 0; j < destInfo.Count; j++)
                         {
-                            // Any destination line containing the first comma field counts as the
-                            // same entry, so a short key can match a longer, unrelated line.
-                            if (destInfo[j].Contains(text1[0]))
+                            // A destination line whose first comma field equals the source's
+                            // first comma field counts as the same entry.
+                            if (destInfo[j].Split(',')[0].Equals(text1[0], StringComparison.Ordinal))
                             {
                                 // Without overwrite, a differing line is only counted as found and
                                 // is left as it is in the destination.
@@ -148,9 +148,9 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                         if (!foundAndChanged)
                         {
                             string addedValue = src + " IDS_MERGE_ADDED_LINE";
-                            // This insert never advances lastExistIndex, so consecutive added
-                            // lines each go to the same spot and end up in reverse order.
-                            destInfo.Insert(lastExistIndex + 1, addedValue);
+                            // Pre-increment moves the insert point forward each time, so
+                            // consecutive added lines keep their source order.
+                            destInfo.Insert(++lastExistIndex, addedValue);
                             m_addedText.Add(addedValue);
                         }
                     }
@@ -164,10 +164,11 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                     return false;
                 }
             }
-            catch
+            catch (System.Exception e)
             {
-                // Any read or parse error also returns false, the same result as "differences
-                // found".
+                // Any read or parse error also returns false; its message is kept in ErrMsg
+                // for the caller.
+                ErrMsg = e.Message;
                 return false;
             }
             return true;
@@ -414,7 +415,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                             {
                                 sItr = text1[0].Substring(1);
                             }
-                            if (dItr.Contains(sItr))
+                            if (dItr.Split(',')[0].Equals(sItr, StringComparison.Ordinal))
                             {
                                 if (Overwrite)
                                 {
