@@ -130,11 +130,6 @@ namespace AceMonitor
                     fnrop.ReadOnlyAttrib = false;
                 }
 
-                // The file is added before the watcher is built, so if the FileSystemWatcher
-                // constructor throws ArgumentException (for example a missing folder), the entry
-                // stays in the list without a watcher.
-                _fileList.Add(fnrop);
-
                 // see if this path and extension is in our watcher yet
                 Boolean bAlreadyWatching = false;
                 for(var i = 0; i < _pathExtensionList.Count; i++)
@@ -180,6 +175,10 @@ namespace AceMonitor
                     }
                 }
 
+                // The file is added after the watcher is built, so if the FileSystemWatcher
+                // constructor throws ArgumentException (for example a missing folder), the entry
+                // is not left in the list without a watcher.
+                _fileList.Add(fnrop);
                 return true;
             }
             catch(ArgumentException)
@@ -267,24 +266,31 @@ namespace AceMonitor
         public void onRenamed(object source, RenamedEventArgs e)
         {
             // one can turn one file into another so we need to compare both
-            foreach (FileNameReadOnlyPair fileItem in this._fileList)
+            try
             {
-                // It matches on either name, so renaming a watched file away or renaming another
-                // file onto a watched name both report.
-                if (e.FullPath.ToLower() == fileItem.fileNameAndPath || e.OldFullPath.ToLower() == fileItem.fileNameAndPath)
+                foreach (FileNameReadOnlyPair fileItem in this._fileList)
                 {
-                    try
+                    // It matches on either name, so renaming a watched file away or renaming another
+                    // file onto a watched name both report.
+                    if (e.FullPath.ToLower() == fileItem.fileNameAndPath || e.OldFullPath.ToLower() == fileItem.fileNameAndPath)
                     {
-                        // Both names are passed lower-cased. The watched list is not updated, so
-                        // later events for the new name are ignored unless it is added.
-                        fileRenamed!(e.FullPath.ToLower(), e.OldFullPath.ToLower());
-                        return;
-                    }
-                    catch (Exception)
-                    {
-                        // whatever 
+                        try
+                        {
+                            // Both names are passed lower-cased. The watched list is not updated, so
+                            // later events for the new name are ignored unless it is added.
+                            fileRenamed!(e.FullPath.ToLower(), e.OldFullPath.ToLower());
+                            return;
+                        }
+                        catch (Exception)
+                        {
+                            // whatever 
+                        }
                     }
                 }
+            }
+            catch (InvalidOperationException)
+            {
+                // whatever 
             }
         }
 
