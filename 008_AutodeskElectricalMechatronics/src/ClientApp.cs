@@ -101,10 +101,8 @@ namespace Autodesk.Electrical.Mechatronics
             // events are not missed.
             RegisterEventsHandler();
             // Activate ACE client application
-            using (ACEApplication aceApp = new ACEApplication())
-            {
-                _globalData.MtApplicationMgr.activateApplication(aceApp);
-            }
+            ACEApplication aceApp = new ACEApplication();
+            _globalData.MtApplicationMgr.activateApplication(aceApp);
         }
 
 
@@ -609,7 +607,7 @@ namespace Autodesk.Electrical.Mechatronics
             // The link file itself is listed first, ahead of the shared files that exist on disk.
             // Shared files that are missing were removed by the reverse loop above, which deletes
             // by index without skipping entries.
-            var mtLdbFile = mtLinkData.Item1 + ClientApp.GetMtProjectFileExtension();
+            var mtLdbFile = mtLinkData == null ? null : mtLinkData.Item1 + ClientApp.GetMtProjectFileExtension();
             if (File.Exists(mtLdbFile))
             {
                 emxFiles.Insert(0, mtLdbFile);
@@ -779,6 +777,8 @@ namespace Autodesk.Electrical.Mechatronics
 
             var localComp = GetComponent(e.LocalId, (nuint)0);
             var peerComp = GetComponent((nuint)0, e.PeerId);
+            if (null == localComp || null == peerComp)
+                return;
 
             if (!peerComp.Category.Equals(localComp.Category, StringComparison.OrdinalIgnoreCase))
             {
