@@ -180,8 +180,9 @@ namespace Autodesk.Electrical.Mechatronics
 
                     // every key represents a Component (ComponentTag) and the value is a collection of ComponentOcc, Convert one key, value pair at a time.
                     OrderedDictionary compGrpDataByDwgName = null;
-                    // If no drawing qualified the map is still null here, and enumerating it
-                    // throws.
+                    // If no drawing qualified the map is still null here, and there is
+                    // nothing to convert.
+                    if (compOccsGrpByDwgMap != null)
                     foreach (DictionaryEntry compOccsGrpByDwg in compOccsGrpByDwgMap)
                     {
                         CheckCancelToken();
