@@ -143,7 +143,14 @@ namespace Autodesk.Electrical.Project
             // it stops at C:\A. If nothing exists it ends null or empty.
             while (!String.IsNullOrEmpty(currentPath) && !Directory.Exists(currentPath))
             {
-                currentPath = Directory.GetParent(currentPath)?.ToString();
+                try
+                {
+                    currentPath = Directory.GetParent(currentPath)?.ToString();
+                }
+                catch (Exception)
+                {
+                    currentPath = null;
+                }
             }
 
             var folderBrowserDialog = new FolderBrowserDialog();
