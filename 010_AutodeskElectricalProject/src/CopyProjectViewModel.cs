@@ -144,7 +144,7 @@ namespace Autodesk.Electrical.Project
             rb.Add(new TypedValue((int)LispDataType.Text, final_path));
 
             ResultBuffer out_rb = Application.Invoke(rb);
-            TypedValue[] res = out_rb.AsArray();
+            TypedValue[] res = (out_rb == null) ? null : out_rb.AsArray();
             // A null or empty result, or a first value of "0", means no clash. Any other first
             // value counts as a clash.
             if (res == null ||
