@@ -22,6 +22,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
         FilterSettingWindow _filterWnd = null;
         System.Windows.Threading.DispatcherTimer _syncTimer = null;
         System.TimeSpan _elapsedTimeSpan;
+        bool _isSyncTimerPaused = false;
         DateTime start;
 
         #region Events
@@ -533,7 +534,12 @@ namespace Autodesk.Mechatronics.CommonCtrls
                 }
             }
 
-            // GetType throws on a null parameter. This handler has no catch.
+            // A null parameter leaves the command disabled.
+            if (e.Parameter == null)
+            {
+                return;
+            }
+
             if (e.Parameter.GetType() == typeof(ComponentDetail))
             {
                 ComponentDetail compDetail = e.Parameter as ComponentDetail;
@@ -637,12 +643,13 @@ namespace Autodesk.Mechatronics.CommonCtrls
                     }
 
                     OnSurfComponent(this, eventArgs);
-                    // When a lookup throws, the empty catch skips this reset and
-                    // IsInteractiveCommandRunning stays true.
-                    viewModel.IsInteractiveCommandRunning = false;
                 }
                 catch (Exception)
                 {
+                }
+                finally
+                {
+                    viewModel.IsInteractiveCommandRunning = false;
                 }
             }
         }
@@ -1148,7 +1155,8 @@ namespace Autodesk.Mechatronics.CommonCtrls
 
         public void PauseSyncTimer()
         {
-            if (IsSyncTimerRunning())
+            _isSyncTimerPaused = IsSyncTimerRunning();
+            if (_isSyncTimerPaused)
             {
                 // Records how long the timer has run since the last start so ResumeSyncTimer can
                 // shorten the remaining interval.
@@ -1158,8 +1166,9 @@ namespace Autodesk.Mechatronics.CommonCtrls
         }
         public void ResumeSyncTimer()
         {
-            if (_syncTimer != null)
+            if (_syncTimer != null && _isSyncTimerPaused)
             {
+                _isSyncTimerPaused = false;
                 // Subtracts the time already run before the pause so the next tick keeps the
                 // original schedule. Example: a 5 minute interval paused after 2 minutes resumes
                 // with 3 minutes. The reduced interval then stays on the timer until
@@ -1171,6 +1180,8 @@ namespace Autodesk.Mechatronics.CommonCtrls
         }
         public void StopSyncTimer()
         {
+            // A stopped or restarted timer is no longer paused.
+            _isSyncTimerPaused = false;
             if (IsSyncTimerRunning())
             {
                 _syncTimer.Stop();
@@ -1194,7 +1205,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
             // a subscriber.
             if (OnCheckCanvasAvailable != null && OnCheckCanvasAvailable())
             {
-                if (OnCheckCanBeginSync())
+                if (OnCheckCanBeginSync == null || OnCheckCanBeginSync())
                 {
                     // Passing null sender lets SyncSnapshot skip its "already syncing" check.
                     viewModel_OnBeginSync(null, null);
@@ -2549,8 +2560,12 @@ namespace Autodesk.Mechatronics.CommonCtrls
                     BindingOperations.SetBinding(_wireDataGrid.Columns[i], DataGridColumn.VisibilityProperty, visBinding);
                 }
 
-                // The view model events are subscribed on every Loaded event, so a control that is
-                // loaded again receives them more than once.
+                // The view model events are subscribed on every Loaded event; earlier subscriptions
+                // are removed first so each handler runs once.
+                vm.OnBeginRefresh -= new EventHandler<EventArgs>(viewModel_OnBeginRefresh);
+                vm.OnEndRefresh -= new EventHandler<EventArgs>(viewModel_OnEndRefresh);
+                vm.OnBeginSync -= new EventHandler<EventArgs>(viewModel_OnBeginSync);
+                vm.OnEndSync -= new EventHandler<EventArgs>(viewModel_OnEndSync);
                 vm.OnBeginRefresh += new EventHandler<EventArgs>(viewModel_OnBeginRefresh);
                 vm.OnEndRefresh += new EventHandler<EventArgs>(viewModel_OnEndRefresh);
                 vm.OnBeginSync += new EventHandler<EventArgs>(viewModel_OnBeginSync);
@@ -2664,13 +2679,14 @@ namespace Autodesk.Mechatronics.CommonCtrls
                 return;
 
             BrowserViewModel viewModel = this.DataContext as BrowserViewModel;
-            // A right click on a component leaves assign mode without resuming the sync timer.
+            // A right click on a component leaves assign mode and resumes the sync timer.
             if (viewModel.IsAssigningToComponentTree && e.ChangedButton == MouseButton.Right)
             {
                 // cancel assign comp tree
                 ComponentItem newTarget = ComponentItemFromTreeMouseEventArgs(e);
                 if (newTarget != null)
                 {
+                    ResumeSyncTimer();
                     viewModel.IsAssigningToComponentTree = false;
                     viewModel.ItemAssignFrom = null;
                 }
