@@ -331,6 +331,11 @@ namespace Autodesk.Mechatronics.CommonCtrls
             // Every subscription made here is undone in Window_Closing.
             viewModel.PropertyChanged += new PropertyChangedEventHandler(viewModel_PropertyChanged);
 
+            if (null == viewModel.Settings)
+            {
+                return;
+            }
+
             foreach (var setting in viewModel.Settings)
             {
                 setting.PropertyChanged += new PropertyChangedEventHandler(setting_PropertyChanged);
@@ -423,6 +428,11 @@ namespace Autodesk.Mechatronics.CommonCtrls
             // Unsubscribe so the view model and settings, which the caller still holds, keep no
             // reference to this closed window.
             viewModel.PropertyChanged -= viewModel_PropertyChanged;
+
+            if (null == viewModel.Settings)
+            {
+                return;
+            }
 
             foreach (var setting in viewModel.Settings)
             {
