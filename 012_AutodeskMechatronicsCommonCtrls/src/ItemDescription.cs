@@ -77,6 +77,9 @@ namespace Autodesk.Mechatronics.CommonCtrls
                 }
                 else
                 {
+                    if (otherOrders[i] is ItemSortOrder)
+                        break;
+
                     // Non-enum keys compare by natural string order, so "Item2" sorts before
                     // "Item10".
                     int ret = Util.StringCompareNatural(_orders[i].ToString(),
