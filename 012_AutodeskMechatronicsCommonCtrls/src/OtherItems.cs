@@ -110,7 +110,7 @@ namespace Autodesk.Mechatronics.CommonCtrls
 				// linked elements; unlinked ones pass null.
 				if (_elementId.IsLinked)
 				{
-					TerminalLevel peerLevel = compAccessor.PeerComponent.get_LevelAt(Index);
+					TerminalLevel peerLevel = compAccessor.PeerComponent.get_LevelAt(PeerIndex);
 					peerClassicExtnPinIndex = compAccessor.PeerComponent.get_PinIndex(peerLevel.ExternalPin);
 					peerClassicIntlPinIndex = compAccessor.PeerComponent.get_PinIndex(peerLevel.InternalPin);
 				}
