@@ -648,7 +648,7 @@ namespace Autodesk.Electrical.Eclass.Importer
                 destinationExtension = ".ipt";
             }
 
-            var destinationFile = Path.Combine(destinationPath, Path.ChangeExtension(fileName, destinationExtension));
+            var destinationFile = Path.Combine(destinationPath, fileName + destinationExtension);
             // An existing file with the same name is overwritten, so two products that share a
             // name in one folder keep only the last copy.
             File.Copy(importObject.PartPath, destinationFile, overwrite: true);
