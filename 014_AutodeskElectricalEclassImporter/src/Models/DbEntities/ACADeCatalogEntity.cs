@@ -583,6 +583,11 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.DbEntities
                 
                 // Split current value by delimiter
                 var values = currentValue.Split(new[] { "`~" }, StringSplitOptions.None);
+                if (values.Length != property.Value.ItemCodes.Length)
+                {
+                    // A value already cleaned of delimiters is rebuilt with one slot per item code
+                    values = new string[property.Value.ItemCodes.Length];
+                }
                 
                 // Find index of current feature and set the value
                 int index = Array.IndexOf(property.Value.ItemCodes, feature.ItemCode);
