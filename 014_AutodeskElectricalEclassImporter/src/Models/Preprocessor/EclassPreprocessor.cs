@@ -577,15 +577,15 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.Preprocessor
                 string mmName = Path.Combine(targetDirectory, cleanedFilename + "-mm.dwg");
 
                 // With overwrite off, a file is skipped only when both the plain and "-mm"
-                // drawings exist. A skip returns false, the same value as a generation error, and
-                // ProcessStpFilesAsync stops on it.
+                // drawings exist. A skip returns true without writing a script, and
+                // ProcessStpFilesAsync moves on to the next file.
                 if (!overwrite)
                 {
                     if (File.Exists(dwgName) && File.Exists(mmName))
                     {
                         Logger.Info($"Processed {stpFile} before, skipping it.");
 
-                        return false;
+                        return true;
                     }
                 }
 
@@ -635,7 +635,8 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.Preprocessor
 "_SAVEAS\n" +
 "\n" +
 "\"" + dwgName + "\"\n" +
-"; ========================================";
+"; ========================================\n" +
+"QUIT\n";
 
                 // Write the script content to file
                 File.WriteAllText(outputFilePath, scriptContent, ScriptFileEncoding);
@@ -1347,8 +1348,8 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.Preprocessor
                         // Check if script file exists before execution
                         if (!File.Exists(scriptFilePath))
                         {
-                            Logger.Error($"Script file was not created: {stpFileName}");
-                            return false;
+                            Logger.Info($"No script was created, skipping: {stpFileName}");
+                            continue;
                         }
 
                         // Execute AutoCAD script for this single file
