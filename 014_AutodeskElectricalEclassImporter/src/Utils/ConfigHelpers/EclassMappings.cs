@@ -119,14 +119,14 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.ConfigHelpers
 
             _categoryMap = GetCategoryConfig(eClassVersion);
 
-            // A pattern listed under two categories makes ToDictionary throw, and the caller does
-            // not catch that exception type.
+            // A pattern listed more than once keeps the category of its first occurrence.
             _groupIDCategoryDict = _categoryMap.Where(x => x.EclassIdentifiers.Any(id => id.Contains(CharX)))
                 .ToList()
                 .SelectMany(category => category.EclassIdentifiers
                     .Where(id => id.Contains(CharX) && IsValidGroupId(id))
                     .Select(id => new { id, category.CategoryName }))
-                .ToDictionary(x => x.id, x => x.CategoryName);
+                .GroupBy(x => x.id)
+                .ToDictionary(g => g.Key, g => g.First().CategoryName);
 
             // Sorting by 'X' count puts the most specific patterns first; this relies on the new
             // dictionary enumerating in insertion order.
