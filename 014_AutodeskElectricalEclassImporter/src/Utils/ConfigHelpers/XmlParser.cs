@@ -141,6 +141,10 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.ConfigHelpers
                     catch (EclassImportException ex)
                     {
                         validationReport.Add(ex.Message!);
+                    }
+                    catch (FormatException ex)
+                    {
+                        validationReport.Add(ex.Message);
                     };
                 }
             }
