@@ -612,15 +612,23 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
                         ValidationStatus = Resources.VALIDATION_STATUS_PREVALIDATING_DWG;
                         OnPropertyChanged(nameof(ValidationStatus));
 
-                        dwgValidationCache = ImportValidation.PreValidateDWGFiles(
-                            Settings.EclassFilePath,
-                            progressMessage => { ValidationStatus = progressMessage; OnPropertyChanged(nameof(ValidationStatus)); });
+                        try
+                        {
+                            dwgValidationCache = ImportValidation.PreValidateDWGFiles(
+                                Settings.EclassFilePath,
+                                progressMessage => { ValidationStatus = progressMessage; OnPropertyChanged(nameof(ValidationStatus)); });
+                        }
+                        catch (Exception ex)
+                        {
+                            // If PreValidateDWGFiles throws, the exception is handed to the worker,
+                            // which rethrows it from the wait below.
+                            prevalidateCompleted.TrySetException(ex);
+                            return;
+                        }
 
-                        // If PreValidateDWGFiles throws, SetResult is never reached and the worker
-                        // stays blocked on Wait.
                         prevalidateCompleted.SetResult(true);
                     }, null);
-                    prevalidateCompleted.Task.Wait();
+                    prevalidateCompleted.Task.GetAwaiter().GetResult();
 
                     // A null cache without cancellation means pre-validation did not produce
                     // results. This still ends the stage as completed, with no error added.
