@@ -30,5 +30,24 @@ namespace Electrical.Tests
             Assert.Equal("Deleted watched.txt", deleted);
             monitor.stopMonitoring();
         }
+
+        [Fact]
+        public void AFileWhoseFolderIsMissingIsWatchedOnceAddedAgainAfterTheFolderIsMade()
+        {
+            string folder = Path.Combine(HostSession.NewFolder(), "later");
+            string file = Path.Combine(folder, "watched.txt");
+            var events = new BlockingCollection<string>();
+            var monitor = new AceSimpleFileMonitor();
+            monitor.setFileChangedCallback((name, change) => events.Add(change + " " + Path.GetFileName(name)));
+            Assert.False(monitor.addFile(file));
+            Directory.CreateDirectory(folder);
+            Assert.True(monitor.addFile(file));
+            monitor.startMonitoring();
+
+            File.WriteAllText(file, "first");
+            Assert.True(events.TryTake(out string reported, 10000));
+            Assert.EndsWith(" watched.txt", reported);
+            monitor.stopMonitoring();
+        }
     }
 }
