@@ -98,6 +98,16 @@ namespace Electrical.Tests
         }
 
         [Fact]
+        public void AWdEnvKeyWithoutAValueIsPassedOver()
+        {
+            File.AppendAllLines(Path.Combine(_old, "Data", "wd.env"), new[] { "WD_SLB," });
+            CadHost.Host.Type("click okButton", "click okButton", "wait doneButton", "click doneButton");
+            HostSession.Run("ACEMIGRATION");
+
+            Assert.Contains("*MINE,My line", New("Support", "wd.lin"));
+        }
+
+        [Fact]
         public void ACatalogSetToCopyStartsFromTheShippedTemplateBesideTheHost()
         {
             AccessDatabase catalog = AccessDatabase.Open(Path.Combine(_new, "Data", "default_cat.mdb"));
