@@ -189,6 +189,17 @@ namespace Electrical.Tests
         }
 
         [Fact]
+        public void AProjectWhoseDrawingsHoldNoComponentsIsRefreshed()
+        {
+            AccessDatabase database = AccessDatabase.Open(Path.Combine(_folder, "Job1.mdb"));
+            database.Data.Tables["COMP"].Rows.Clear();
+            database.Save();
+
+            Assert.Contains("LOCALREFRESH: Successful", EnterAndRefresh());
+            Assert.Empty(Active.CurrentDesign.LocalComponents);
+        }
+
+        [Fact]
         public void APairedConnectorIsMappedAsPlugAndJackWithTheirCatalogValues()
         {
             AccessDatabase database = AccessDatabase.Open(Path.Combine(_folder, "Job1.mdb"));
