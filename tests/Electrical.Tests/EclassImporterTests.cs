@@ -182,6 +182,18 @@ namespace Electrical.Tests
         }
 
         [Fact]
+        public async Task WithoutOverwriteAStpFileWhoseDrawingsAreThereIsPassedOver()
+        {
+            Registry.LocalMachine.CreateSubKey(@"Software\CadHost\R1").SetValue("AcadLocation", AppDomain.CurrentDomain.BaseDirectory);
+            string folder = HostSession.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "P1.stp"), "");
+            File.WriteAllText(Path.Combine(folder, "P1.dwg"), EclassPackage.Drawing(2, 1));
+            File.WriteAllText(Path.Combine(folder, "P1-mm.dwg"), EclassPackage.Drawing(50.8, 25.4));
+
+            Assert.True(await new EclassPreprocessor().ProcessStpFilesAsync(folder, CancellationToken.None, false, new SynchronizationContext()));
+        }
+
+        [Fact]
         public async Task PostProcessingMakesFootprintsUnitlessAndPurgesThem()
         {
             Registry.LocalMachine.CreateSubKey(@"Software\CadHost\R1").SetValue("AcadLocation", AppDomain.CurrentDomain.BaseDirectory);
