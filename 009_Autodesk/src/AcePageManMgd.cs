@@ -72,9 +72,9 @@ namespace Autodesk
 
 						if (e != null)
 						{
-							Module1.fpr(e);
+							Module1.ClearProjectData(e);
 
-							// The native object is torn down by fpr first and only then freed; the
+							// The native object is torn down by ClearProjectData first and only then freed; the
 							// second argument is the size passed to the sized delete.
 							Module1.delete(e, (System.UIntPtr)128);
 						}
@@ -150,10 +150,10 @@ namespace Autodesk
 
 						if (n != null)
 						{
-							Module1.fpg(m_pAepxFiler, n);
+							Module1.WriteProjectData(m_pAepxFiler, n);
 
 							// Holds this wrapper alive across the native call so the finalizer
-							// cannot free m_pAepxFiler while fpg is still using it.
+							// cannot free m_pAepxFiler while WriteProjectData is still using it.
 							System.GC.KeepAlive(this);
 
 							return true;
@@ -175,7 +175,7 @@ namespace Autodesk
 
 						if (n != null)
 						{
-							Module1.fpe(m_pAepxFiler, n);
+							Module1.ReadProjectData(m_pAepxFiler, n);
 
 							System.GC.KeepAlive(this);
 
@@ -234,14 +234,14 @@ namespace msclr
 			/// </summary>
 			private unsafe void OnDispose()
 			{
-				Module1.fpj((void*)_ptr);
+				Module1.FreeString((void*)_ptr);
 
 				System.GC.KeepAlive(this);
 			}
 
 			private unsafe void OnFinalize()
 			{
-				Module1.fpj((void*)_ptr);
+				Module1.FreeString((void*)_ptr);
 
 				System.GC.KeepAlive(this);
 			}
@@ -250,7 +250,7 @@ namespace msclr
 			{
 				if (disposing)
 				{
-					Module1.fpj((void*)_ptr);
+					Module1.FreeString((void*)_ptr);
 
 					System.GC.KeepAlive(this);
 				}
@@ -394,7 +394,7 @@ namespace ATL
 		[System.Runtime.CompilerServices.SpecialName]
 		public static unsafe void Release(NativeSizedHandle* A_0)
 		{
-			Module1.fpk(A_0);
+			Module1.ReleaseSizedHandle(A_0);
 		}
 	}
 }
@@ -756,7 +756,7 @@ namespace Autodesk
 						// cannot start a second sync.
 						m_syncWaitingOnQuiescentState = false;
 
-						g = (Autodesk.Mechatronics.CommonCtrls.BrowserWFHost)Module1.ewf(m_pWFPalette);
+						g = (Autodesk.Mechatronics.CommonCtrls.BrowserWFHost)Module1.GetPaletteControl(m_pWFPalette);
 
 						// The palette host can be absent, in which case the pending sync is
 						// dropped, since the flag is already cleared.
@@ -779,7 +779,7 @@ namespace Autodesk
 
 					if (isFileInCurProject)
 					{
-						k = (Autodesk.Mechatronics.CommonCtrls.BrowserWFHost)Module1.ewf(m_pWFPalette);
+						k = (Autodesk.Mechatronics.CommonCtrls.BrowserWFHost)Module1.GetPaletteControl(m_pWFPalette);
 
 						if (k != null)
 						{

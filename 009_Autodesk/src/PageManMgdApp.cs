@@ -29,7 +29,7 @@ internal class PageManMgdApp : IExtensionApplication
         unsafe
         {
             // Runs only after a successful load, since the native manager comes from that module.
-            Module1.fbi(Module1.GetProjectManager());
+            Module1.SetProjectManager(Module1.GetProjectManager());
         }
     }
 
@@ -44,7 +44,7 @@ internal class PageManMgdApp : IExtensionApplication
         if (null != navMan)
             navMan.DestroyLocationPalette();
         // Delete AcePrmProjectManager
-        Module1.fbj();
+        Module1.DeleteProjectManager();
 
         // Unloaded last, after the native manager has been deleted; unloading first would leave
         // that call targeting code that is no longer loaded.

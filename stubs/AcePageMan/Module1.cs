@@ -29,22 +29,22 @@ public static unsafe class Module1
     public static AcePrmProjectManager* GetProjectManager()
     {
         if (!IsLoaded)
-            fbj();
+            DeleteProjectManager();
         return _projectManager;
     }
 
     /// <summary>Sets the module's project manager, making a new one when none is given.</summary>
-    public static void fbi(AcePrmProjectManager* projectManager)
+    public static void SetProjectManager(AcePrmProjectManager* projectManager)
     {
         if (projectManager == null)
             projectManager = (AcePrmProjectManager*)Allocate(sizeof(AcePrmProjectManager));
         if (_projectManager != null && _projectManager != projectManager)
-            fbj();
+            DeleteProjectManager();
         _projectManager = projectManager;
     }
 
     /// <summary>Deletes the module's project manager.</summary>
-    public static void fbj()
+    public static void DeleteProjectManager()
     {
         if (_projectManager != null)
             Marshal.FreeHGlobal((IntPtr)_projectManager);
@@ -52,7 +52,7 @@ public static unsafe class Module1
     }
 
     /// <summary>Tells the project manager that an add-in synchronization has ended, and how.</summary>
-    public static void fpz(AcePrmProjectManager* projectManager, bool syncSucceeded)
+    public static void NotifyAddinPostSync(AcePrmProjectManager* projectManager, bool syncSucceeded)
     {
         if (projectManager->AddinHooked == 0)
             return;
@@ -108,14 +108,14 @@ public static unsafe class Module1
     }
 
     /// <summary>Destroys the link data's strings (the memory itself is freed by delete).</summary>
-    public static void fpr(AceProjectData* data)
+    public static void ClearProjectData(AceProjectData* data)
     {
         for (int type = 0; type < 4; ++type)
             setProjectData(data, type, null);
     }
 
     /// <summary>Writes the link data to the filer's file, one NAME=value line a string.</summary>
-    public static void fpg(AcePmUtilsAepxFiler* filer, AceProjectData* data)
+    public static void WriteProjectData(AcePmUtilsAepxFiler* filer, AceProjectData* data)
     {
         var lines = new List<string>();
         for (int type = 0; type < 4; ++type)
@@ -124,7 +124,7 @@ public static unsafe class Module1
     }
 
     /// <summary>Reads the link data from the filer's file; a missing file or line leaves its string empty.</summary>
-    public static void fpe(AcePmUtilsAepxFiler* filer, AceProjectData* data)
+    public static void ReadProjectData(AcePmUtilsAepxFiler* filer, AceProjectData* data)
     {
         string fileName = Marshal.PtrToStringUni(filer->FileName);
         string[] lines = File.Exists(fileName) ? File.ReadAllLines(fileName, Encoding.UTF8) : new string[0];
@@ -190,7 +190,7 @@ public static unsafe class Module1
     }
 
     /// <summary>The control that the palette hosts; null when there is no palette.</summary>
-    public static object ewf(AcMgWinformPalette* palette)
+    public static object GetPaletteControl(AcMgWinformPalette* palette)
     {
         if (palette == null || palette->Control == IntPtr.Zero)
             return null;
@@ -219,13 +219,13 @@ public static unsafe class Module1
     }
 
     /// <summary>Frees a string that the module allocated.</summary>
-    public static void fpj(void* text)
+    public static void FreeString(void* text)
     {
         Marshal.FreeHGlobal((IntPtr)text);
     }
 
     /// <summary>Releases a sized handle: a GCHandle held by native code, then zero.</summary>
-    public static void fpk(void* handle)
+    public static void ReleaseSizedHandle(void* handle)
     {
         long* value = (long*)handle;
         if (*value != 0)

@@ -215,7 +215,7 @@ namespace Autodesk.Electrical.Project
             {
                 AcePrmProjectManager* p = Module1.GetProjectManager();
                 if (p != null)
-                    Module1.fpz(p, bSyncSuccess);
+                    Module1.NotifyAddinPostSync(p, bSyncSuccess);
             }
             // Holds this object alive across the unmanaged call.
             GC.KeepAlive(this);

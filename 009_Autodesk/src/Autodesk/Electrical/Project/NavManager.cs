@@ -95,7 +95,7 @@ namespace Autodesk.Electrical.Project
         /// <summary>The palette's browser host; null while there is no palette.</summary>
         private unsafe object GetBrowserHost()
         {
-            object host = Module1.ewf(m_pWFPalette);
+            object host = Module1.GetPaletteControl(m_pWFPalette);
             System.GC.KeepAlive(this);
             return host;
         }
