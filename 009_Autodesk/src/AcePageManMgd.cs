@@ -135,7 +135,7 @@ namespace Autodesk
 
 				private void OnDispose()
 				{
-					frv();
+					ReleaseNativeFiler();
 				}
 
 				/// <summary>
@@ -194,7 +194,7 @@ namespace Autodesk
 					}
 					else
 					{
-						frv();
+						ReleaseNativeFiler();
 					}
 				}
 
@@ -297,18 +297,18 @@ namespace msclr
 
 			private void OnDispose()
 			{
-				frz();
+				FreeNativeString();
 			}
 
 			protected virtual void Dispose(System.Boolean disposing)
 			{
 				if (disposing)
 				{
-					frz();
+					FreeNativeString();
 				}
 				else
 				{
-					frz();
+					FreeNativeString();
 				}
 			}
 

@@ -5,7 +5,7 @@ namespace msclr
         internal partial class NativeUnicodeString
         {
             /// <summary>Frees the unmanaged copy of the string; a second call frees nothing.</summary>
-            private void frz()
+            private void FreeNativeString()
             {
                 if (_ip != System.IntPtr.Zero)
                 {

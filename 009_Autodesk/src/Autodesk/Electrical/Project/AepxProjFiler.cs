@@ -9,7 +9,7 @@ namespace Autodesk.Electrical.Project
         }
 
         /// <summary>Releases the native filer; a second call releases nothing.</summary>
-        private unsafe void frv()
+        private unsafe void ReleaseNativeFiler()
         {
             if (m_pAepxFiler != null)
             {
