@@ -5,7 +5,7 @@ namespace vc.cppcli.attributes.w
 	[System.AttributeUsage((System.AttributeTargets.Assembly), AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute
 	{
-		public CppInlineNamespaceAttribute(string A_0)
+		public CppInlineNamespaceAttribute(string namespaceName)
 		{
 		}
 	}
@@ -392,9 +392,9 @@ namespace ATL
 		private long m_handle;
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public static unsafe void Release(NativeSizedHandle* A_0)
+		public static unsafe void Release(NativeSizedHandle* handle)
 		{
-			Module1.ReleaseSizedHandle(A_0);
+			Module1.ReleaseSizedHandle(handle);
 		}
 	}
 }
@@ -408,9 +408,9 @@ namespace std
 		private long m_data;
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public static unsafe void Destroy(exception_ptr* A_0)
+		public static unsafe void Destroy(exception_ptr* exceptionPtr)
 		{
-			Module1.__ExceptionPtrDestroy(A_0);
+			Module1.__ExceptionPtrDestroy(exceptionPtr);
 		}
 	}
 }
@@ -420,7 +420,7 @@ namespace vc.cppcli.attributes.v
 	[System.AttributeUsage((System.AttributeTargets.Assembly), AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute
 	{
-		public CppInlineNamespaceAttribute(string A_0)
+		public CppInlineNamespaceAttribute(string namespaceName)
 		{
 		}
 	}
@@ -1174,7 +1174,7 @@ namespace vc.cppcli.attributes.ac
 	[System.AttributeUsage((System.AttributeTargets.Assembly), AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute
 	{
-		public CppInlineNamespaceAttribute(string A_0)
+		public CppInlineNamespaceAttribute(string namespaceName)
 		{
 		}
 	}
@@ -1185,7 +1185,7 @@ namespace vc.cppcli.attributes.j
 	[System.AttributeUsage((System.AttributeTargets.Assembly), AllowMultiple = true)]
 	internal class CppInlineNamespaceAttribute : System.Attribute
 	{
-		public CppInlineNamespaceAttribute(string A_0)
+		public CppInlineNamespaceAttribute(string namespaceName)
 		{
 		}
 	}
