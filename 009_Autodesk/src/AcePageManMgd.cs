@@ -68,15 +68,15 @@ namespace Autodesk
 					// finalizer call releases nothing twice.
 					if (m_pAepxProjData != null)
 					{
-						AceProjectData* e = m_pAepxProjData;
+						AceProjectData* data = m_pAepxProjData;
 
-						if (e != null)
+						if (data != null)
 						{
-							Module1.ClearProjectData(e);
+							Module1.ClearProjectData(data);
 
 							// The native object is torn down by ClearProjectData first and only then freed; the
 							// second argument is the size passed to the sized delete.
-							Module1.delete(e, (System.UIntPtr)128);
+							Module1.delete(data, (System.UIntPtr)128);
 						}
 
 						m_pAepxProjData = null;
@@ -146,11 +146,11 @@ namespace Autodesk
 				{
 					if (m_pAepxFiler != null)
 					{
-						AceProjectData* n = projData.GetNativeObjectPtr();
+						AceProjectData* nativeData = projData.GetNativeObjectPtr();
 
-						if (n != null)
+						if (nativeData != null)
 						{
-							Module1.WriteProjectData(m_pAepxFiler, n);
+							Module1.WriteProjectData(m_pAepxFiler, nativeData);
 
 							// Holds this wrapper alive across the native call so the finalizer
 							// cannot free m_pAepxFiler while WriteProjectData is still using it.
@@ -171,11 +171,11 @@ namespace Autodesk
 				{
 					if (m_pAepxFiler != null)
 					{
-						AceProjectData* n = projData.GetNativeObjectPtr();
+						AceProjectData* nativeData = projData.GetNativeObjectPtr();
 
-						if (n != null)
+						if (nativeData != null)
 						{
-							Module1.ReadProjectData(m_pAepxFiler, n);
+							Module1.ReadProjectData(m_pAepxFiler, nativeData);
 
 							System.GC.KeepAlive(this);
 
@@ -342,21 +342,21 @@ namespace msclr
 
 			private void OnDispose()
 			{
-				System.IDisposable id;
+				System.IDisposable disposable;
 
-				System.Object o = null;
+				System.Object item = null;
 
-				System.Collections.Generic.LinkedList<System.Object>.Enumerator e = this._clean_up_list.GetEnumerator();
+				System.Collections.Generic.LinkedList<System.Object>.Enumerator enumerator = this._clean_up_list.GetEnumerator();
 
-				while (e.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					o = e.Current;
+					item = enumerator.Current;
 
-					id = o as System.IDisposable;
+					disposable = item as System.IDisposable;
 
-					if (id != null)
+					if (disposable != null)
 					{
-						id.Dispose();
+						disposable.Dispose();
 					}
 				}
 			}
@@ -620,11 +620,11 @@ namespace Autodesk
 				{
 					bool e;
 
-					System.Boolean h = Module1.checkClientQueueStatus();
+					System.Boolean queued = Module1.checkClientQueueStatus();
 
 					System.GC.KeepAlive(this);
 
-					e = h;
+					e = queued;
 
 					return e;
 				}
@@ -638,86 +638,86 @@ namespace Autodesk
 
 				public System.Boolean CheckLocalRefreshAvailable()
 				{
-					bool e;
+					bool available;
 
-					System.Object h = null;
+					System.Object updateModeValue = null;
 
-					int n, p;
+					int refreshAllowed, updateMode;
 
 					// A document count of zero short-circuits to true, so a local refresh is
 					// reported as available without reading AEEMXDATAUPDATEMODE at all.
-					bool r = Module1.checkZeroDocState();
+					bool noDocuments = Module1.checkZeroDocState();
 
-					if (r)
+					if (noDocuments)
 					{
 						System.GC.KeepAlive(this);
 
-						e = r;
+						available = noDocuments;
 					}
 					else
 					{
 						// TryGetSystemVariable yields null when the variable is not defined; that
 						// case reports no refresh rather than throwing.
-						h = Autodesk.AutoCAD.ApplicationServices.Core.Application.TryGetSystemVariable("AEEMXDATAUPDATEMODE");
+						updateModeValue = Autodesk.AutoCAD.ApplicationServices.Core.Application.TryGetSystemVariable("AEEMXDATAUPDATEMODE");
 
-						if (h == null)
+						if (updateModeValue == null)
 						{
 							System.GC.KeepAlive(this);
 
-							e = false;
+							available = false;
 						}
 						else
 						{
-							p = 0;
+							updateMode = 0;
 
 							// The value is parsed from its string form so both integer and
 							// string-typed variable values are accepted; a non-numeric value
 							// reports false.
-							bool s = System.Int32.TryParse(h.ToString(), out p);
+							bool parsed = System.Int32.TryParse(updateModeValue.ToString(), out updateMode);
 
-							if (s)
+							if (parsed)
 							{
 								System.GC.KeepAlive(this);
 
 								// Only modes 0 and 2 allow a local refresh; any other integer,
 								// including 1 or negative values, reports false.
-								switch (p)
+								switch (updateMode)
 								{
 									case 0:
 									case 2:
 									{
-										n = 1;
+										refreshAllowed = 1;
 									}
 									break;
 
 									default:
 									{
-										n = 0;
+										refreshAllowed = 0;
 									}
 									break;
 								}
 
-								e = (n != 0);
+								available = (refreshAllowed != 0);
 							}
 							else
 							{
-								e = false;
+								available = false;
 							}
 						}
 					}
 
-					return e;
+					return available;
 				}
 
 				public System.Boolean CheckZeroDocState()
 				{
 					bool e;
 
-					System.Boolean h = Module1.checkZeroDocState();
+					System.Boolean noDocuments = Module1.checkZeroDocState();
 
 					System.GC.KeepAlive(this);
 
-					e = h;
+					e = noDocuments;
 
 					return e;
 				}
@@ -728,16 +728,16 @@ namespace Autodesk
 				/// </summary>
 				public System.Boolean CheckCanBeginSync()
 				{
-					bool b = Module1.checkQuiescentState();
+					bool quiescent = Module1.checkQuiescentState();
 
-					if (!b)
+					if (!quiescent)
 					{
 						// The flag is only ever set here and cleared in OnBeginQuiescentState, so
 						// repeated failed checks still lead to a single deferred sync.
 						this.m_syncWaitingOnQuiescentState = true;
 					}
 
-					bool e = b;
+					bool e = quiescent;
 
 					return e;
 				}
@@ -748,7 +748,7 @@ namespace Autodesk
 				/// </summary>
 				public unsafe void OnBeginQuiescentState()
 				{
-					Autodesk.Mechatronics.CommonCtrls.BrowserWFHost g = null;
+					Autodesk.Mechatronics.CommonCtrls.BrowserWFHost browserHost = null;
 
 					if (m_syncWaitingOnQuiescentState)
 					{
@@ -756,13 +756,13 @@ namespace Autodesk
 						// cannot start a second sync.
 						m_syncWaitingOnQuiescentState = false;
 
-						g = (Autodesk.Mechatronics.CommonCtrls.BrowserWFHost)Module1.GetPaletteControl(m_pWFPalette);
+						browserHost = (Autodesk.Mechatronics.CommonCtrls.BrowserWFHost)Module1.GetPaletteControl(m_pWFPalette);
 
 						// The palette host can be absent, in which case the pending sync is
 						// dropped, since the flag is already cleared.
-						if (g != null)
+						if (browserHost != null)
 						{
-							g.Browser.BeginSyncNow();
+							browserHost.Browser.BeginSyncNow();
 						}
 					}
 
@@ -775,15 +775,15 @@ namespace Autodesk
 				/// </summary>
 				public unsafe void OnSaveComplete(System.Boolean isFileInCurProject)
 				{
-					Autodesk.Mechatronics.CommonCtrls.BrowserWFHost k = null;
+					Autodesk.Mechatronics.CommonCtrls.BrowserWFHost browserHost = null;
 
 					if (isFileInCurProject)
 					{
-						k = (Autodesk.Mechatronics.CommonCtrls.BrowserWFHost)Module1.GetPaletteControl(m_pWFPalette);
+						browserHost = (Autodesk.Mechatronics.CommonCtrls.BrowserWFHost)Module1.GetPaletteControl(m_pWFPalette);
 
-						if (k != null)
+						if (browserHost != null)
 						{
-							k.Browser.OnQSave();
+							browserHost.Browser.OnQSave();
 						}
 					}
 
