@@ -89,9 +89,7 @@ namespace Autodesk
 				/// </summary>
 				internal unsafe AceProjectData* GetNativeObjectPtr()
 				{
-					AceProjectData* e = m_pAepxProjData;
-
-					return e;
+					return m_pAepxProjData;
 				}
 
 				protected virtual void Dispose(System.Boolean disposing)
@@ -286,9 +284,7 @@ namespace msclr
 			/// </summary>
 			public unsafe NativeUnicodeString(char** _to_object, System.String _from_object)
 			{
-				System.IntPtr ip = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(_from_object);
-
-				this._ip = ip;
+				this._ip = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(_from_object);
 
 				*((long*)_to_object) = (long)_ip.ToPointer();
 
@@ -444,20 +440,16 @@ namespace Autodesk
 
 				public ComponentEventArgsWrapper(Autodesk.Mechatronics.CommonCtrls.ComponentEventArgs e)
 				{
-					System.UIntPtr localId = e.LocalId;
-					this._localId = localId;
+					this._localId = e.LocalId;
 
-					System.UIntPtr peerId = e.PeerId;
-					this._peerId = peerId;
+					this._peerId = e.PeerId;
 				}
 
 				public System.UIntPtr LocalId
 				{
 					get
 					{
-						System.UIntPtr x = this._localId;
-
-						return x;
+						return this._localId;
 					}
 				}
 
@@ -465,9 +457,7 @@ namespace Autodesk
 				{
 					get
 					{
-						System.UIntPtr x = this._peerId;
-
-						return x;
+						return this._peerId;
 					}
 				}
 			}
@@ -506,9 +496,7 @@ namespace Autodesk
 				{
 					get
 					{
-						System.String value = this._tag;
-
-						return value;
+						return this._tag;
 					}
 				}
 
@@ -516,9 +504,7 @@ namespace Autodesk
 				{
 					get
 					{
-						System.String value = this._installation;
-
-						return value;
+						return this._installation;
 					}
 				}
 
@@ -526,9 +512,7 @@ namespace Autodesk
 				{
 					get
 					{
-						System.String value = this._location;
-
-						return value;
+						return this._location;
 					}
 				}
 
@@ -536,9 +520,7 @@ namespace Autodesk
 				{
 					get
 					{
-						int value = this._surftype;
-
-						return value;
+						return this._surftype;
 					}
 				}
 			}
@@ -604,9 +586,7 @@ namespace Autodesk
 						m_pInstance = new Autodesk.Electrical.Project.NavManager();
 					}
 
-					Autodesk.Electrical.Project.NavManager e = m_pInstance;
-
-					return e;
+					return m_pInstance;
 				}
 
 				public void RegisterEMXCompUpdate()
@@ -618,15 +598,11 @@ namespace Autodesk
 
 				public System.Boolean CheckClientQueueStatus()
 				{
-					bool e;
-
 					System.Boolean queued = Module1.checkClientQueueStatus();
 
 					System.GC.KeepAlive(this);
 
-					e = queued;
-
-					return e;
+					return queued;
 				}
 
 				public void UnregisterEMXCompUpdate()
@@ -711,15 +687,11 @@ namespace Autodesk
 
 				public System.Boolean CheckZeroDocState()
 				{
-					bool e;
-
 					System.Boolean noDocuments = Module1.checkZeroDocState();
 
 					System.GC.KeepAlive(this);
 
-					e = noDocuments;
-
-					return e;
+					return noDocuments;
 				}
 
 				/// <summary>
@@ -737,9 +709,7 @@ namespace Autodesk
 						this.m_syncWaitingOnQuiescentState = true;
 					}
 
-					bool e = quiescent;
-
-					return e;
+					return quiescent;
 				}
 
 				/// <summary>
