@@ -659,8 +659,8 @@ namespace Autodesk
 								// including 1 or negative values, reports false.
 								switch (updateMode)
 								{
-									case 0:
-									case 2:
+									case (int)Autodesk.Mechatronics.EMXElectrical.Common.ASYNCCMDMode.ForegroundMode:
+									case (int)Autodesk.Mechatronics.EMXElectrical.Common.ASYNCCMDMode.Debug_BackgroundWithConsole:
 									{
 										refreshAllowed = 1;
 									}
