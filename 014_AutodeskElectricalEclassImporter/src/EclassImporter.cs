@@ -29,7 +29,7 @@ namespace Autodesk.Electrical.Eclass.Importer
     {
         private const string _tempFolderPath = @"Autodesk\ECLASS Importer";
 
-        private static readonly string[] _dbCatalogs;
+        private static readonly string[] _databaseFiles;
         /// <summary>
         /// Filled lazily on the first import and never cleared, so later imports reuse the names
         /// read from the first catalog store.
@@ -43,7 +43,7 @@ namespace Autodesk.Electrical.Eclass.Importer
             FootprintDbFile = Path.Combine(catalogFolder, "footprint_lookup.mdb");
             // Both database paths are checked by ValidateTargetDirectories and CheckIfDBAccessible
             // in this order, catalog first then footprint.
-            _dbCatalogs = new[] { CatalogDbFile, Path.Combine(catalogFolder, "footprint_lookup.mdb") };
+            _databaseFiles = new[] { CatalogDbFile, Path.Combine(catalogFolder, "footprint_lookup.mdb") };
         }
 
         public static string CatalogDbFile { get; }
@@ -93,13 +93,13 @@ namespace Autodesk.Electrical.Eclass.Importer
         /// </summary>
         public static void ValidateTargetDirectories()
         {
-            foreach (var dbCatalog in _dbCatalogs)
+            foreach (var databaseFile in _databaseFiles)
             {
-                if (!File.Exists(dbCatalog))
+                if (!File.Exists(databaseFile))
                 {
-                    Logger.Error($"Default catalog could not be located. {dbCatalog}");
+                    Logger.Error($"Default catalog could not be located. {databaseFile}");
 
-                    throw new FileNotFoundException(Resources.CATALOG_DB_NOT_FOUND_ERROR, dbCatalog);
+                    throw new FileNotFoundException(Resources.CATALOG_DB_NOT_FOUND_ERROR, databaseFile);
                 }
             }
 
@@ -114,24 +114,24 @@ namespace Autodesk.Electrical.Eclass.Importer
         public static bool CheckIfDBAccessible(out string dbPath)
         {
             dbPath = null;
-            foreach (var dbCatalog in _dbCatalogs)
+            foreach (var databaseFile in _databaseFiles)
             {
                 // A file with the same name and an .ldb extension next to the database is treated
                 // as a lock held by another process. For example, "default_cat.mdb" is locked
                 // while "default_cat.ldb" exists.
-                var accessible = !File.Exists(Path.Combine(Path.GetDirectoryName(dbCatalog) ?? throw new NullReferenceException(),
-                    Path.GetFileNameWithoutExtension(dbCatalog) + ".ldb"));
+                var accessible = !File.Exists(Path.Combine(Path.GetDirectoryName(databaseFile) ?? throw new NullReferenceException(),
+                    Path.GetFileNameWithoutExtension(databaseFile) + ".ldb"));
                 if (accessible)
                 {
-                    Logger.Info($"Database available: {dbCatalog}");
+                    Logger.Info($"Database available: {databaseFile}");
                 }
                 else
                 {
-                    Logger.Error($"Database locked by other process: {dbCatalog}");
+                    Logger.Error($"Database locked by other process: {databaseFile}");
                 }
                 if (!accessible)
                 {
-                    dbPath = dbCatalog;
+                    dbPath = databaseFile;
                     return false;
                 }
             }
@@ -149,7 +149,7 @@ namespace Autodesk.Electrical.Eclass.Importer
         {
             try
             {
-                int categorizableClassesCount = 0;
+                int componentsCount = 0;
                 int footprintsCount = 0;
                 int partsCount = 0;
                 var filePath = args.File.FilePath;
@@ -180,9 +180,9 @@ namespace Autodesk.Electrical.Eclass.Importer
                 }
 
                 Logger.Info($"Parsing XML file {filePath}.");
-                var bMEcatProducts = BMEcatParser.Parse(filePath);
+                var products = BMEcatParser.Parse(filePath);
 
-                if (bMEcatProducts == null || !bMEcatProducts.Any())
+                if (products == null || !products.Any())
                 {
                     throw new InvalidOperationException(string.Format(Resources.VALIDATION_REPORT_NO_COMPONENTS_ERROR_FORMAT, filePath));
                 }
@@ -193,14 +193,14 @@ namespace Autodesk.Electrical.Eclass.Importer
                     return new ImportResult(false, 0, 0, 0);
                 }
 
-                Logger.Info($"Beginning import of {bMEcatProducts.Count()} products from {filePath}.");
+                Logger.Info($"Beginning import of {products.Count()} products from {filePath}.");
 
-                var totalProducts = bMEcatProducts.Count();
+                var totalProducts = products.Count();
                 Logger.Info($"Collecting valid products for batch import from {filePath}.");
                 var importObjects = new List<ImportObject>();
                 var processedCount = 0;
 
-                foreach (var product in bMEcatProducts)
+                foreach (var product in products)
                 {
                     processedCount++;
                     // Cancellation is polled only every 100 products to keep the loop cheap, so up
@@ -270,7 +270,7 @@ namespace Autodesk.Electrical.Eclass.Importer
                 Logger.Info($"Catalog batch import completed successfully for {importObjects.Count} products.");
                 // Counts every collected object, including those the grouped import filtered out
                 // for lacking a property set for their table.
-                categorizableClassesCount = importObjects.Count;
+                componentsCount = importObjects.Count;
 
                 Logger.Info($"Starting footprint and parts processing for {importObjects.Count} products.");
 
@@ -346,7 +346,7 @@ namespace Autodesk.Electrical.Eclass.Importer
                     args.ProgressReport.Invoke();
                 }
 
-                return new ImportResult(true, categorizableClassesCount, footprintsCount, partsCount);
+                return new ImportResult(true, componentsCount, footprintsCount, partsCount);
             }
             catch (EclassImportException ex)
             {

@@ -33,11 +33,11 @@ namespace Autodesk.Electrical.Eclass.Importer.Constants
             // With no '#' the index is -1 and Substring throws, so the input must contain at least
             // one '#'.
             var lastIndex = eclassIRDI.LastIndexOf('#');
-            var mapping = eclassIRDI.Substring(0, lastIndex);
+            var unitIrdi = eclassIRDI.Substring(0, lastIndex);
 
             // An unknown unit gives null rather than an exception, so callers must handle a
             // missing unit.
-            if (!UnitMappings.TryGetValue(mapping, out var unit)) return null;
+            if (!UnitMappings.TryGetValue(unitIrdi, out var unit)) return null;
 
             return unit;
         }

@@ -341,16 +341,16 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.DbEntities
                     // Check if existing catalog detected
                     try
                     {
-                        string supplierId = Manufacturer ?? string.Empty;
+                        string manufacturer = Manufacturer ?? string.Empty;
                         // Null means the category maps no ASSEMBLYCODE column; it is still sent as
                         // "" in the lookup key, but the warning text then omits the assembly code.
                         string assemblyCode = properties.Any(p => string.Equals(p.Value.ColumnName, "ASSEMBLYCODE", StringComparison.OrdinalIgnoreCase)) ? (AssemblyCode ?? string.Empty) : null;
-                        if (!string.IsNullOrWhiteSpace(catalog) && !string.IsNullOrWhiteSpace(supplierId))
+                        if (!string.IsNullOrWhiteSpace(catalog) && !string.IsNullOrWhiteSpace(manufacturer))
                         {
                             var id = new CatalogItemID
                             {
                                 CatalogNumber = catalog,
-                                Manufacturer = supplierId,
+                                Manufacturer = manufacturer,
                                 AssemblyCode = assemblyCode ?? ""
                             };
                             var dt = DatabaseHelper.GetCatalogStore(EclassImporter.CatalogDbFile).getCatalogEntries(category.CategoryName, new[] { id });
@@ -359,8 +359,8 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.DbEntities
                             if (dt != null && dt.Rows.Count > 0)
                             {
                                 string keyDisplay = assemblyCode == null || string.IsNullOrWhiteSpace(assemblyCode)
-                                    ? $"CATALOG='{catalog}', MANUFACTURER='{supplierId}'"
-                                    : $"CATALOG='{catalog}', MANUFACTURER='{supplierId}', ASSEMBLYCODE='{assemblyCode}'";
+                                    ? $"CATALOG='{catalog}', MANUFACTURER='{manufacturer}'"
+                                    : $"CATALOG='{catalog}', MANUFACTURER='{manufacturer}', ASSEMBLYCODE='{assemblyCode}'";
                                 warnings.AppendLine(string.Format(Localizable.Properties.Resources.VALIDATION_REPORT_DUPLICATE_KEY_UPDATE_WARNING_FORMAT, keyDisplay));
                                 Logger.Warning($"Existing catalog entry detected for key ({keyDisplay}). Import will update the existing data.");
                                 // Not marking as invalid, import logic will update existing record

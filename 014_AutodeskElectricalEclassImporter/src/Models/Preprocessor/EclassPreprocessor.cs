@@ -974,9 +974,9 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.Preprocessor
         {
             try
             {
-                string acadPath = GetAccoreconsoleExePath();
+                string accoreconsolePath = GetAccoreconsoleExePath();
 
-                if (string.IsNullOrEmpty(acadPath))
+                if (string.IsNullOrEmpty(accoreconsolePath))
                 {
                     Logger.Error("accoreconsole.exe not found");
                     return false;
@@ -986,12 +986,12 @@ namespace Autodesk.Electrical.Eclass.Importer.Models.Preprocessor
                 string arguments = $"/s \"{scriptPath}\"";
 
 
-                Logger.Info($"Running command: \"{acadPath}\" {arguments}");
+                Logger.Info($"Running command: \"{accoreconsolePath}\" {arguments}");
 
                 // Execute AutoCAD with the script file
                 ProcessStartInfo startInfo = new ProcessStartInfo
                 {
-                    FileName = acadPath,
+                    FileName = accoreconsolePath,
                     Arguments = arguments,
                     UseShellExecute = false,
                     RedirectStandardOutput = false,

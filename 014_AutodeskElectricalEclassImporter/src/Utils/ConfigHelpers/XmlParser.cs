@@ -48,10 +48,10 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.ConfigHelpers
                     string.Format(Resources.ATTRIBUTE_EMPTY_ERROR_FORMAT, attributeName.LocalName, GetlineNumber(element)));
             }
 
-            bool hasCommaComma = raw.Contains(',');
+            bool hasComma = raw.Contains(',');
             bool hasPipe = raw.Contains('|');
 
-            if (hasCommaComma && hasPipe)
+            if (hasComma && hasPipe)
             {
                 throw new EclassImportException(ImportStages.ResourceLoading, ImportErrorCode.ConfigMissingOrCorrupted,
                     string.Format(Resources.ITEM_CODES_MIXED_SEPARATORS_ERROR, GetlineNumber(element)));

@@ -31,10 +31,10 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.Creators
             try
             {
                 var categories = new Dictionary<Type, EclassMappableAttribute>();
-                var appType = Assembly.GetExecutingAssembly().GetTypes()
+                var entityTypes = Assembly.GetExecutingAssembly().GetTypes()
                     .Where(p => typeof(ACADeCatalogEntity).IsAssignableFrom(p) && !p.IsAbstract);
 
-                foreach (var type in appType)
+                foreach (var type in entityTypes)
                 {
                     // Inherited attributes count, so a subclass without its own attribute takes
                     // its base class's category.

@@ -103,23 +103,23 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.Creators
             }
         }
 
-        private static void ApplyConvertors(IEnumerable<BMEcatProduct> elements)
+        private static void ApplyConvertors(IEnumerable<BMEcatProduct> products)
         {
-            foreach (var element in elements)
+            foreach (var product in products)
             {
                 // Groups with no matching category, or categories without converters, leave
                 // features unchanged.
-                XmlCategory categoryConfig = EclassMappings.GetCategoryFromGroupID(element.FeatureSystem.FeatureGroupID, element.FeatureSystem.FeatureSystemName);
-                if (element.FeatureSystem.FeatureGroups != null && categoryConfig != null && categoryConfig.Converters.Any())
+                XmlCategory categoryConfig = EclassMappings.GetCategoryFromGroupID(product.FeatureSystem.FeatureGroupID, product.FeatureSystem.FeatureSystemName);
+                if (product.FeatureSystem.FeatureGroups != null && categoryConfig != null && categoryConfig.Converters.Any())
                 {
-                    foreach (EclassFeature feature in element.FeatureSystem.GetAllFeatures())
+                    foreach (EclassFeature feature in product.FeatureSystem.GetAllFeatures())
                     {
                         // When several converters list the same item code, the first in
                         // configuration order wins.
                         var c = categoryConfig.Converters.FirstOrDefault(m => m.ItemCodes.Contains(feature.ItemCode));
                         if (c != null)
                         {
-                            feature.ApplyConverter(c.Converter, element);
+                            feature.ApplyConverter(c.Converter, product);
                         }
                     }
                 }

@@ -71,11 +71,11 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.Helpers
         internal static string GetPathToCatalogsFolder()
         {
             string autocadFolder = Registry.GetValue(FileConstants.CatalogsPathKey, "RoamingUserMyDocsAcadeFolder", null) as string;
-            string localString = Registry.GetValue(FileConstants.LocaleKey, "LastLaunchedLanguage", null) as string;
-            if (string.IsNullOrWhiteSpace(localString))
+            string locale = Registry.GetValue(FileConstants.LocaleKey, "LastLaunchedLanguage", null) as string;
+            if (string.IsNullOrWhiteSpace(locale))
             {
                 // If no locale is recorded in the registry, this falls back to en-US and logs it.
-                localString = "en-US"; // fallback (in case someone run my add-in without AutoCAD launching first)
+                locale = "en-US"; // fallback (in case someone run my add-in without AutoCAD launching first)
                 Logger.Error("Can't find locale key in registry.");
             }
             // A registry value pointing to a folder that no longer exists is treated like a
@@ -86,7 +86,7 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.Helpers
                 Logger.Error("Can't find AutoCAD document folder key in registry.");
             }
 
-            return Path.Combine(Path.Combine(autocadFolder, "AeData", localString), "Catalogs");
+            return Path.Combine(Path.Combine(autocadFolder, "AeData", locale), "Catalogs");
         }
 
         /// <summary>
