@@ -289,7 +289,7 @@ namespace Autodesk.Electrical.Eclass.Importer
                     footprintsCount = importObjects
                         .Where(obj => !string.IsNullOrEmpty(obj.FootprintPath) &&
                                      !string.IsNullOrEmpty(obj.FootprintPath_mm) &&
-                                     obj.Entity.TryGetPropertySet(obj.Entity.TableName, out var existingProps))
+                                     obj.Entity.TryGetPropertySet(obj.Entity.TableName, out _))
                         .ToList().Count;
 
                     Logger.Info($"Footprint batch operations completed successfully for {footprintsCount} products.");
@@ -513,7 +513,7 @@ namespace Autodesk.Electrical.Eclass.Importer
             // Objects without a property set for their own table are dropped here without any log
             // entry.
             var groupedByTable = importObjects
-                .Where(obj => obj.Entity.TryGetPropertySet(obj.Entity.TableName, out var existingProps))
+                .Where(obj => obj.Entity.TryGetPropertySet(obj.Entity.TableName, out _))
                 .GroupBy(obj => obj.Entity.TableName);
 
             foreach (var tableGroup in groupedByTable)
@@ -554,7 +554,7 @@ namespace Autodesk.Electrical.Eclass.Importer
             var groupedByManufacturer = importObjects
                 .Where(obj => !string.IsNullOrEmpty(obj.FootprintPath) &&
                              !string.IsNullOrEmpty(obj.FootprintPath_mm) &&
-                             obj.Entity.TryGetPropertySet(obj.Entity.TableName, out var existingProps))
+                             obj.Entity.TryGetPropertySet(obj.Entity.TableName, out _))
                 .GroupBy(obj => obj.Entity.Manufacturer.ToUpper());
 
             foreach (var manufacturerGroup in groupedByManufacturer)

@@ -94,8 +94,7 @@ namespace Autodesk.Electrical.Eclass.Importer.Utils.Creators
         {
             try
             {
-                var itemcode = irdi.Split('#')[1].Substring(3);
-                return itemcode;
+                return irdi.Split('#')[1].Substring(3);
             }
             catch (Exception)
             {
