@@ -207,7 +207,7 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
         /// </summary>
         private static string GetPathToCatalogsFolder()
         {
-            string catalogsFolderPath = Registry.GetValue(
+            string documentsFolderPath = Registry.GetValue(
                                           FileConstants.CatalogsPathKey,
                                           "RoamingUserMyDocsAcadeFolder", null) as string;
 
@@ -221,16 +221,16 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
 
             // An unset registry value, or one that points to a folder that does not exist, falls
             // back to the Documents subfolder.
-            if (string.IsNullOrWhiteSpace(catalogsFolderPath) || !Directory.Exists(catalogsFolderPath))
+            if (string.IsNullOrWhiteSpace(documentsFolderPath) || !Directory.Exists(documentsFolderPath))
             {
-                catalogsFolderPath = Path.Combine(
+                documentsFolderPath = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
                     FileConstants.AeDocumentsFolderName);
             }
 
             // Resulting layout: <base>\AeData\<locale>\Catalogs, for example
             // <Documents>\<AeDocumentsFolderName>\AeData\en-US\Catalogs.
-            return Path.Combine(Path.Combine(catalogsFolderPath, "AeData", locale), "Catalogs");
+            return Path.Combine(Path.Combine(documentsFolderPath, "AeData", locale), "Catalogs");
         }
 
         /// <summary>
@@ -420,27 +420,27 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
         /// </summary>
         private bool ValidatePathToPanelsFolder()
         {
-            //get sharedFolderPath object
-            object sharedFolderPathObj = Registry.GetValue(FileConstants.PanelsPathKey, "SharedSymbol", null);
+            //get sharedSymbolValue object
+            object sharedSymbolValue = Registry.GetValue(FileConstants.PanelsPathKey, "SharedSymbol", null);
 
             // The "SharedSymbol" value may be stored as a DWORD or as the strings "0"/"1". Any
             // other type or text leaves this null.
-            int? sharedFolderPathInt = null;
+            int? sharedSymbol = null;
 
             // Handle RegistryValueKind.DWord directly
-            if (sharedFolderPathObj is int dwordValue)
+            if (sharedSymbolValue is int dwordValue)
             {
-                sharedFolderPathInt = dwordValue;
+                sharedSymbol = dwordValue;
             }
-            else if (sharedFolderPathObj is string strValue && (strValue == "0" || strValue == "1"))
+            else if (sharedSymbolValue is string strValue && (strValue == "0" || strValue == "1"))
             {
-                sharedFolderPathInt = int.Parse(strValue);
+                sharedSymbol = int.Parse(strValue);
             }
 
             // Only an explicit 0 selects PublicAeFolder. Null, 1 or any other number selects
             // PublicAeLibsFolder.
             string? footprintsPath = Registry.GetValue(FileConstants.PanelsPathKey,
-                                                       sharedFolderPathInt == 0 ? "PublicAeFolder" : "PublicAeLibsFolder",
+                                                       sharedSymbol == 0 ? "PublicAeFolder" : "PublicAeLibsFolder",
                                                        null) as string;
 
             if (string.IsNullOrWhiteSpace(footprintsPath) || !Directory.Exists(footprintsPath))
