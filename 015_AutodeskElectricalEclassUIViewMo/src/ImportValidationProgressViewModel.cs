@@ -506,7 +506,7 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
             catch (EclassImportException ex)
             {
                 var userMessage = ex.GetUserMessage();
-                DialogProvider.ShowErrorMessage(userMessage.Item2, userMessage.Item1);
+                DialogProvider.ShowErrorMessage(userMessage.Message, userMessage.Caption);
                 return false;
             }
             catch (Exception ex)
@@ -784,8 +784,8 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
                 // Write error to validation report if it's still open
                 try
                 {
-                    _reportWriter?.WriteText($"{userMessage.Item1}: {userMessage.Item2}");
-                    if (!string.IsNullOrWhiteSpace(ex.Message) && !string.Equals(ex.Message, userMessage.Item2, StringComparison.Ordinal))
+                    _reportWriter?.WriteText($"{userMessage.Caption}: {userMessage.Message}");
+                    if (!string.IsNullOrWhiteSpace(ex.Message) && !string.Equals(ex.Message, userMessage.Message, StringComparison.Ordinal))
                     {
                         _reportWriter?.WriteText(string.Format(Resources.REPORT_DETAILS_FORMAT, ex.Message));
                     }
@@ -793,9 +793,9 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
                 }
                 catch { }
                 
-                // The arguments are in the order (Item1, Item2), the reverse of the call in
+                // The arguments are in the order (Caption, Message), the reverse of the call in
                 // ValidateTargetDirectories.
-                DialogProvider.ShowErrorMessage(userMessage.Item1, userMessage.Item2);
+                DialogProvider.ShowErrorMessage(userMessage.Caption, userMessage.Message);
                 // Other exception types are not caught here. They reach the outer handler in
                 // ValidateData, which marks the stage completed.
                 return false;

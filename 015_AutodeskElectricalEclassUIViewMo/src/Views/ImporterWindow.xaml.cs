@@ -62,7 +62,7 @@ namespace Autodesk.Electrical.Eclass.UI.Views
             {
                 // StartImport gives a failed transaction to its caller instead of its report.
                 var userMessage = ex.GetUserMessage();
-                DialogProvider.ShowErrorMessage(userMessage.Item2, userMessage.Item1);
+                DialogProvider.ShowErrorMessage(userMessage.Message, userMessage.Caption);
                 return;
             }
             DialogProvider.ShowMessage(GetImportSummary(results, reportPath), Title, MessageBoxButton.OK, MessageBoxImage.Information);
