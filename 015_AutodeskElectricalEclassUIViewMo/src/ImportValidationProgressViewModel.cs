@@ -891,7 +891,7 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
                     }
                 };
 
-                // Step 1: Validate AutoCAD installation (5% progress)
+                // Step 1: Validate AutoCAD installation (2% progress)
                 ValidationStatus = Resources.VALIDATION_STATUS_VALIDATING_AUTOCAD;
                 Progress = 2;
                 // The delays give the status text time to show. They throw
