@@ -21,9 +21,9 @@ namespace Autodesk.Electrical.Eclass.Utility
         {
             AssemblyName assemblyName = new(args.Name);
             string loadPath = string.Empty;
-            string? assemblyFullPath = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)) ?? string.Empty) ?? string.Empty;
+            string? probingFolder = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)) ?? string.Empty) ?? string.Empty;
             string? assemblySimpleName = assemblyName.Name ?? string.Empty;
-            loadPath = Path.Combine(assemblyFullPath, assemblySimpleName + BinaryExtension);
+            loadPath = Path.Combine(probingFolder, assemblySimpleName + BinaryExtension);
             // Inventor interop is loaded from the Inventor install's public assemblies folder
             // instead, whether or not that file exists.
             if (EclassImporter.IsInventorInstalled && assemblySimpleName.Equals(InventorInteropDLLName))
@@ -40,7 +40,7 @@ namespace Autodesk.Electrical.Eclass.Utility
                 if(assemblySimpleName.Equals(RealDWGDLLName))
                 {
                     string? path = Environment.GetEnvironmentVariable("Path");
-                    Environment.SetEnvironmentVariable("Path", assemblyFullPath + ";" + path);
+                    Environment.SetEnvironmentVariable("Path", probingFolder + ";" + path);
                 }
                 return Assembly.LoadFrom(loadPath);
             }
