@@ -273,12 +273,12 @@ namespace Autodesk.Electrical.Eclass.ValidationRealDWG
         /// Returns a set holding at most one element: the first tag in the list that matches this
         /// definition's Tag exactly. It is empty when nothing matches.
         /// </summary>
-        private static HashSet<string> CheckAttributes(AttributeDefinition attriRef, IEnumerable<string> tags)
+        private static HashSet<string> CheckAttributes(AttributeDefinition definition, IEnumerable<string> tags)
         {
             var foundTags = new HashSet<string>();
             foreach (var tag in tags)
             {
-                if (attriRef.Tag.Equals(tag))
+                if (definition.Tag.Equals(tag))
                 {
                     foundTags.Add(tag);
                     break;
@@ -321,10 +321,10 @@ namespace Autodesk.Electrical.Eclass.ValidationRealDWG
             // Limits Extmax only, not the width: 120 imperial units or 3048 metric units, which is
             // 10 feet in inches and in millimetres. Extmin is not checked, so a drawing that
             // extends into negative coordinates is limited only on its positive side.
-            var tolerance = isMetric ? 3048: 120;
+            var maxExtent = isMetric ? 3048: 120;
             var extMax = db.Extmax;
 
-            if (extMax.X > tolerance || extMax.Y > tolerance)
+            if (extMax.X > maxExtent || extMax.Y > maxExtent)
             {
                 errors = string.Format(Localizable.Properties.Resources.VALIDATION_REPORT_DWG_ERRORS_BLOCK_EXTENSION_FORMAT,
                     Path.GetFileName(filePath));
