@@ -9,7 +9,7 @@ internal partial class Module1
     /// below can appear in the result. Any other bit in the input is dropped rather than passed
     /// through, and an input with none of these flags gives zero.
     /// </summary>
-    internal static unsafe AceDsOccurrence.Type hlt(Autodesk.Electrical.Data.OccType mgdOccType)
+    internal static unsafe AceDsOccurrence.Type ToNativeOccType(Autodesk.Electrical.Data.OccType mgdOccType)
     {
         // The result starts at zero so that each matching managed flag adds its own native bit.
         // The order of the tests does not change the outcome.
@@ -82,7 +82,7 @@ internal partial class Module1
     /// assignment operator, so calls can be chained. A_0 is not changed by this code.
     /// </summary>
     [SpecialName]
-    internal static unsafe std.afd* hmi(std.afd* h, std.afd* A_0)
+    internal static unsafe std.afd* Assign(std.afd* h, std.afd* A_0)
     {
         gby((std.ci*)h, (std.ci*)A_0);
         return h;
@@ -92,13 +92,13 @@ internal partial class Module1
     /// This is a reinterpreting cast, not a conversion or copy. The returned pointer aliases _Tuple
     /// and is valid only as long as _Tuple is.
     /// </summary>
-    internal static unsafe AceDsCompareOperator* hns(std.afa* _Tuple)
+    internal static unsafe AceDsCompareOperator* GetCompareOperator(std.afa* _Tuple)
     {
         AceDsCompareOperator* result = (AceDsCompareOperator*)_Tuple;
         return result;
     }
 
-    internal static unsafe std.afe* hnv(aai* h, std.afe* i)
+    internal static unsafe std.afe* InitMapIterator(aai* h, std.afe* i)
     {
         // The container handle is reinterpreted to read its _Ptr field. The same pattern repeats
         // in each begin-style helper below, each with its own matching pair of types.
@@ -108,7 +108,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afg* hnx(aaq* h, std.afg* i)
+    internal static unsafe std.afg* InitMapIterator(aaq* h, std.afg* i)
     {
         std.ajx* j = (std.ajx*)h;
         std.ajw* value = j->_Ptr;
@@ -116,7 +116,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afh* hnz(aaj* h, std.afh* i)
+    internal static unsafe std.afh* InitMapIterator(aaj* h, std.afh* i)
     {
         std.akh* j = (std.akh*)h;
         std.akg* value = j->_Ptr;
@@ -124,7 +124,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afi* hob(aak* h, std.afi* i)
+    internal static unsafe std.afi* InitMapIterator(aak* h, std.afi* i)
     {
         std.ajz* j = (std.ajz*)h;
         std.ajy* value = j->_Ptr;
@@ -132,7 +132,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afj* hod(aal* h, std.afj* i)
+    internal static unsafe std.afj* InitMapIterator(aal* h, std.afj* i)
     {
         std.akb* j = (std.akb*)h;
         std.aka* value = j->_Ptr;
@@ -140,7 +140,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afk* hof(aam* h, std.afk* i)
+    internal static unsafe std.afk* InitMapIterator(aam* h, std.afk* i)
     {
         std.akd* j = (std.akd*)h;
         std.akc* value = j->_Ptr;
@@ -148,7 +148,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afl* hoh(aan* h, std.afl* i)
+    internal static unsafe std.afl* InitMapIterator(aan* h, std.afl* i)
     {
         std.akf* j = (std.akf*)h;
         std.ake* value = j->_Ptr;
@@ -156,7 +156,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afm* hoj(aao* h, std.afm* i)
+    internal static unsafe std.afm* InitMapIterator(aao* h, std.afm* i)
     {
         std.akj* j = (std.akj*)h;
         std.aki* value = j->_Ptr;
@@ -164,7 +164,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afn* hol(aap* h, std.afn* i)
+    internal static unsafe std.afn* InitMapIterator(aap* h, std.afn* i)
     {
         std.akl* j = (std.akl*)h;
         std.akk* value = j->_Ptr;
@@ -172,7 +172,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afo* hon(aau* h, std.afo* i)
+    internal static unsafe std.afo* InitMapIterator(aau* h, std.afo* i)
     {
         std.akn* j = (std.akn*)h;
         std.akm* value = j->_Ptr;
@@ -180,7 +180,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afp* hop(aav* h, std.afp* i)
+    internal static unsafe std.afp* InitMapIterator(aav* h, std.afp* i)
     {
         std.akp* j = (std.akp*)h;
         std.ako* value = j->_Ptr;
@@ -188,7 +188,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afq* hor(aar* h, std.afq* i)
+    internal static unsafe std.afq* InitMapIterator(aar* h, std.afq* i)
     {
         std.akr* j = (std.akr*)h;
         std.akq* value = j->_Ptr;
@@ -196,7 +196,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afr* hot(aas* h, std.afr* i)
+    internal static unsafe std.afr* InitMapIterator(aas* h, std.afr* i)
     {
         std.akt* j = (std.akt*)h;
         std.aks* value = j->_Ptr;
@@ -204,7 +204,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.aff* hov(aat* h, std.aff* i)
+    internal static unsafe std.aff* InitMapIterator(aat* h, std.aff* i)
     {
         std.ajt* j = (std.ajt*)h;
         std.ajs* value = j->_Ptr;
@@ -212,7 +212,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afs* hox(aaw* h, std.afs* i)
+    internal static unsafe std.afs* InitMapIterator(aaw* h, std.afs* i)
     {
         std.akv* j = (std.akv*)h;
         std.aku* value = j->_Ptr;
@@ -220,7 +220,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.aft* hoz(aax* h, std.aft* i)
+    internal static unsafe std.aft* InitMapIterator(aax* h, std.aft* i)
     {
         std.akx* j = (std.akx*)h;
         std.akw* value = j->_Ptr;
@@ -228,7 +228,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.agg* hpb(aay* h, std.agg* i)
+    internal static unsafe std.agg* InitMapIterator(aay* h, std.agg* i)
     {
         std.akz* j = (std.akz*)h;
         std.aky* value = j->_Ptr;
@@ -236,7 +236,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afu* hpd(aaz* h, std.afu* i)
+    internal static unsafe std.afu* InitMapIterator(aaz* h, std.afu* i)
     {
         std.alb* j = (std.alb*)h;
         std.ala* value = j->_Ptr;
@@ -244,7 +244,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afv* hpf(aba* h, std.afv* i)
+    internal static unsafe std.afv* InitMapIterator(aba* h, std.afv* i)
     {
         std.ald* j = (std.ald*)h;
         std.alc* value = j->_Ptr;
@@ -252,7 +252,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afw* hph(abb* h, std.afw* i)
+    internal static unsafe std.afw* InitMapIterator(abb* h, std.afw* i)
     {
         std.alf* j = (std.alf*)h;
         std.ale* value = j->_Ptr;
@@ -260,7 +260,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afx* hpj(abc* h, std.afx* i)
+    internal static unsafe std.afx* InitMapIterator(abc* h, std.afx* i)
     {
         std.alh* j = (std.alh*)h;
         std.alg* value = j->_Ptr;
@@ -268,7 +268,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afy* hpl(abd* h, std.afy* i)
+    internal static unsafe std.afy* InitMapIterator(abd* h, std.afy* i)
     {
         std.alj* j = (std.alj*)h;
         std.ali* value = j->_Ptr;
@@ -276,7 +276,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.afz* hpn(abe* h, std.afz* i)
+    internal static unsafe std.afz* InitMapIterator(abe* h, std.afz* i)
     {
         std.all* j = (std.all*)h;
         std.alk* value = j->_Ptr;
@@ -284,7 +284,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.aga* hpp(abf* h, std.aga* i)
+    internal static unsafe std.aga* InitMapIterator(abf* h, std.aga* i)
     {
         std.aln* j = (std.aln*)h;
         std.alm* value = j->_Ptr;
@@ -292,7 +292,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.agb* hpr(abg* h, std.agb* i)
+    internal static unsafe std.agb* InitMapIterator(abg* h, std.agb* i)
     {
         std.alp* j = (std.alp*)h;
         std.alo* value = j->_Ptr;
@@ -300,7 +300,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.agc* hpt(abh* h, std.agc* i)
+    internal static unsafe std.agc* InitMapIterator(abh* h, std.agc* i)
     {
         std.alr* j = (std.alr*)h;
         std.alq* value = j->_Ptr;
@@ -308,7 +308,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.agd* hpv(abi* h, std.agd* i)
+    internal static unsafe std.agd* InitMapIterator(abi* h, std.agd* i)
     {
         std.alt* j = (std.alt*)h;
         std.als* value = j->_Ptr;
@@ -316,7 +316,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.age* hpx(abj* h, std.age* i)
+    internal static unsafe std.age* InitMapIterator(abj* h, std.age* i)
     {
         std.alv* j = (std.alv*)h;
         std.alu* value = j->_Ptr;
@@ -324,7 +324,7 @@ internal partial class Module1
         return i;
     }
 
-    internal static unsafe std.agf* hpz(abk* h, std.agf* i)
+    internal static unsafe std.agf* InitMapIterator(abk* h, std.agf* i)
     {
         std.alx* j = (std.alx*)h;
         std.alw* value = j->_Ptr;
@@ -337,7 +337,7 @@ internal partial class Module1
     /// 4-byte BOOL.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hqa(std.aff* h, std.aff* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.aff* h, std.aff* _Right)
     {
         // Two iterators are unequal exactly when the 8-byte node addresses at their start differ.
         // No other iterator state is compared, so two iterators from different containers that
@@ -345,7 +345,7 @@ internal partial class Module1
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.aff* hqb(std.aff* h)
+    internal static unsafe std.aff* AdvanceMapIterator(std.aff* h)
     {
         // This advances the iterator in place through hzt and then returns the same pointer, so
         // the caller's iterator itself is moved. Every advance helper below follows this in-place
@@ -358,7 +358,7 @@ internal partial class Module1
     /// No end check is made here. Calling this on an end iterator gives an address past the last
     /// node, so callers should first compare against end with the matching compare helper.
     /// </summary>
-    internal static unsafe std.agh* hqc(std.aff* h)
+    internal static unsafe std.agh* DereferenceMapIterator(std.aff* h)
     {
         // The element is read at a fixed 32-byte offset from the node address held in the
         // iterator's first 8 bytes, so this works only while the node layout keeps its payload at
@@ -368,12 +368,12 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hqd(std.afe* h, std.afe* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afe* h, std.afe* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afe* hqe(std.afe* h)
+    internal static unsafe std.afe* AdvanceMapIterator(std.afe* h)
     {
         hzx((std.aho*)h);
         return h;
@@ -383,460 +383,460 @@ internal partial class Module1
     /// This accessor has the same offset rule as the one above. The returned pointer stays valid
     /// only while the node it points into exists.
     /// </summary>
-    internal static unsafe std.agi* hqf(std.afe* h)
+    internal static unsafe std.agi* DereferenceMapIterator(std.afe* h)
     {
         return (std.agi*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hqg(std.afg* h, std.afg* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afg* h, std.afg* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
     /// <summary>
     /// The iterator is advanced in place and the same pointer is returned. Keep iterators obtained
-    /// from hnx separate from other iterator types, because each step function is tied to its own
-    /// layout.
+    /// from InitMapIterator(aaq*, std.afg*) separate from other iterator types, because each step
+    /// function is tied to its own layout.
     /// </summary>
-    internal static unsafe std.afg* hqh(std.afg* h)
+    internal static unsafe std.afg* AdvanceMapIterator(std.afg* h)
     {
         iab((std.ahq*)h);
         return h;
     }
 
-    internal static unsafe std.agj* hqi(std.afg* h)
+    internal static unsafe std.agj* DereferenceMapIterator(std.afg* h)
     {
         return (std.agj*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hqj(std.afi* h, std.afi* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afi* h, std.afi* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afi* hqk(std.afi* h)
+    internal static unsafe std.afi* AdvanceMapIterator(std.afi* h)
     {
         iaf((std.ahs*)h);
         return h;
     }
 
-    internal static unsafe std.agk* hql(std.afi* h)
+    internal static unsafe std.agk* DereferenceMapIterator(std.afi* h)
     {
         return (std.agk*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hqm(std.afj* h, std.afj* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afj* h, std.afj* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afj* hqn(std.afj* h)
+    internal static unsafe std.afj* AdvanceMapIterator(std.afj* h)
     {
         iaj((std.ahu*)h);
         return h;
     }
 
-    internal static unsafe std.agl* hqo(std.afj* h)
+    internal static unsafe std.agl* DereferenceMapIterator(std.afj* h)
     {
         return (std.agl*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hqp(std.afk* h, std.afk* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afk* h, std.afk* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afk* hqq(std.afk* h)
+    internal static unsafe std.afk* AdvanceMapIterator(std.afk* h)
     {
         ian((std.ahw*)h);
         return h;
     }
 
-    internal static unsafe std.agm* hqr(std.afk* h)
+    internal static unsafe std.agm* DereferenceMapIterator(std.afk* h)
     {
         return (std.agm*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hqs(std.afl* h, std.afl* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afl* h, std.afl* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afl* hqt(std.afl* h)
+    internal static unsafe std.afl* AdvanceMapIterator(std.afl* h)
     {
         iar((std.ahy*)h);
         return h;
     }
 
-    internal static unsafe std.agn* hqu(std.afl* h)
+    internal static unsafe std.agn* DereferenceMapIterator(std.afl* h)
     {
         return (std.agn*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hqv(std.afh* h, std.afh* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afh* h, std.afh* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afh* hqw(std.afh* h)
+    internal static unsafe std.afh* AdvanceMapIterator(std.afh* h)
     {
         iav((std.aia*)h);
         return h;
     }
 
-    internal static unsafe std.ago* hqx(std.afh* h)
+    internal static unsafe std.ago* DereferenceMapIterator(std.afh* h)
     {
         return (std.ago*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hqy(std.afm* h, std.afm* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afm* h, std.afm* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afm* hqz(std.afm* h)
+    internal static unsafe std.afm* AdvanceMapIterator(std.afm* h)
     {
         iaz((std.aic*)h);
         return h;
     }
 
-    internal static unsafe std.agp* hra(std.afm* h)
+    internal static unsafe std.agp* DereferenceMapIterator(std.afm* h)
     {
         return (std.agp*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hrb(std.afn* h, std.afn* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afn* h, std.afn* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afn* hrc(std.afn* h)
+    internal static unsafe std.afn* AdvanceMapIterator(std.afn* h)
     {
         ibd((std.aie*)h);
         return h;
     }
 
-    internal static unsafe std.agq* hrd(std.afn* h)
+    internal static unsafe std.agq* DereferenceMapIterator(std.afn* h)
     {
         return (std.agq*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hre(std.afo* h, std.afo* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afo* h, std.afo* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afo* hrf(std.afo* h)
+    internal static unsafe std.afo* AdvanceMapIterator(std.afo* h)
     {
         ibh((std.aig*)h);
         return h;
     }
 
-    internal static unsafe std.agr* hrg(std.afo* h)
+    internal static unsafe std.agr* DereferenceMapIterator(std.afo* h)
     {
         return (std.agr*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hrh(std.afp* h, std.afp* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afp* h, std.afp* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afp* hri(std.afp* h)
+    internal static unsafe std.afp* AdvanceMapIterator(std.afp* h)
     {
         ibl((std.aii*)h);
         return h;
     }
 
-    internal static unsafe std.ags* hrj(std.afp* h)
+    internal static unsafe std.ags* DereferenceMapIterator(std.afp* h)
     {
         return (std.ags*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hrk(std.afq* h, std.afq* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afq* h, std.afq* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afq* hrl(std.afq* h)
+    internal static unsafe std.afq* AdvanceMapIterator(std.afq* h)
     {
         ibp((std.aik*)h);
         return h;
     }
 
-    internal static unsafe std.agt* hrm(std.afq* h)
+    internal static unsafe std.agt* DereferenceMapIterator(std.afq* h)
     {
         return (std.agt*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hrn(std.afr* h, std.afr* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afr* h, std.afr* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afr* hro(std.afr* h)
+    internal static unsafe std.afr* AdvanceMapIterator(std.afr* h)
     {
         ibt((std.aim*)h);
         return h;
     }
 
-    internal static unsafe std.agu* hrp(std.afr* h)
+    internal static unsafe std.agu* DereferenceMapIterator(std.afr* h)
     {
         return (std.agu*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hrq(std.afs* h, std.afs* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afs* h, std.afs* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afs* hrr(std.afs* h)
+    internal static unsafe std.afs* AdvanceMapIterator(std.afs* h)
     {
         ibx((std.aio*)h);
         return h;
     }
 
-    internal static unsafe std.agv* hrs(std.afs* h)
+    internal static unsafe std.agv* DereferenceMapIterator(std.afs* h)
     {
         return (std.agv*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hrt(std.aft* h, std.aft* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.aft* h, std.aft* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.aft* hru(std.aft* h)
+    internal static unsafe std.aft* AdvanceMapIterator(std.aft* h)
     {
         icb((std.aiq*)h);
         return h;
     }
 
-    internal static unsafe std.agw* hrv(std.aft* h)
+    internal static unsafe std.agw* DereferenceMapIterator(std.aft* h)
     {
         return (std.agw*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hrw(std.agg* h, std.agg* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.agg* h, std.agg* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.agg* hrx(std.agg* h)
+    internal static unsafe std.agg* AdvanceMapIterator(std.agg* h)
     {
         icf((std.ais*)h);
         return h;
     }
 
-    internal static unsafe std.agx* hry(std.agg* h)
+    internal static unsafe std.agx* DereferenceMapIterator(std.agg* h)
     {
         return (std.agx*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hrz(std.afu* h, std.afu* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afu* h, std.afu* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afu* hsa(std.afu* h)
+    internal static unsafe std.afu* AdvanceMapIterator(std.afu* h)
     {
         icj((std.aiu*)h);
         return h;
     }
 
-    internal static unsafe std.agy* hsb(std.afu* h)
+    internal static unsafe std.agy* DereferenceMapIterator(std.afu* h)
     {
         return (std.agy*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hsc(std.afv* h, std.afv* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afv* h, std.afv* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afv* hsd(std.afv* h)
+    internal static unsafe std.afv* AdvanceMapIterator(std.afv* h)
     {
         icn((std.aiw*)h);
         return h;
     }
 
-    internal static unsafe std.agz* hse(std.afv* h)
+    internal static unsafe std.agz* DereferenceMapIterator(std.afv* h)
     {
         return (std.agz*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hsf(std.afw* h, std.afw* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afw* h, std.afw* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afw* hsg(std.afw* h)
+    internal static unsafe std.afw* AdvanceMapIterator(std.afw* h)
     {
         icr((std.aiy*)h);
         return h;
     }
 
-    internal static unsafe std.aha* hsh(std.afw* h)
+    internal static unsafe std.aha* DereferenceMapIterator(std.afw* h)
     {
         return (std.aha*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hsi(std.afx* h, std.afx* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afx* h, std.afx* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afx* hsj(std.afx* h)
+    internal static unsafe std.afx* AdvanceMapIterator(std.afx* h)
     {
         icv((std.aja*)h);
         return h;
     }
 
-    internal static unsafe std.ahb* hsk(std.afx* h)
+    internal static unsafe std.ahb* DereferenceMapIterator(std.afx* h)
     {
         return (std.ahb*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hsl(std.afy* h, std.afy* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afy* h, std.afy* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afy* hsm(std.afy* h)
+    internal static unsafe std.afy* AdvanceMapIterator(std.afy* h)
     {
         icz((std.ajc*)h);
         return h;
     }
 
-    internal static unsafe std.ahc* hsn(std.afy* h)
+    internal static unsafe std.ahc* DereferenceMapIterator(std.afy* h)
     {
         return (std.ahc*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hso(std.afz* h, std.afz* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.afz* h, std.afz* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.afz* hsp(std.afz* h)
+    internal static unsafe std.afz* AdvanceMapIterator(std.afz* h)
     {
         idd((std.aje*)h);
         return h;
     }
 
-    internal static unsafe std.ahd* hsq(std.afz* h)
+    internal static unsafe std.ahd* DereferenceMapIterator(std.afz* h)
     {
         return (std.ahd*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hsr(std.aga* h, std.aga* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.aga* h, std.aga* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.aga* hss(std.aga* h)
+    internal static unsafe std.aga* AdvanceMapIterator(std.aga* h)
     {
         idh((std.ajg*)h);
         return h;
     }
 
-    internal static unsafe std.ahe* hst(std.aga* h)
+    internal static unsafe std.ahe* DereferenceMapIterator(std.aga* h)
     {
         return (std.ahe*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hsu(std.agb* h, std.agb* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.agb* h, std.agb* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.agb* hsv(std.agb* h)
+    internal static unsafe std.agb* AdvanceMapIterator(std.agb* h)
     {
         idl((std.aji*)h);
         return h;
     }
 
-    internal static unsafe std.ahf* hsw(std.agb* h)
+    internal static unsafe std.ahf* DereferenceMapIterator(std.agb* h)
     {
         return (std.ahf*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hsx(std.agc* h, std.agc* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.agc* h, std.agc* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.agc* hsy(std.agc* h)
+    internal static unsafe std.agc* AdvanceMapIterator(std.agc* h)
     {
         idp((std.ajk*)h);
         return h;
     }
 
-    internal static unsafe std.ahg* hsz(std.agc* h)
+    internal static unsafe std.ahg* DereferenceMapIterator(std.agc* h)
     {
         return (std.ahg*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hta(std.agd* h, std.agd* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.agd* h, std.agd* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.agd* htb(std.agd* h)
+    internal static unsafe std.agd* AdvanceMapIterator(std.agd* h)
     {
         idt((std.ajm*)h);
         return h;
     }
 
-    internal static unsafe std.ahh* htc(std.agd* h)
+    internal static unsafe std.ahh* DereferenceMapIterator(std.agd* h)
     {
         return (std.ahh*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool htd(std.age* h, std.age* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.age* h, std.age* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
 
-    internal static unsafe std.age* hte(std.age* h)
+    internal static unsafe std.age* AdvanceMapIterator(std.age* h)
     {
         idx((std.ajo*)h);
         return h;
     }
 
-    internal static unsafe std.ahi* htf(std.age* h)
+    internal static unsafe std.ahi* DereferenceMapIterator(std.age* h)
     {
         return (std.ahi*)(*(long*)h + 32L);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool htg(std.agf* h, std.agf* _Right)
+    internal static unsafe bool MapIteratorsDiffer(std.agf* h, std.agf* _Right)
     {
         return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
     }
@@ -845,7 +845,7 @@ internal partial class Module1
     /// The last advance helper follows the same pattern as the others: it moves h in place through
     /// ieb and returns h.
     /// </summary>
-    internal static unsafe std.agf* hth(std.agf* h)
+    internal static unsafe std.agf* AdvanceMapIterator(std.agf* h)
     {
         ieb((std.ajq*)h);
         return h;
