@@ -186,8 +186,8 @@ internal partial class Module1
 
     /// <summary>
     /// Stores the new pointer before deleting the old one, so the owner never points at a freed log
-    /// while hap runs. Passing the pointer the owner already holds would delete the object that is
-    /// now stored.
+    /// while DeleteErrorLog runs. Passing the pointer the owner already holds would delete the
+    /// object that is now stored.
     /// </summary>
     unsafe internal static void ResetErrorLogOwner(std.aco* owner, AceDsErrorDataLog* _Ptr)
     {
@@ -195,7 +195,7 @@ internal partial class Module1
         *(AceDsErrorDataLog**)owner = _Ptr;
         if (previous != null)
         {
-            hap((std.adf*)owner, previous);
+            DeleteErrorLog((std.adf*)owner, previous);
         }
     }
 
@@ -212,7 +212,7 @@ internal partial class Module1
     {
         if (*(long*)owner != 0L)
         {
-            hap((std.adf*)owner, *(AceDsErrorDataLog**)owner);
+            DeleteErrorLog((std.adf*)owner, *(AceDsErrorDataLog**)owner);
         }
     }
 
@@ -327,8 +327,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Checks for self-assignment first, because geb clears the target before gch copies from
-    /// _Right; without the check a key assigned to itself would copy from its own cleared state.
+    /// Checks for self-assignment first, because ClearKey clears the target before CopyKey copies
+    /// from _Right; without the check a key assigned to itself would copy from its own cleared
+    /// state.
     /// </summary>
     unsafe internal static std.ci* AssignKey(std.ci* target, std.ci* _Right)
     {
@@ -336,8 +337,8 @@ internal partial class Module1
         {
             return target;
         }
-        geb(target);
-        gch(target, _Right);
+        ClearKey(target);
+        CopyKey(target, _Right);
         return target;
     }
 
@@ -453,8 +454,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Checks for self-assignment first, because hch empties the target tree before hbx copies the
-    /// source into it.
+    /// Checks for self-assignment first, because EraseTree empties the target tree before CopyTree
+    /// copies the source into it.
     /// </summary>
     unsafe internal static std.acr* AssignTree(std.acr* target, std.acr* _Right)
     {
@@ -462,8 +463,8 @@ internal partial class Module1
         {
             return target;
         }
-        hch(target);
-        hbx(target, _Right);
+        EraseTree(target);
+        CopyTree(target, _Right);
         return target;
     }
 
@@ -478,7 +479,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Checks for self-assignment first, because gzn clears the target before hci copies into it.
+    /// Checks for self-assignment first, because ClearStringValue clears the target before
+    /// CopyStringValue copies into it.
     /// </summary>
     unsafe internal static std.cv* AssignStringValue(std.cv* target, std.cv* _Right)
     {
@@ -486,8 +488,8 @@ internal partial class Module1
         {
             return target;
         }
-        gzn(target);
-        hci(target, _Right);
+        ClearStringValue(target);
+        CopyStringValue(target, _Right);
         return target;
     }
 
@@ -508,7 +510,7 @@ internal partial class Module1
 
     unsafe internal static void DestroyNode(std.adb* allocator, std.acp* _Ptr)
     {
-        gzl(_Ptr);
+        DestructNode(_Ptr);
     }
 
     unsafe internal static std.acp* PassNodeArgument(std.acp* _Arg)
@@ -600,7 +602,7 @@ internal partial class Module1
     /// </summary>
     unsafe internal static void* DestroyAndFreeNode(std.acp* node, uint flags)
     {
-        gzl(node);
+        DestructNode(node);
         if ((flags & 1U) != 0U)
         {
             delete((void*)node, 8UL);
@@ -720,8 +722,8 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     unsafe internal static bool KeyLess(std.ci* _Left, std.ci* _Right)
     {
-        // Defines the key order for the tree: true only when gzp reports _Left before _Right.
-        return gzp(_Left, _Right) < 0;
+        // Defines the key order for the tree: true only when CompareKeys reports _Left before _Right.
+        return CompareKeys(_Left, _Right) < 0;
     }
 
     unsafe internal static AceDsDrawingID** PassDrawingIdSlot(AceDsDrawingID** _Arg)
@@ -741,7 +743,7 @@ internal partial class Module1
 
     unsafe internal static void DestroyValueNode(std.acz* allocator, std.acq* _Ptr)
     {
-        hfl(_Ptr);
+        DestructValueNode(_Ptr);
     }
 
     unsafe internal static std.acp* ForwardNodeValue(std.acp* _Val)
@@ -789,21 +791,21 @@ internal partial class Module1
     {
         if (_Count > 144115188075855871UL)
         {
-            gdg();
+            ThrowBadArrayNewLength();
         }
-        ulong num = _Count * 128UL;
+        ulong byteCount = _Count * 128UL;
         void* ptr;
-        if (num == 0UL)
+        if (byteCount == 0UL)
         {
             ptr = null;
         }
-        else if (num >= 4096UL)
+        else if (byteCount >= 4096UL)
         {
-            ptr = gct(num);
+            ptr = AllocateLargeBlock(byteCount);
         }
         else
         {
-            ptr = @new(num);
+            ptr = @new(byteCount);
         }
         return (std.acu*)ptr;
     }
@@ -822,21 +824,21 @@ internal partial class Module1
     {
         if (_Count > 461168601842738790UL)
         {
-            gdg();
+            ThrowBadArrayNewLength();
         }
-        ulong num = _Count * 40UL;
+        ulong byteCount = _Count * 40UL;
         void* ptr;
-        if (num == 0UL)
+        if (byteCount == 0UL)
         {
             ptr = null;
         }
-        else if (num >= 4096UL)
+        else if (byteCount >= 4096UL)
         {
-            ptr = gct(num);
+            ptr = AllocateLargeBlock(byteCount);
         }
         else
         {
-            ptr = @new(num);
+            ptr = @new(byteCount);
         }
         return (AceDsDrawingID*)ptr;
     }
@@ -848,38 +850,38 @@ internal partial class Module1
 
     /// <summary>
     /// Same allocation rule with an 8-byte element and a limit of 2305843009213693951. For example,
-    /// 512 nodes is exactly 4096 bytes and takes the gct path.
+    /// 512 nodes is exactly 4096 bytes and takes the AllocateLargeBlock path.
     /// </summary>
     unsafe internal static std.acp* AllocateNodes(std.adb* allocator, ulong _Count)
     {
         if (_Count > 2305843009213693951UL)
         {
-            gdg();
+            ThrowBadArrayNewLength();
         }
-        ulong num = _Count * 8UL;
+        ulong byteCount = _Count * 8UL;
         void* ptr;
-        if (num == 0UL)
+        if (byteCount == 0UL)
         {
             ptr = null;
         }
-        else if (num >= 4096UL)
+        else if (byteCount >= 4096UL)
         {
-            ptr = gct(num);
+            ptr = AllocateLargeBlock(byteCount);
         }
         else
         {
-            ptr = @new(num);
+            ptr = @new(byteCount);
         }
         return (std.acp*)ptr;
     }
 
     /// <summary>
-    /// Same pattern for a 96-byte value node: hfl destroys it, and only flags bit 0 frees the
-    /// memory.
+    /// Same pattern for a 96-byte value node: DestructValueNode destroys it, and only flags bit 0
+    /// frees the memory.
     /// </summary>
     unsafe internal static void* DestroyAndFreeValueNode(std.acq* node, uint flags)
     {
-        hfl(node);
+        DestructValueNode(node);
         if ((flags & 1U) != 0U)
         {
             delete((void*)node, 96UL);
@@ -930,7 +932,7 @@ internal partial class Module1
     {
         if (_Count > 144115188075855871UL)
         {
-            gdg();
+            ThrowBadArrayNewLength();
         }
         return _Count * 128UL;
     }
@@ -942,7 +944,7 @@ internal partial class Module1
     {
         if (_Count > 461168601842738790UL)
         {
-            gdg();
+            ThrowBadArrayNewLength();
         }
         return _Count * 40UL;
     }
@@ -954,7 +956,7 @@ internal partial class Module1
     {
         if (_Count > 2305843009213693951UL)
         {
-            gdg();
+            ThrowBadArrayNewLength();
         }
         return _Count * 8UL;
     }
