@@ -327,12 +327,12 @@ internal partial class Module1 {
     }
 
     internal static unsafe string ConvertToString(std.ci* _from_obj) {
-        string result = fwa(_from_obj);
+        string result = ToManagedString(_from_obj);
         return result;
     }
 
     internal static unsafe IAceDataStoreServices* acemgdDataStoreServices() {
-        IAceDataStoreServices* result = (IAceDataStoreServices*)fwg();
+        IAceDataStoreServices* result = (IAceDataStoreServices*)GetDataStoreServices();
         return result;
     }
 
