@@ -64,8 +64,7 @@ internal partial class Module1
             type |= AceDsOccurrence.Type.L;
         }
 
-        AceDsOccurrence.Type result = type;
-        return result;
+        return type;
     }
 
     /// <summary>
@@ -94,8 +93,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe AceDsCompareOperator* GetCompareOperator(std.afa* _Tuple)
     {
-        AceDsCompareOperator* result = (AceDsCompareOperator*)_Tuple;
-        return result;
+        return (AceDsCompareOperator*)_Tuple;
     }
 
     internal static unsafe std.afe* InitMapIterator(aai* h, std.afe* i)

@@ -322,18 +322,15 @@ internal partial class Module1 {
         }
         // A count of zero yields an empty string; the source pointer is read for exactly that many
         // characters.
-        string result = new string(_src, 0, (int)_count);
-        return result;
+        return new string(_src, 0, (int)_count);
     }
 
     internal static unsafe string ConvertToString(std.ci* _from_obj) {
-        string result = ToManagedString(_from_obj);
-        return result;
+        return ToManagedString(_from_obj);
     }
 
     internal static unsafe IAceDataStoreServices* acemgdDataStoreServices() {
-        IAceDataStoreServices* result = (IAceDataStoreServices*)GetDataStoreServices();
-        return result;
+        return (IAceDataStoreServices*)GetDataStoreServices();
     }
 
     /// <summary>
@@ -361,8 +358,7 @@ internal partial class Module1 {
     /// factory instance.
     /// </summary>
     internal static unsafe AceDsDbStoreMode GetDbStoreMode(AceDataStoreServices* h) {
-        AceDsDbStoreMode result = hlt(Autodesk.Electrical.Database.CatalogStoreFactory.Instance.DbMode);
-        return result;
+        return hlt(Autodesk.Electrical.Database.CatalogStoreFactory.Instance.DbMode);
     }
 
     /// <summary>
@@ -383,8 +379,7 @@ internal partial class Module1 {
     /// Returns the stored pointer without transferring ownership; the holder still owns it.
     /// </summary>
     internal static unsafe AceDataStoreServices* GetServices(std.cm* h) {
-        AceDataStoreServices* result = *(AceDataStoreServices**)h;
-        return result;
+        return *(AceDataStoreServices**)h;
     }
 
     /// <summary>
@@ -392,16 +387,13 @@ internal partial class Module1 {
     /// is cleared, so a later FreeBuffer on the same holder frees nothing it no longer owns.
     /// </summary>
     internal static unsafe sbyte* ReleaseBuffer(msclr.interop.details.cl* h) {
-        sbyte* result;
         sbyte* ptr = *(sbyte**)h;
         *(long*)h = 0L;
-        result = ptr;
-        return result;
+        return ptr;
     }
 
     internal static unsafe sbyte* GetBuffer(msclr.interop.details.cl* h) {
-        sbyte* result = *(sbyte**)h;
-        return result;
+        return *(sbyte**)h;
     }
 
     /// <summary>
@@ -490,13 +482,11 @@ internal partial class Module1 {
     }
 
     internal static unsafe Autodesk.Electrical.Database.IQueryBuilder* Forward(Autodesk.Electrical.Database.IQueryBuilder* _Arg) {
-        Autodesk.Electrical.Database.IQueryBuilder* result = _Arg;
-        return result;
+        return _Arg;
     }
 
     internal static unsafe std.de* Forward(std.de* _Arg) {
-        std.de* result = _Arg;
-        return result;
+        return _Arg;
     }
 
     /// <summary>
@@ -504,8 +494,7 @@ internal partial class Module1 {
     /// but nothing is stored from it.
     /// </summary>
     internal static unsafe std.df* InitWithDeleter(std.df* h, std._One_then_variadic_args_t tag, std.de* _Val1, AceDsQueryBuilder** _ValRest) {
-        AceDsQueryBuilder** ptr = _ValRest;
-        *(long*)h = *(long*)ptr;
+        *(long*)h = *(long*)_ValRest;
         return h;
     }
 
@@ -519,16 +508,13 @@ internal partial class Module1 {
     /// returned instance, and the source slot is left unchanged.
     /// </summary>
     internal static unsafe AceDataStoreServices* Exchange(AceDataStoreServices** _Val, AceDataStoreServices** _New_val) {
-        AceDataStoreServices* result;
         AceDataStoreServices* ptr = *_Val;
         *(long*)_Val = *(long*)_New_val;
-        result = ptr;
-        return result;
+        return ptr;
     }
 
     internal static unsafe std.de* GetDeleter(std.dq* h) {
-        std.de* result = (std.de*)h;
-        return result;
+        return (std.de*)h;
     }
 
     /// <summary>
@@ -536,27 +522,21 @@ internal partial class Module1 {
     /// null, so the holder no longer deletes it.
     /// </summary>
     internal static unsafe AceDsQueryBuilder* ReleaseQueryBuilder(std.co* h) {
-        AceDsQueryBuilder* result;
         AceDsQueryBuilder* ptr = *(AceDsQueryBuilder**)h;
-        void* ptr2 = null;
-        *(void**)h = ptr2;
-        result = ptr;
-        return result;
+        *(void**)h = null;
+        return ptr;
     }
 
     internal static unsafe std.de* GetDeleter(std.co* h) {
-        std.de* result = (std.de*)h;
-        return result;
+        return (std.de*)h;
     }
 
     internal static unsafe std.dr* GetPair(std.df* h) {
-        std.dr* result = (std.dr*)h;
-        return result;
+        return (std.dr*)h;
     }
 
     internal static unsafe std.ds* GetPair(std.dd* h) {
-        std.ds* result = (std.ds*)h;
-        return result;
+        return (std.ds*)h;
     }
 
     /// <summary>
@@ -566,18 +546,15 @@ internal partial class Module1 {
     }
 
     internal static unsafe std.db* GetFirst(std.cv* h) {
-        std.db* result = (std.db*)h;
-        return result;
+        return (std.db*)h;
     }
 
     internal static unsafe std.db* GetFirstConst(std.cv* h) {
-        std.db* result = (std.db*)h;
-        return result;
+        return (std.db*)h;
     }
 
     internal static unsafe std.dk* GetSecond(std.cv* h) {
-        std.dk* result = (std.dk*)h;
-        return result;
+        return (std.dk*)h;
     }
 
     /// <summary>
@@ -598,14 +575,12 @@ internal partial class Module1 {
     /// the two may be used to delete it.
     /// </summary>
     internal static unsafe std.dq* InitWithValue(std.dq* h, std._Zero_then_variadic_args_t tag, AceDsQueryBuilder** _ValRest) {
-        AceDsQueryBuilder** ptr = _ValRest;
-        *(long*)h = *(long*)ptr;
+        *(long*)h = *(long*)_ValRest;
         return h;
     }
 
     internal static unsafe AceDsQueryBuilder** Forward(AceDsQueryBuilder** _Arg) {
-        AceDsQueryBuilder** result = _Arg;
-        return result;
+        return _Arg;
     }
 
     /// <summary>
@@ -613,11 +588,9 @@ internal partial class Module1 {
     /// as a 64-bit word.
     /// </summary>
     internal static unsafe std.da* Exchange(std.da** _Val, std.da** _New_val) {
-        std.da* result;
         std.da* ptr = *_Val;
         *(long*)_Val = *(long*)_New_val;
-        result = ptr;
-        return result;
+        return ptr;
     }
 
     /// <summary>
@@ -625,20 +598,16 @@ internal partial class Module1 {
     /// type check; passing a slot that holds null clears the field.
     /// </summary>
     internal static unsafe AceDsQueryBuilder* Exchange(AceDsQueryBuilder** _Val, void** _New_val) {
-        AceDsQueryBuilder* result;
         AceDsQueryBuilder* ptr = *_Val;
         *(long*)_Val = *(long*)_New_val;
-        result = ptr;
-        return result;
+        return ptr;
     }
 
     internal static unsafe std.db* ForwardDb(std.db* _Val) {
-        std.db* result = _Val;
-        return result;
+        return _Val;
     }
 
     internal static unsafe std.db* MoveDb(std.db* _Val) {
-        std.db* result = _Val;
-        return result;
+        return _Val;
     }
 }
