@@ -340,7 +340,7 @@ internal partial class Module1
         // Two iterators are unequal exactly when the 8-byte node addresses at their start differ.
         // No other iterator state is compared, so two iterators from different containers that
         // hold the same address compare equal.
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.aff* AdvanceMapIterator(std.aff* h)
@@ -368,7 +368,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afe* h, std.afe* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afe* AdvanceMapIterator(std.afe* h)
@@ -389,7 +389,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afg* h, std.afg* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     /// <summary>
@@ -411,7 +411,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afi* h, std.afi* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afi* AdvanceMapIterator(std.afi* h)
@@ -428,7 +428,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afj* h, std.afj* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afj* AdvanceMapIterator(std.afj* h)
@@ -445,7 +445,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afk* h, std.afk* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afk* AdvanceMapIterator(std.afk* h)
@@ -462,7 +462,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afl* h, std.afl* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afl* AdvanceMapIterator(std.afl* h)
@@ -479,7 +479,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afh* h, std.afh* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afh* AdvanceMapIterator(std.afh* h)
@@ -496,7 +496,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afm* h, std.afm* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afm* AdvanceMapIterator(std.afm* h)
@@ -513,7 +513,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afn* h, std.afn* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afn* AdvanceMapIterator(std.afn* h)
@@ -530,7 +530,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afo* h, std.afo* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afo* AdvanceMapIterator(std.afo* h)
@@ -547,7 +547,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afp* h, std.afp* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afp* AdvanceMapIterator(std.afp* h)
@@ -564,7 +564,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afq* h, std.afq* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afq* AdvanceMapIterator(std.afq* h)
@@ -581,7 +581,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afr* h, std.afr* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afr* AdvanceMapIterator(std.afr* h)
@@ -598,7 +598,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afs* h, std.afs* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afs* AdvanceMapIterator(std.afs* h)
@@ -615,7 +615,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.aft* h, std.aft* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.aft* AdvanceMapIterator(std.aft* h)
@@ -632,7 +632,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.agg* h, std.agg* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.agg* AdvanceMapIterator(std.agg* h)
@@ -649,7 +649,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afu* h, std.afu* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afu* AdvanceMapIterator(std.afu* h)
@@ -666,7 +666,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afv* h, std.afv* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afv* AdvanceMapIterator(std.afv* h)
@@ -683,7 +683,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afw* h, std.afw* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afw* AdvanceMapIterator(std.afw* h)
@@ -700,7 +700,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afx* h, std.afx* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afx* AdvanceMapIterator(std.afx* h)
@@ -717,7 +717,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afy* h, std.afy* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afy* AdvanceMapIterator(std.afy* h)
@@ -734,7 +734,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.afz* h, std.afz* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.afz* AdvanceMapIterator(std.afz* h)
@@ -751,7 +751,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.aga* h, std.aga* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.aga* AdvanceMapIterator(std.aga* h)
@@ -768,7 +768,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.agb* h, std.agb* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.agb* AdvanceMapIterator(std.agb* h)
@@ -785,7 +785,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.agc* h, std.agc* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.agc* AdvanceMapIterator(std.agc* h)
@@ -802,7 +802,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.agd* h, std.agd* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.agd* AdvanceMapIterator(std.agd* h)
@@ -819,7 +819,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.age* h, std.age* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     internal static unsafe std.age* AdvanceMapIterator(std.age* h)
@@ -836,7 +836,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool MapIteratorsDiffer(std.agf* h, std.agf* _Right)
     {
-        return *(long*)h != *(long*)_Right ? ((byte)1 != 0) : ((byte)0 != 0);
+        return *(long*)h != *(long*)_Right;
     }
 
     /// <summary>
