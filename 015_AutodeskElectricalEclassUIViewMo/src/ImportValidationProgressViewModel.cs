@@ -793,9 +793,7 @@ namespace Autodesk.Electrical.Eclass.UI.ViewModels
                 }
                 catch { }
                 
-                // The arguments are in the order (Caption, Message), the reverse of the call in
-                // ValidateTargetDirectories.
-                DialogProvider.ShowErrorMessage(userMessage.Caption, userMessage.Message);
+                DialogProvider.ShowErrorMessage(userMessage.Message, userMessage.Caption);
                 // Other exception types are not caught here. They reach the outer handler in
                 // ValidateData, which marks the stage completed.
                 return false;
