@@ -119,8 +119,7 @@ namespace Autodesk.Electrical
                     int code = 0;
                     int.TryParse(secondSplit[0], out code);
 
-                    LispListItem item = new LispListItem(code, secondSplit[1]);
-                    res.Add(item);
+                    res.Add(new LispListItem(code, secondSplit[1]));
                 }
             }
 

@@ -63,8 +63,7 @@ namespace Autodesk.Electrical
             int x = parentPos.X + (parentSize.Width - this.Width)/2;
             int y = parentPos.Y + (parentSize.Height - this.Height)/2;
 
-            System.Drawing.Point cpyColPos = new System.Drawing.Point(x, y);
-            this.Location = cpyColPos;
+            this.Location = new System.Drawing.Point(x, y);
         }
 
         /// <summary>

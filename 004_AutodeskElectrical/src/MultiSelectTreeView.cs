@@ -300,7 +300,6 @@ namespace Autodesk.Electrical
                 return;
             }
 
-            TreeNode node = (TreeNode)m_coll[0];
             // Colors go back to the tree's own BackColor and ForeColor, not to any color a node
             // had before it was selected.
             Color col1 = BackColor;

@@ -100,7 +100,6 @@ namespace Autodesk.Electrical
             // upper-cases. A name whose keyword does not match runs off the array into the catch.
             string[] fullNameParts = fullname.Split('_');
             int j = 0;
-            int size = fullNameParts.Length;
             try
             {
                 switch (namingType)
