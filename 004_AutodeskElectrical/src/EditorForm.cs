@@ -104,7 +104,7 @@ namespace Autodesk.Electrical
 		/// </summary>
 		private String getNewName(String name)
 		{
-			int num = 1;
+			int copyNumber = 1;
 
 			if (tableNameExist(name))
 			{
@@ -113,16 +113,16 @@ namespace Autodesk.Electrical
 
 			String tempName = name;
 
-			while (tableNameExist(name) && num <= 5)
+			while (tableNameExist(name) && copyNumber <= 5)
 			{
-				if (num == 5)
+				if (copyNumber == 5)
 				{
 					name = null;
 					break;
 				}
 
 				name = tempName.Replace(AeDBEditor.RM.GetString("IDS_COPY"),
-					AeDBEditor.RM.GetString("IDS_COPY") + "(" + num++ + ")");
+					AeDBEditor.RM.GetString("IDS_COPY") + "(" + copyNumber++ + ")");
 			}
 			return name;
 		}
@@ -594,13 +594,13 @@ namespace Autodesk.Electrical
 		{
 			String[] result = new String[colNames.Length - 1];
 			result[0] = DBNull.Value.ToString();
-			int num = 1;
+			int nextIndex = 1;
 			for (int i = 0; i < colNames.Length; i++)
 			{
 				if (!colNames[i].Equals("ID", StringComparison.CurrentCultureIgnoreCase)
 					&& !colNames[i].Equals("TYPE", StringComparison.CurrentCultureIgnoreCase))
 				{
-					result[num++] = colNames[i];
+					result[nextIndex++] = colNames[i];
 				}
 			}
 			return result;
@@ -848,7 +848,7 @@ namespace Autodesk.Electrical
 		{
 			string colName, newColName;
 			String tableName = ((NavigatorDGVUserControl)sender).TableName, columnType;
-			bool exit = false, b = false;
+			bool exit = false, copied = false;
 			DataGridView dataGridView = ((NavigatorDGVUserControl)sender).DGV;
 			DataGridViewSelectedColumnCollection cols = e.SelectedColumns;
 			DataTable table = dataset.Tables[tableName];
@@ -872,8 +872,8 @@ namespace Autodesk.Electrical
 
 				newColdlg.ResetVar();
 				newColdlg.setDialogText(colName);
-				b = false;
-				while (!b)
+				copied = false;
+				while (!copied)
 				{
 					if (newColdlg.ShowDialog(this) == DialogResult.OK)
 					{
@@ -914,7 +914,7 @@ namespace Autodesk.Electrical
 							}
 							dataGridView.Show();
 							dataGridView.CurrentCell = dataGridView.Rows[0].Cells[dataGridView.Columns.Count - 1];
-							b = true;
+							copied = true;
 						}
 						else
 						{

@@ -302,13 +302,13 @@ namespace Autodesk.Electrical
 
             // Colors go back to the tree's own BackColor and ForeColor, not to any color a node
             // had before it was selected.
-            Color col1 = BackColor;
-            Color col2 = ForeColor;
+            Color backColor = BackColor;
+            Color foreColor = ForeColor;
 
-            foreach (TreeNode node2 in m_coll)
+            foreach (TreeNode node in m_coll)
             {
-                node2.BackColor = col1;
-                node2.ForeColor = col2;
+                node.BackColor = backColor;
+                node.ForeColor = foreColor;
             }
         }
 

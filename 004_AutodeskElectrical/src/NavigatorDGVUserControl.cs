@@ -238,11 +238,11 @@ public class NavigatorDGVUserControl : UserControl
         // Overflow is the width the columns need beyond what the grid shows. Example: 1200 - 800 =
         // 400. With a 17-pixel vertical bar, Maximum becomes 417, SmallChange 20 and LargeChange
         // 41.
-        int num = dGVAllWidth - width;
-        if (num > 0)
+        int overflowWidth = dGVAllWidth - width;
+        if (overflowWidth > 0)
         {
             hScrollBar.Minimum = 0;
-            hScrollBar.Maximum = num;
+            hScrollBar.Maximum = overflowWidth;
             VScrollBar vScrollbarDGV = GetVScrollbarDGV();
             if (vScrollbarDGV != null && vScrollbarDGV.Visible)
             {
@@ -343,22 +343,22 @@ public class NavigatorDGVUserControl : UserControl
         if (!dataGridView.ReadOnly)
         {
             string text = Clipboard.GetText();
-            string[] array = text.Split(clipboardDelimiter, StringSplitOptions.None);
+            string[] clipboardParts = text.Split(clipboardDelimiter, StringSplitOptions.None);
             dataGridView.CurrentCell = dataGridView.Rows[0].Cells[0];
             // Only the text between the first and second "::" is pasted, one record per line.
-            if (array.Length > 1 && array[1] != null && !array[1].Equals(""))
+            if (clipboardParts.Length > 1 && clipboardParts[1] != null && !clipboardParts[1].Equals(""))
             {
-                string[] array2 = array[1].Split('\n');
-                int num = array2.Length;
+                string[] records = clipboardParts[1].Split('\n');
+                int recordCount = records.Length;
                 int i = 0;
                 // NewRowIndex is read again after each AddNew because the placeholder row moves
                 // down once a record is added. The old index then points at the record just added.
                 int newRowIndex = dataGridView.NewRowIndex;
-                for (; i < num; i++)
+                for (; i < recordCount; i++)
                 {
                     m_bindingSource.AddNew();
                     dataGridView.CurrentCell = dataGridView.Rows[newRowIndex].Cells[0];
-                    pasteString(array2[i], dataGridView.CurrentRow);
+                    pasteString(records[i], dataGridView.CurrentRow);
                     newRowIndex = dataGridView.NewRowIndex;
                 }
                 modified = true;
@@ -366,42 +366,42 @@ public class NavigatorDGVUserControl : UserControl
         }
     }
 
-    private void pasteString(string rs, DataGridViewRow row)
+    private void pasteString(string rowText, DataGridViewRow row)
     {
         // Trailing tabs and a trailing CR from Windows line endings are stripped before
         // splitting into fields.
-        rs = rs.TrimEnd('\t');
-        rs = rs.Trim('\r');
-        string[] array = rs.Split('\t');
-        int num = array.Length;
+        rowText = rowText.TrimEnd('\t');
+        rowText = rowText.Trim('\r');
+        string[] fields = rowText.Split('\t');
+        int fieldCount = fields.Length;
         int count = row.Cells.Count;
-        int num2 = 0;
+        int cellIndex = 0;
         // With no more fields than cells, empty fields and unfilled trailing cells get DBNull.
         // With more fields, extra fields are dropped and empty ones stay as empty strings.
-        if (num <= count)
+        if (fieldCount <= count)
         {
-            string[] array2 = array;
-            foreach (string text in array2)
+            string[] array2 = fields;
+            foreach (string field in array2)
             {
-                if (text != null && !text.Equals(""))
+                if (field != null && !field.Equals(""))
                 {
-                    row.Cells[num2].Value = text;
+                    row.Cells[cellIndex].Value = field;
                 }
                 else
                 {
-                    row.Cells[num2].Value = DBNull.Value;
+                    row.Cells[cellIndex].Value = DBNull.Value;
                 }
-                num2++;
+                cellIndex++;
             }
-            for (; num2 < count; num2++)
+            for (; cellIndex < count; cellIndex++)
             {
-                row.Cells[num2].Value = DBNull.Value;
+                row.Cells[cellIndex].Value = DBNull.Value;
             }
             return;
         }
         foreach (DataGridViewCell cell in row.Cells)
         {
-            cell.Value = array[num2++];
+            cell.Value = fields[cellIndex++];
         }
     }
 
@@ -476,20 +476,20 @@ public class NavigatorDGVUserControl : UserControl
     {
         DataGridViewColumn dataGridViewColumn = dataGridView.SelectedColumns[0];
         TextBox textBox = new TextBox();
-        int num = 0;
-        int num2 = ((DataGridViewBand)dataGridViewColumn).Index;
+        int headerLeft = 0;
+        int columnIndex = ((DataGridViewBand)dataGridViewColumn).Index;
         // The editor's left edge is the sum of earlier column widths plus the row header width,
         // minus the scroll offset. Example: 100 + 80 + 40 - 50 = 170.
-        for (int i = 0; i < num2; i++)
+        for (int i = 0; i < columnIndex; i++)
         {
-            num += dataGridView.Columns[i].Width;
+            headerLeft += dataGridView.Columns[i].Width;
         }
-        num += dataGridView.RowHeadersWidth;
+        headerLeft += dataGridView.RowHeadersWidth;
         textBox.Multiline = true;
         ((Control)textBox).Size = dataGridViewColumn.HeaderCell.Size;
-        int num3 = num - dataGridView.HorizontalScrollingOffset;
+        int x = headerLeft - dataGridView.HorizontalScrollingOffset;
         int num4 = 0;
-        ((Control)textBox).Location = new Point(num3, num4);
+        ((Control)textBox).Location = new Point(x, num4);
         ((Control)textBox).Text = dataGridViewColumn.HeaderText;
         textBox.SelectAll();
         // The box is added to this control, not to the grid, so it overlays the header at y 0.
@@ -513,12 +513,12 @@ public class NavigatorDGVUserControl : UserControl
     {
         TextBox trigger = (TextBox)sender;
         // Old name, new name and index are captured before the box is disposed.
-        string text = (string)dataGridView.SelectedColumns[0].HeaderText.Clone();
+        string oldName = (string)dataGridView.SelectedColumns[0].HeaderText.Clone();
         string newName = (string)((Control)trigger).Text.Clone();
         int index = ((DataGridViewBand)dataGridView.SelectedColumns[0]).Index;
         ((Control)trigger).Visible = false;
         ((Component)trigger).Dispose();
-        ColumnRenameEventArgs columnRenameEventArgs = new ColumnRenameEventArgs(index, text, newName);
+        ColumnRenameEventArgs columnRenameEventArgs = new ColumnRenameEventArgs(index, oldName, newName);
         this.AfterEditColumnName?.Invoke(this, columnRenameEventArgs);
         // The host can cancel through the event args, and then the header keeps its old text.
         if (!columnRenameEventArgs.Cancel)
@@ -569,9 +569,9 @@ public class NavigatorDGVUserControl : UserControl
     private bool IsCurrentTableCopied()
     {
         string text = Clipboard.GetText();
-        string[] array = text.Split(clipboardDelimiter, StringSplitOptions.None);
+        string[] clipboardParts = text.Split(clipboardDelimiter, StringSplitOptions.None);
         // Text without "::" is compared whole against the table name, ignoring case.
-        if (array[0] != null && array[0].Equals(tableName, StringComparison.CurrentCultureIgnoreCase))
+        if (clipboardParts[0] != null && clipboardParts[0].Equals(tableName, StringComparison.CurrentCultureIgnoreCase))
         {
             return true;
         }
