@@ -571,7 +571,7 @@ namespace Autodesk.Electrical
 			if (e.Column.Name.Equals("CODE", StringComparison.CurrentCultureIgnoreCase)
 				&& e.Column.GetType() != typeof(DataGridViewComboBoxColumn))
 			{
-				string tableName = ((TableTabPage)((DataGridView)e.Column.DataGridView).Parent.Parent).Text.Trim().Replace("MOTOR_I_MAP", "MOTOR_I_CALC");
+				string tableName = ((TableTabPage)e.Column.DataGridView.Parent.Parent).Text.Trim().Replace("MOTOR_I_MAP", "MOTOR_I_CALC");
 				if (this.tableTree.Nodes[NameParser.getGroup(tableName)].Nodes[tableName] != null)
 				{
 					DataGridView dgv = (DataGridView)sender;
@@ -1046,7 +1046,7 @@ namespace Autodesk.Electrical
 			this.splitContainer4.SplitterDistance = (int)Math.Round(this.splitContainer4.SplitterDistance * factor.Height);
 			this.tableTab.ItemSize = new Size(tableTab.ItemSize.Width, tableTab.ItemSize.Height * (int)Math.Round(factor.Height));
 			this.splitContainer2.Panel2MinSize = splitContainer2.Panel2MinSize * (1 + (int)Math.Ceiling(factor.Height));
-			this.splitContainer3.Panel1MinSize = (int)(100 * (int)Math.Round(factor.Width));
+			this.splitContainer3.Panel1MinSize = 100 * (int)Math.Round(factor.Width);
 			this.tableTree.Indent = (int)Math.Round(this.tableTree.Indent * factor.Width);
 		}
 

@@ -280,7 +280,7 @@ public class NavigatorDGVUserControl : UserControl
     private void dataGridView_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
     {
         // The row menu opens only over a row that is already selected.
-        if (useDefaultRowMenu && e.RowIndex >= 0 && ((DataGridViewBand)dataGridView.Rows[e.RowIndex]).Selected && e.Button == MouseButtons.Right)
+        if (useDefaultRowMenu && e.RowIndex >= 0 && dataGridView.Rows[e.RowIndex].Selected && e.Button == MouseButtons.Right)
         {
             rowMenu.Show(Control.MousePosition);
         }
@@ -293,10 +293,10 @@ public class NavigatorDGVUserControl : UserControl
         {
             rowMenu.Show(Control.MousePosition);
         }
-        if (!((DataGridViewBand)dataGridView.Rows[e.RowIndex]).Selected)
+        if (!dataGridView.Rows[e.RowIndex].Selected)
         {
             dataGridView.CurrentCell = this.dataGridView.Rows[e.RowIndex].Cells[0];
-            ((DataGridViewBand)dataGridView.Rows[e.RowIndex]).Selected = true;
+            dataGridView.Rows[e.RowIndex].Selected = true;
         }
     }
 
@@ -380,8 +380,7 @@ public class NavigatorDGVUserControl : UserControl
         // With more fields, extra fields are dropped and empty ones stay as empty strings.
         if (fieldCount <= count)
         {
-            string[] array2 = fields;
-            foreach (string field in array2)
+            foreach (string field in fields)
             {
                 if (field != null && !field.Equals(""))
                 {
@@ -441,10 +440,10 @@ public class NavigatorDGVUserControl : UserControl
         {
             columnMenu.Show(Control.MousePosition);
         }
-        if (!((DataGridViewBand)dataGridView.Columns[e.ColumnIndex]).Selected)
+        if (!dataGridView.Columns[e.ColumnIndex].Selected)
         {
             dataGridView.CurrentCell = this.dataGridView.Rows[0].Cells[e.ColumnIndex];
-            ((DataGridViewBand)dataGridView.Columns[e.ColumnIndex]).Selected = true;
+            dataGridView.Columns[e.ColumnIndex].Selected = true;
         }
     }
 
@@ -477,7 +476,7 @@ public class NavigatorDGVUserControl : UserControl
         DataGridViewColumn dataGridViewColumn = dataGridView.SelectedColumns[0];
         TextBox textBox = new TextBox();
         int headerLeft = 0;
-        int columnIndex = ((DataGridViewBand)dataGridViewColumn).Index;
+        int columnIndex = dataGridViewColumn.Index;
         // The editor's left edge is the sum of earlier column widths plus the row header width,
         // minus the scroll offset. Example: 100 + 80 + 40 - 50 = 170.
         for (int i = 0; i < columnIndex; i++)
@@ -486,26 +485,25 @@ public class NavigatorDGVUserControl : UserControl
         }
         headerLeft += dataGridView.RowHeadersWidth;
         textBox.Multiline = true;
-        ((Control)textBox).Size = dataGridViewColumn.HeaderCell.Size;
+        textBox.Size = dataGridViewColumn.HeaderCell.Size;
         int x = headerLeft - dataGridView.HorizontalScrollingOffset;
-        int num4 = 0;
-        ((Control)textBox).Location = new Point(x, num4);
-        ((Control)textBox).Text = dataGridViewColumn.HeaderText;
+        textBox.Location = new Point(x, 0);
+        textBox.Text = dataGridViewColumn.HeaderText;
         textBox.SelectAll();
         // The box is added to this control, not to the grid, so it overlays the header at y 0.
         Controls.Add(textBox);
-        ((Control)textBox).BringToFront();
-        ((Control)textBox).Focus();
-        ((Control)textBox).BackColor = BackColor;
-        ((Control)textBox).LostFocus += renameTextBox_LoseFocus;
-        ((Control)textBox).KeyDown += renameText_KeyDown;
+        textBox.BringToFront();
+        textBox.Focus();
+        textBox.BackColor = BackColor;
+        textBox.LostFocus += renameTextBox_LoseFocus;
+        textBox.KeyDown += renameText_KeyDown;
     }
 
     private void renameText_KeyDown(object sender, KeyEventArgs e)
     {
         if (e.KeyCode == Keys.Return)
         {
-            ((Control)(TextBox)sender).Visible = false;
+            ((TextBox)sender).Visible = false;
         }
     }
 
@@ -514,10 +512,10 @@ public class NavigatorDGVUserControl : UserControl
         TextBox trigger = (TextBox)sender;
         // Old name, new name and index are captured before the box is disposed.
         string oldName = (string)dataGridView.SelectedColumns[0].HeaderText.Clone();
-        string newName = (string)((Control)trigger).Text.Clone();
-        int index = ((DataGridViewBand)dataGridView.SelectedColumns[0]).Index;
-        ((Control)trigger).Visible = false;
-        ((Component)trigger).Dispose();
+        string newName = (string)trigger.Text.Clone();
+        int index = dataGridView.SelectedColumns[0].Index;
+        trigger.Visible = false;
+        trigger.Dispose();
         ColumnRenameEventArgs columnRenameEventArgs = new ColumnRenameEventArgs(index, oldName, newName);
         this.AfterEditColumnName?.Invoke(this, columnRenameEventArgs);
         // The host can cancel through the event args, and then the header keeps its old text.
