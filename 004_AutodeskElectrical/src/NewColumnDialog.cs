@@ -71,10 +71,10 @@ namespace Autodesk.Electrical
             // Number = 1). Anything else falls back to TEXT.
             switch(dataType_cbox.SelectedIndex)
             {
-                case 0:
+                case (int)ColumnType.Text:
                     newColType = "TEXT";
                     break;
-                case 1:
+                case (int)ColumnType.Number:
                     newColType = "NUMBER";
                     break;
                 default:
