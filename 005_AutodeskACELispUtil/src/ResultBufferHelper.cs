@@ -49,7 +49,7 @@ namespace Autodesk.ACE.LispUtil
                 ResultBufferEnumerator rbEnum = rb.GetEnumerator();
                 if ((Object)rbEnum != null)
                 {
-                    int currElem = 0, organizationDepth = 0;
+                    int currElem = 0, nestingDepth = 0;
                     Boolean foundItem = false;
                     while (rbEnum.MoveNext())
                     {
@@ -60,26 +60,26 @@ namespace Autodesk.ACE.LispUtil
                         {
                             // A top-level bracket at the requested position means the target list
                             // begins here.
-                            if (organizationDepth == 0 && currElem == index)    // start of list at index
+                            if (nestingDepth == 0 && currElem == index)    // start of list at index
                             {
                                 foundItem = true;
                                 break;
                             }
-                            organizationDepth++;
+                            nestingDepth++;
                         }
                         else if ((int)ResultBufferHelper.TypeCode.RTLE == cur.TypeCode)   // ")"
                         {
                             // Closing a top-level list counts as finishing one element, just as an
                             // atom does.
-                            organizationDepth--;
-                            if (organizationDepth == 0)
+                            nestingDepth--;
+                            if (nestingDepth == 0)
                             {
                                 currElem++;
                             }
                         }
                         else
                         {
-                            if (organizationDepth == 0)
+                            if (nestingDepth == 0)
                             {
                                 currElem++;
                             }
