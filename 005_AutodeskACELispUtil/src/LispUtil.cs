@@ -68,8 +68,7 @@ namespace Autodesk.ACE.LispUtil
                 {
                     endIndex = filePath.Length;
                 }
-                var substr = filePath.Substring(startIndex, endIndex - startIndex);
-                return substr;
+                return filePath.Substring(startIndex, endIndex - startIndex);
             }
             return null;
         }
@@ -156,8 +155,7 @@ namespace Autodesk.ACE.LispUtil
             TypedValue[] arg = { new TypedValue((int)ResultBufferHelper.TypeCode.RTREAL, Tolerance.Global.EqualPoint),
                                  new TypedValue((int)ResultBufferHelper.TypeCode.RTREAL, Tolerance.Global.EqualVector)
                                };
-            ResultBuffer result = new ResultBuffer(arg);
-            return result;
+            return new ResultBuffer(arg);
         } // AceGetAcadTolGlobals
         #endregion
 
