@@ -56,8 +56,8 @@ namespace Autodesk.Electrical.AceCatalogBrowser
             // Set the default size of the  window, because previously the windowsFormsHost control was intialized with a size of 700x370
             this.MinHeight = setMinHeight;
             this.MinWidth = setMinWidth;
-            this.Height = 370;
-            this.Width = 700;
+            this.Height = DefaultHeight;
+            this.Width = DefaultWidth;
 
             // The control is told its size explicitly so the hosted Forms control starts at the
             // same 700x370 as the window.
