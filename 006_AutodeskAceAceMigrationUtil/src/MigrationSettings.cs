@@ -210,7 +210,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 				}
 				
 				//Dictionary collection contains EntryName and a collection of processs ,copytype.
-				Dictionary<string, EntryInfo> entries1 = new Dictionary<string, EntryInfo>();
+				Dictionary<string, EntryInfo> entryInfos = new Dictionary<string, EntryInfo>();
 				// Enum.Parse throws when CopyType in the file is not a member name, and that
 				// exception is not caught here.
 				Autodesk.Ace.AceMigrationUtil.Dialog.CopyType copyType = (Autodesk.Ace.AceMigrationUtil.Dialog.CopyType)Enum.Parse(typeof(Autodesk.Ace.AceMigrationUtil.Dialog.CopyType), entries.CopyType);
@@ -219,7 +219,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 				{
 
 					// Collection contains different types processes.
-					EntryInfo entry1 = new EntryInfo();
+					EntryInfo entryInfo = new EntryInfo();
 					first = true;
 					ArrayList processes = new ArrayList();
 					foreach (FileInformation file in entry.Files)
@@ -228,7 +228,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 						// process, skips only that file and leaves the rest of the entry as it is.
 						try
 						{
-							entry1.createDestFolder = file.CreateDestFolder;
+							entryInfo.createDestFolder = file.CreateDestFolder;
 							if (null != file.Source)
 							{
 								if (!string.IsNullOrEmpty(file.Source.RegistryKey))
@@ -246,7 +246,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 											file.Source.Path = file.Source.Path + "\\";
 										}
 
-										entry1.sourceRegistryKey = file.Source.RegistryKey;
+										entryInfo.sourceRegistryKey = file.Source.RegistryKey;
 									}
 							   }
 								else if (!string.IsNullOrEmpty(file.Source.Path))
@@ -287,7 +287,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 											file.Destination.Path = file.Destination.Path + "\\";
 										}
 
-										entry1.destinationRegistryKey = file.Destination.RegistryKey;
+										entryInfo.destinationRegistryKey = file.Destination.RegistryKey;
 									}
 								}
 								else if (!string.IsNullOrEmpty(file.Destination.Path))
@@ -323,54 +323,54 @@ namespace Autodesk.Ace.AceMigrationUtil
 							{
 								if (!string.IsNullOrEmpty(file.Source.DefaultPath))
 								{
-									entry1.defaultSource = file.Source.DefaultPath;
+									entryInfo.defaultSource = file.Source.DefaultPath;
 									// Without a selected product the default source falls back to
 									// the current product's aliases, so the value is still a real
 									// path.
 									if (m_selectedProductPath.Count < 1)
 									{
-										ResolveAliasPath(ref entry1.defaultSource, m_currentProductPath, false, ProductInfo.SelectedProductInfo);
+										ResolveAliasPath(ref entryInfo.defaultSource, m_currentProductPath, false, ProductInfo.SelectedProductInfo);
 									}
 									else
 									{
-											ResolveAliasPath(ref entry1.defaultSource, (isCatlib? updatedAlisasDictionary
+											ResolveAliasPath(ref entryInfo.defaultSource, (isCatlib? updatedAlisasDictionary
                                                 : m_selectedProductPath), false, ProductInfo.SelectedProductInfo);
 
 									}
 								}
 								else
 								{
-									entry1.defaultSource = file.Source.Path;
+									entryInfo.defaultSource = file.Source.Path;
 								}
 								// An unresolved alias that ends in % is left as it is, so adding a
 								// backslash cannot change the alias token.
-								if (!entry1.defaultSource.EndsWith("\\", StringComparison.Ordinal) && !entry1.defaultSource.EndsWith("%", StringComparison.Ordinal))
+								if (!entryInfo.defaultSource.EndsWith("\\", StringComparison.Ordinal) && !entryInfo.defaultSource.EndsWith("%", StringComparison.Ordinal))
 								{
-									entry1.defaultSource += "\\";
+									entryInfo.defaultSource += "\\";
 								}
 
 								if (!string.IsNullOrEmpty(file.Destination.DefaultPath))
 								{
-									entry1.defaultDest = file.Destination.DefaultPath;
-									ResolveAliasPath(ref entry1.defaultDest, m_currentProductPath, file.CreateDestFolder, ProductInfo.CurrentProductInfo);
+									entryInfo.defaultDest = file.Destination.DefaultPath;
+									ResolveAliasPath(ref entryInfo.defaultDest, m_currentProductPath, file.CreateDestFolder, ProductInfo.CurrentProductInfo);
 								}
 								else
 								{
-									entry1.defaultDest = file.Destination.Path;
+									entryInfo.defaultDest = file.Destination.Path;
 								}
 
 								// This tests defaultSource, not defaultDest, for the trailing %,
 								// so a default destination is skipped only when the default source
 								// still ends in %.
-								if (!entry1.defaultDest.EndsWith("\\", StringComparison.Ordinal) && !entry1.defaultSource.EndsWith("%", StringComparison.Ordinal))
+								if (!entryInfo.defaultDest.EndsWith("\\", StringComparison.Ordinal) && !entryInfo.defaultSource.EndsWith("%", StringComparison.Ordinal))
 								{
-									entry1.defaultDest += "\\";
+									entryInfo.defaultDest += "\\";
 								}
 
 								if (!string.IsNullOrEmpty(file.CopyMergeOption))
 								{
-									entry1.defaultCopyMergeOption = file.CopyMergeOption;
-									entry1.defaultOverwrite = file.Overwrite;
+									entryInfo.defaultCopyMergeOption = file.CopyMergeOption;
+									entryInfo.defaultOverwrite = file.Overwrite;
 								}
 
 								first = false;
@@ -402,7 +402,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 							if (!m_isCustom)
 							{
 								FileProcess process = CreateProcess(copyType, entry.ProcessType, file.CopyMergeOption, sourcePath, destinationPath, file.Overwrite,
-								   entry.Recursive, entry.FirstFound, entry.IsBackup,file.OtherOptions, entry1.defaultSource, entry1.defaultDest,ref processes);
+								   entry.Recursive, entry.FirstFound, entry.IsBackup,file.OtherOptions, entryInfo.defaultSource, entryInfo.defaultDest,ref processes);
 								// Merge processes are dropped when either side fails content
 								// validation; customized paths skip this check because their
 								// content is not known yet.
@@ -430,17 +430,17 @@ namespace Autodesk.Ace.AceMigrationUtil
 						{
 						}
 					}
-					entry1.selected = (!m_isCustom) ? entry.Selected : false;
-					entry1.processType = entry.ProcessType;
-					entry1.processes = processes;
-					entry1.extensions = entry.ExtSupported;
-					entry1.name = entry.EntryName;
-					entry1.defineInWdEnv = entry.DefineInWdEnv;
-					entry1.backup = entry.IsBackup;
-					entry1.recursive = entry.Recursive;
+					entryInfo.selected = (!m_isCustom) ? entry.Selected : false;
+					entryInfo.processType = entry.ProcessType;
+					entryInfo.processes = processes;
+					entryInfo.extensions = entry.ExtSupported;
+					entryInfo.name = entry.EntryName;
+					entryInfo.defineInWdEnv = entry.DefineInWdEnv;
+					entryInfo.backup = entry.IsBackup;
+					entryInfo.recursive = entry.Recursive;
 					// Dictionary.Add throws on a duplicate entry name inside one group; the
 					// exception is not caught and stops the rebuild.
-					entries1.Add(entry.EntryName, entry1);
+					entryInfos.Add(entry.EntryName, entryInfo);
 
 					if (entry.DefineInWdEnv)
 					{
@@ -449,14 +449,14 @@ namespace Autodesk.Ace.AceMigrationUtil
 						m_rollBackEntryMap.Add(entry.EntryName, entries.EntriesName);
 					}
 				}
-                EntriesInfo entrie1 = new EntriesInfo();
-                entrie1.selected = (!m_isCustom) ? entries.Selected : false;
-                entrie1.copyType = copyType;
+                EntriesInfo entriesInfo = new EntriesInfo();
+                entriesInfo.selected = (!m_isCustom) ? entries.Selected : false;
+                entriesInfo.copyType = copyType;
 				
-				entrie1.entryData = entries1;
-				entrie1.name = entries.EntriesName;
+				entriesInfo.entryData = entryInfos;
+				entriesInfo.name = entries.EntriesName;
 				
-				m_entriesMap.Add(entries.EntriesName, entrie1);
+				m_entriesMap.Add(entries.EntriesName, entriesInfo);
 			}
 			// When the first version is the selected product the work is done; otherwise the
 			// matching version below replaces the processes of the groups and entries it names.
@@ -492,35 +492,35 @@ namespace Autodesk.Ace.AceMigrationUtil
 				Autodesk.Ace.AceMigrationUtil.Dialog.CopyType copyType = (Autodesk.Ace.AceMigrationUtil.Dialog.CopyType)Enum.Parse(typeof(Autodesk.Ace.AceMigrationUtil.Dialog.CopyType), entries.CopyType);
 
 				// A group absent from the first version is created here and added to the map.
-				EntriesInfo entrie1;
-				if (!m_entriesMap.TryGetValue(entries.EntriesName, out entrie1) || entrie1 == null)
+				EntriesInfo entriesInfo;
+				if (!m_entriesMap.TryGetValue(entries.EntriesName, out entriesInfo) || entriesInfo == null)
 				{
-					entrie1 = new EntriesInfo();
-					entrie1.entryData = new Dictionary<string, EntryInfo>();
-					entrie1.name = entries.EntriesName;
-					m_entriesMap[entries.EntriesName] = entrie1;
+					entriesInfo = new EntriesInfo();
+					entriesInfo.entryData = new Dictionary<string, EntryInfo>();
+					entriesInfo.name = entries.EntriesName;
+					m_entriesMap[entries.EntriesName] = entriesInfo;
 				}
-                entrie1.selected = (!m_isCustom) ? entries.Selected : false;
-                entrie1.copyType = copyType;
+                entriesInfo.selected = (!m_isCustom) ? entries.Selected : false;
+                entriesInfo.copyType = copyType;
 
 				foreach (Entry entry in entries.AllEntry)
 				{
 					// Collection contains different types processes.
-					EntryInfo entry1;
-					if (!entrie1.entryData.TryGetValue(entry.EntryName, out entry1) || entry1 == null)
+					EntryInfo entryInfo;
+					if (!entriesInfo.entryData.TryGetValue(entry.EntryName, out entryInfo) || entryInfo == null)
 					{
-						entry1 = new EntryInfo();
-						entry1.processes = new ArrayList();
-						entrie1.entryData[entry.EntryName] = entry1;
+						entryInfo = new EntryInfo();
+						entryInfo.processes = new ArrayList();
+						entriesInfo.entryData[entry.EntryName] = entryInfo;
 					}
-					ArrayList processes = entry1.processes;
-					entry1.selected = (!m_isCustom) ? entry.Selected : false;
-					entry1.processType = entry.ProcessType;
-					entry1.extensions = entry.ExtSupported;
-					entry1.name = entry.EntryName;
+					ArrayList processes = entryInfo.processes;
+					entryInfo.selected = (!m_isCustom) ? entry.Selected : false;
+					entryInfo.processType = entry.ProcessType;
+					entryInfo.extensions = entry.ExtSupported;
+					entryInfo.name = entry.EntryName;
 					//define in wdEnv.
-					entry1.defineInWdEnv = entry.DefineInWdEnv;
-					entry1.backup = entry.IsBackup;
+					entryInfo.defineInWdEnv = entry.DefineInWdEnv;
+					entryInfo.backup = entry.IsBackup;
 		
 					if (!m_isCustom)
 					{
@@ -559,23 +559,23 @@ namespace Autodesk.Ace.AceMigrationUtil
 							//Set default Source,default Destination and default CopyMergeOption and Overwrite for richtextbox view.
 							if (first)
 							{
-								entry1.defaultSource = file.Source.Path;
-								if (!entry1.defaultSource.EndsWith("\\", StringComparison.Ordinal))
+								entryInfo.defaultSource = file.Source.Path;
+								if (!entryInfo.defaultSource.EndsWith("\\", StringComparison.Ordinal))
 								{
-									entry1.defaultSource += "\\";
+									entryInfo.defaultSource += "\\";
 								}
 
-								entry1.defaultDest = file.Destination.Path;
+								entryInfo.defaultDest = file.Destination.Path;
 
-								if (!entry1.defaultDest.EndsWith("\\", StringComparison.Ordinal))
+								if (!entryInfo.defaultDest.EndsWith("\\", StringComparison.Ordinal))
 								{
-									entry1.defaultDest += "\\";
+									entryInfo.defaultDest += "\\";
 								}
 
 								if (!string.IsNullOrEmpty(file.CopyMergeOption))
 								{
-									entry1.defaultCopyMergeOption = file.CopyMergeOption;
-									entry1.defaultOverwrite = file.Overwrite;
+									entryInfo.defaultCopyMergeOption = file.CopyMergeOption;
+									entryInfo.defaultOverwrite = file.Overwrite;
 								}
 								first = false;
 							}
@@ -619,21 +619,21 @@ namespace Autodesk.Ace.AceMigrationUtil
 					//Check for the Language folder.
 					string[] allLanguage = Directory.Exists(aliasPathValue) ? Directory.GetDirectories(aliasPathValue) : new string[0];
 					string currLanguage = AceMgdUtils.General.GetCurrentLanguage();
-					string totalPath = string.Empty;
+					string folderName = string.Empty;
 					foreach (string name in allLanguage)
 					{
-						totalPath = Path.GetFileName(name);
-						if (totalPath.Equals(currLanguage, StringComparison.CurrentCultureIgnoreCase))
+						folderName = Path.GetFileName(name);
+						if (folderName.Equals(currLanguage, StringComparison.CurrentCultureIgnoreCase))
 						{
 							//Check for the catlog and plc folder if exists.
 							string langPath = Path.Combine(aliasPathValue, currLanguage);
 							string[] langFolders = Directory.GetDirectories(langPath);
 							foreach (string langName in langFolders)
 							{
-								totalPath = Path.GetFileName(langName);
-								if (totalPath.Equals("Catalogs", StringComparison.CurrentCultureIgnoreCase)
+								folderName = Path.GetFileName(langName);
+								if (folderName.Equals("Catalogs", StringComparison.CurrentCultureIgnoreCase)
 									||
-									totalPath.Equals("Plc", StringComparison.CurrentCultureIgnoreCase))
+									folderName.Equals("Plc", StringComparison.CurrentCultureIgnoreCase))
 								{
 									//if mdb file is present then only update the path
 									if (Directory.GetFiles(langName, "*.mdb").Length != 0)
@@ -977,41 +977,41 @@ namespace Autodesk.Ace.AceMigrationUtil
 		{
 			Settings settings = new Settings();
 			ArrayList versions = new ArrayList();
-			var version1 = new Version();
+			var version = new Version();
 			IDictionaryEnumerator iter = (IDictionaryEnumerator)Instance.SettingData.GetEnumerator();
-			version1.VersionName = ProductInfo.SelectedProduct;
-			version1.Selected = true;
+			version.VersionName = ProductInfo.SelectedProduct;
+			version.Selected = true;
 
 			while (iter.MoveNext())
 			{
-				var entries1 = iter.Value as EntriesInfo;
+				var entriesInfo = iter.Value as EntriesInfo;
 
-				if (null != entries1)
+				if (null != entriesInfo)
 				{
-					var iter2 = (IDictionaryEnumerator)entries1.entryData.GetEnumerator();
+					var iter2 = (IDictionaryEnumerator)entriesInfo.entryData.GetEnumerator();
 
-					var entrie1 = new Entries();
-					entrie1.EntriesName =entries1.name;
-					entrie1.CopyType = entries1.copyType.ToString();
-					entrie1.Selected = entries1.selected;
+					var entries = new Entries();
+					entries.EntriesName =entriesInfo.name;
+					entries.CopyType = entriesInfo.copyType.ToString();
+					entries.Selected = entriesInfo.selected;
 
 					while (iter2.MoveNext())
 					{
-						var entry1 = new Entry();
+						var entry = new Entry();
 						var entryInfo = iter2.Value as EntryInfo;
 						if (entryInfo != null)
 						{
-							entry1.EntryName = entryInfo.name;
-							entry1.ProcessType = entryInfo.processType;
-							entry1.Selected = entryInfo.selected;
-							entry1.ExtSupported = entryInfo.extensions;
-							entry1.IsBackup = entryInfo.backup;
+							entry.EntryName = entryInfo.name;
+							entry.ProcessType = entryInfo.processType;
+							entry.Selected = entryInfo.selected;
+							entry.ExtSupported = entryInfo.extensions;
+							entry.IsBackup = entryInfo.backup;
 							// firstFound is never set while the map is built, so this always
 							// writes its default value.
-							entry1.FirstFound = entryInfo.firstFound;
-							entry1.Recursive = entryInfo.recursive;
+							entry.FirstFound = entryInfo.firstFound;
+							entry.Recursive = entryInfo.recursive;
 							//define in wdEnv
-							entry1.DefineInWdEnv = entryInfo.defineInWdEnv;
+							entry.DefineInWdEnv = entryInfo.defineInWdEnv;
 
 							// An entry without processes still gets one file record carrying its
 							// defaults, so the next load rebuilds the same entry.
@@ -1037,7 +1037,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 								{
 									f1.Source.RegistryKey = entryInfo.sourceRegistryKey;
 								}
-								entry1.Files.Add(f1);
+								entry.Files.Add(f1);
 							}
 							else
 							{
@@ -1077,7 +1077,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 
 										if (proc == null || Common.HasIllegalCharacter(proc.Source) || Common.HasIllegalCharacter(proc.Destination))
 										{
-											entry1.Files.Add(f);
+											entry.Files.Add(f);
 											continue;
 										}
 									}
@@ -1148,18 +1148,18 @@ namespace Autodesk.Ace.AceMigrationUtil
 										f.OtherOptions += (dbProc.DbOptions.maintainTextValue ? "IDS_OPTION_TEXTVAL;" : "");
 										f.OtherOptions += (dbProc.DbOptions.maintainWebLink ? "IDS_OPTION_WEBLINK" : "");
 									}
-									entry1.Files.Add(f);
+									entry.Files.Add(f);
 								}
 							}
-							entrie1.AllEntry.Add(entry1);
+							entries.AllEntry.Add(entry);
 						}
 					}
 	
-					version1.AllEntries.Add(entrie1);
+					version.AllEntries.Add(entries);
 				}
 			}
-			versions.Add(version1);
-			settings.Versions.Add(version1);
+			versions.Add(version);
+			settings.Versions.Add(version);
 
 			return settings;
 		}
@@ -1601,17 +1601,17 @@ namespace Autodesk.Ace.AceMigrationUtil
 				{
 					if (!string.IsNullOrEmpty(iter.Value.ToString()) && !string.IsNullOrEmpty(iter.Key.ToString()))
 					{
-						string path1 = iter.Value.ToString().ToLower(CultureInfo.CurrentUICulture);
+						string productPath = iter.Value.ToString().ToLower(CultureInfo.CurrentUICulture);
 
-						if (path.EndsWith("\\", StringComparison.Ordinal) && !path1.EndsWith("\\", StringComparison.Ordinal))
+						if (path.EndsWith("\\", StringComparison.Ordinal) && !productPath.EndsWith("\\", StringComparison.Ordinal))
 						{
-							path1 += "\\";
+							productPath += "\\";
 						}
 						//replace the path with %Pf_DIR% ... etc.i.e(C:
 						//\ProgramFiles\MDS ==> %PF_DIR% ------ & 
 						// D:\ProgramFiles\MDS ==>%PF_DIR% 
 
-						path = path.ToLower(CultureInfo.CurrentUICulture).Replace(path1, iter.Key.ToString());
+						path = path.ToLower(CultureInfo.CurrentUICulture).Replace(productPath, iter.Key.ToString());
 						if (!path.EndsWith("%", StringComparison.Ordinal))
 						{
 							path = path.Replace("/", "\\");
@@ -1636,9 +1636,9 @@ namespace Autodesk.Ace.AceMigrationUtil
 			IDictionaryEnumerator iterEntryData = (IDictionaryEnumerator)m_entriesMap.GetEnumerator();
 			while (iterEntryData.MoveNext())
 			{
-				EntriesInfo entryData = iterEntryData.Value as EntriesInfo;
-				if (entryData == null) continue;
-				IDictionaryEnumerator iter = (IDictionaryEnumerator)entryData.entryData.GetEnumerator();
+				EntriesInfo entriesInfo = iterEntryData.Value as EntriesInfo;
+				if (entriesInfo == null) continue;
+				IDictionaryEnumerator iter = (IDictionaryEnumerator)entriesInfo.entryData.GetEnumerator();
 				while (iter.MoveNext())
 				{
 					var entryInfo = iter.Value as EntryInfo;
