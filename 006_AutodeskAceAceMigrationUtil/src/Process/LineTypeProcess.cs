@@ -52,11 +52,11 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
         }
 
 
-        protected override bool IsComment(string comment)
+        protected override bool IsComment(string line)
         {
             // Only lines starting with ";" count as comments. An empty line is not a comment here,
             // unlike in SymbolMenuProcess.
-            return comment.StartsWith(";", StringComparison.Ordinal);
+            return line.StartsWith(";", StringComparison.Ordinal);
         }
 
         /// <summary>

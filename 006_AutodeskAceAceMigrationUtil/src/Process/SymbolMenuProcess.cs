@@ -204,7 +204,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
             IDictionaryEnumerator srcEnum = srcMenuFile.menuTable.GetEnumerator();
             int index;
             Collection<string> destLines;
-            IDictionaryEnumerator destEnum;
+            IDictionaryEnumerator markEnum;
             while (srcEnum.MoveNext())
             {
                 MenuInfo srcMenuInfo = srcEnum.Value as MenuInfo;
@@ -268,11 +268,11 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
             // The destination is read again as raw lines, because CreateMenuFile keeps no
             // positions for where to insert.
             destLines = Common.ReadFileInfo(Destination);
-            destEnum = m_markForChangeTable.GetEnumerator();
-            while (destEnum.MoveNext())
+            markEnum = m_markForChangeTable.GetEnumerator();
+            while (markEnum.MoveNext())
             {
-                string key = destEnum.Key.ToString();
-                MarkMenu markMenu = destEnum.Value as MarkMenu;
+                string key = markEnum.Key.ToString();
+                MarkMenu markMenu = markEnum.Value as MarkMenu;
 
                 //Normally menu title **M[0-9]... is existed in destination fileset, but some special dest menu maybe not same as 
                 //source due to totally customized one, so create new menu(**M) and insert it to the file.
@@ -321,7 +321,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                 {
                     //Insert menu to path: #**M48; #**M49; #**M50; #**M51; #**M53; #**M52; #**M54; 
                     //E.g.:insert **M48:
-                    string number = destEnum.Key.ToString().Replace("**M", "");
+                    string number = markEnum.Key.ToString().Replace("**M", "");
                     int numIndex = 0;
                     for (; numIndex < number.Length; numIndex++)
                     {
@@ -331,18 +331,18 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                         }
                     }
 
-                    int modelNum = -1;
+                    int menuNumber = -1;
                     if (numIndex > 0)
                     {
                         //**M47--> 47
-                        modelNum = Convert.ToInt32(number.Substring(0, numIndex));
+                        menuNumber = Convert.ToInt32(number.Substring(0, numIndex));
                     }
 
                     //search the bottom line item: 46,45,44...., insert the new menu after this line.
-                    while (modelNum >= 0)
+                    while (menuNumber >= 0)
                     {
-                        modelNum -= 1;
-                        string findKeyName = "**M" + modelNum.ToString();
+                        menuNumber -= 1;
+                        string findKeyName = "**M" + menuNumber.ToString();
                         index = destLines.IndexOf(findKeyName);
                         if (index >= 0)
                         {
@@ -419,47 +419,47 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                     return menu;
                 }
 
-                string menuTitle = string.Empty;
+                string line = string.Empty;
                 do
                 {
-                    // A "**M" title that ended the previous menu is already held in menuTitle, so
+                    // A "**M" title that ended the previous menu is already held in line, so
                     // it is not read again.
-                    if (!menuTitle.StartsWith("**M", StringComparison.Ordinal))
+                    if (!line.StartsWith("**M", StringComparison.Ordinal))
                     {
-                        menuTitle = sReader.ReadLine().Trim();
+                        line = sReader.ReadLine().Trim();
                     }
 
                     //replace *** space (e.g.;   **69) and the menu should start with **M keyword.
-                    if (!IsComment(menuTitle) && menuTitle.StartsWith("**M", StringComparison.Ordinal))
+                    if (!IsComment(line) && line.StartsWith("**M", StringComparison.Ordinal))
                     {
                         MenuInfo loadMenu = new MenuInfo();
-                        loadMenu.id = menuTitle;
+                        loadMenu.id = line;
 
                         bool isMenuLine = true;
                         //The menu should have content which is not ended with **;
                         while (!sReader.EndOfStream)
                         {
                             //get next menu
-                            menuTitle = sReader.ReadLine().Trim();
-                            if (menuTitle.StartsWith("**M", StringComparison.Ordinal))
+                            line = sReader.ReadLine().Trim();
+                            if (line.StartsWith("**M", StringComparison.Ordinal))
                             {
                                 break;
                             }
 
                             // The "||" separator line is ignored, so it never counts as a command
                             // or a menu line.
-                            if (!IsComment(menuTitle) && !menuTitle.Equals("||"))
+                            if (!IsComment(line) && !line.Equals("||"))
                             {
                                 try
                                 {
-                                    string[] values = menuTitle.Split('|');
+                                    string[] values = line.Split('|');
                                     if (values.Length == 3)
                                     {
                                         // After the first command line, later lines without three
                                         // fields are no longer collected as menu lines.
                                         isMenuLine = false;
                                         CommandInfo command = new CommandInfo();
-                                        command.content = menuTitle.Trim();
+                                        command.content = line.Trim();
                                         command.commandName = values[0].Trim();
                                         command.imageName = values[1].Trim();
                                         command.command = values[2].Trim();
@@ -479,7 +479,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                                     else if (isMenuLine)
                                     {
                                         //include the command controled by CMDECHO like: CMDECHO IDS_CMD_SIDE_ONLY|||CMDECHO
-                                        loadMenu.menuInfos.Add(menuTitle.Trim());
+                                        loadMenu.menuInfos.Add(line.Trim());
                                     }
                                 }
                                 catch
@@ -532,16 +532,16 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
         /// Marks a whole menu: the title, then the menu lines, commands and duplicates, in the
         /// order they are later inserted.
         /// </summary>
-        private void AddToChangedList(string key, MenuInfo menuLine, bool isAdded)
+        private void AddToChangedList(string key, MenuInfo menu, bool isAdded)
         {
-            AddToChangedList(key, menuLine.id, isAdded);
+            AddToChangedList(key, menu.id, isAdded);
 
-            foreach (string menuValue in menuLine.menuInfos)
+            foreach (string menuValue in menu.menuInfos)
             {
                 AddToChangedList(key, menuValue, isAdded);
             }
 
-            IDictionaryEnumerator commandEnum = (IDictionaryEnumerator)menuLine.commandTable.GetEnumerator();
+            IDictionaryEnumerator commandEnum = (IDictionaryEnumerator)menu.commandTable.GetEnumerator();
 
             while (commandEnum.MoveNext())
             {
@@ -554,7 +554,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                 AddToChangedList(key, commandInfo.content, isAdded);
             }
 
-            foreach (string nameContent in menuLine.duplicatedCommands)
+            foreach (string nameContent in menu.duplicatedCommands)
             {
                 AddToChangedList(key, nameContent, isAdded);
             }

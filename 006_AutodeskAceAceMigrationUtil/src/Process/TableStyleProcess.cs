@@ -85,15 +85,15 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                 }
 
                 ArrayList names = new ArrayList();
-                ResultBufferEnumerator buffers = styleNames.GetEnumerator();
-                while (buffers.MoveNext())
+                ResultBufferEnumerator enumerator = styleNames.GetEnumerator();
+                while (enumerator.MoveNext())
                 {
-                    TypedValue r = buffers.Current;
+                    TypedValue value = enumerator.Current;
                     // Only entries with the text type code count as style names, and the seeded
                     // empty entry passes this test too.
-                    if (r.TypeCode.Equals((short)LispDataType.Text))
+                    if (value.TypeCode.Equals((short)LispDataType.Text))
                     {
-                        names.Add(r.Value);
+                        names.Add(value.Value);
                     }
                 }
                 return names;
@@ -113,21 +113,21 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
             try
             {
                 // Copy the table style.
-                ResultBuffer copyResult = new ResultBuffer();
+                ResultBuffer copyArgs = new ResultBuffer();
                 // The native call expects source, destination and style name in exactly this
                 // order.
-                copyResult.Add(new TypedValue((int)LispDataType.Text, Source));
-                copyResult.Add(new TypedValue((int)LispDataType.Text, Destination));
-                copyResult.Add(new TypedValue((int)LispDataType.Text, name));
+                copyArgs.Add(new TypedValue((int)LispDataType.Text, Source));
+                copyArgs.Add(new TypedValue((int)LispDataType.Text, Destination));
+                copyArgs.Add(new TypedValue((int)LispDataType.Text, name));
                 if (m_overwrite)
                 {
                     // Copy, Overwrite
-                    NativeMethods.DbxOverwriteTStyle(copyResult.UnmanagedObject);
+                    NativeMethods.DbxOverwriteTStyle(copyArgs.UnmanagedObject);
                 }
                 else
                 {
                     // Copy, Merge
-                    NativeMethods.DbxCopyTStyle(copyResult.UnmanagedObject);
+                    NativeMethods.DbxCopyTStyle(copyArgs.UnmanagedObject);
                 }
             }
             catch (System.Exception)

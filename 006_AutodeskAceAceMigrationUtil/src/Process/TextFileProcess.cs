@@ -124,14 +124,14 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
 
                         // if the same line doesn't exist,
                         // Check whether same LineNo exists.
-                        string[] text1 = src.Split(',');
+                        string[] srcFields = src.Split(',');
                         int j;
                         foundAndChanged = false;
                         for (j = 0; j < destInfo.Count; j++)
                         {
                             // A destination line whose first comma field equals the source's
                             // first comma field counts as the same entry.
-                            if (destInfo[j].Split(',')[0].Equals(text1[0], StringComparison.Ordinal))
+                            if (destInfo[j].Split(',')[0].Equals(srcFields[0], StringComparison.Ordinal))
                             {
                                 // Without overwrite, a differing line is only counted as found and
                                 // is left as it is in the destination.
@@ -398,24 +398,24 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
 
                         // if the same line doesn't exist,
                         // Check whether same LineNo exists.
-                        string[] text1 = src.Split(',');
+                        string[] srcFields = src.Split(',');
                         int j;
                         for (j = 0, foundAndChanged = false; j < destInfo.Count; j++)
                         {
-                            string dItr = destInfo[j];
-                            string sItr = text1[0];
+                            string destLine = destInfo[j];
+                            string srcKey = srcFields[0];
                             // A leading '*' is stripped from both sides, so a starred and an
                             // unstarred entry with the same key match, for example "*X" against
                             // "X".
                             if (destInfo[j].StartsWith("*", StringComparison.Ordinal))
                             {
-                                dItr = destInfo[j].Substring(1);
+                                destLine = destInfo[j].Substring(1);
                             }
-                            if (sItr.StartsWith("*", StringComparison.Ordinal))
+                            if (srcKey.StartsWith("*", StringComparison.Ordinal))
                             {
-                                sItr = text1[0].Substring(1);
+                                srcKey = srcFields[0].Substring(1);
                             }
-                            if (dItr.Split(',')[0].Equals(sItr, StringComparison.Ordinal))
+                            if (destLine.Split(',')[0].Equals(srcKey, StringComparison.Ordinal))
                             {
                                 if (Overwrite)
                                 {
