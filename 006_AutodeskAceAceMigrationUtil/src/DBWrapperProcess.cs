@@ -38,9 +38,9 @@ public class DBWrapperProcess
 
             // Reads all output until the tool closes it, so this blocks until the tool ends. Only
             // output that is exactly "1", with no trailing newline, counts as success.
-            string jsonResult = process.StandardOutput.ReadToEnd();
+            string output = process.StandardOutput.ReadToEnd();
 
-            if (jsonResult.Equals("1"))
+            if (output.Equals("1"))
             {
                 return true;
             }

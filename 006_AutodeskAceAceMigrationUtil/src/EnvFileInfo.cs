@@ -119,13 +119,13 @@ public sealed class EnvFileInfo
         // skipped. A key with no value is ignored.
         for (int i = 0; i < srcFile.Count; i++)
         {
-            string aux = srcFile[i];
-            if (!aux.StartsWith("* ", StringComparison.Ordinal) &&
-                !aux.StartsWith("**", StringComparison.Ordinal) &&
-                !aux.Equals("*", StringComparison.Ordinal) &&
-                aux.Length != 0)
+            string line = srcFile[i];
+            if (!line.StartsWith("* ", StringComparison.Ordinal) &&
+                !line.StartsWith("**", StringComparison.Ordinal) &&
+                !line.Equals("*", StringComparison.Ordinal) &&
+                line.Length != 0)
             {
-                string[] fields = aux.Split([','], StringSplitOptions.RemoveEmptyEntries);
+                string[] fields = line.Split([','], StringSplitOptions.RemoveEmptyEntries);
 
                 switch (fields.Length > 1 ? fields[0] : string.Empty)
                 {

@@ -40,7 +40,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
 
             foreach (string item in previewText)
             {
-                string resource = item;
+                string line = item;
                 // Reset for every line, or a red or blue colour would carry on to the next line
                 // appended.
                 previewRichTextBox.SelectionColor = System.Drawing.Color.Black;
@@ -48,18 +48,18 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
                 {
                     // Only the marker with a leading space is removed. Both Replace calls start
                     // from item, so when both markers occur the line ends up blue.
-                    resource = item.Replace(" IDS_MERGE_CHANGED_LINE", string.Empty);
+                    line = item.Replace(" IDS_MERGE_CHANGED_LINE", string.Empty);
                     previewRichTextBox.SelectionColor = System.Drawing.Color.Red;
                 }
 
                 if (item.Contains("IDS_MERGE_ADDED_LINE"))
                 {
-                    resource = item.Replace(" IDS_MERGE_ADDED_LINE", string.Empty);
+                    line = item.Replace(" IDS_MERGE_ADDED_LINE", string.Empty);
                     previewRichTextBox.SelectionColor = System.Drawing.Color.Blue;
                 }
 
                 // AppendText uses the current SelectionColor. Each line ends with CRLF.
-                this.previewRichTextBox.AppendText(string.Format(CultureInfo.CurrentCulture, "{0}\r\n", resource));
+                this.previewRichTextBox.AppendText(string.Format(CultureInfo.CurrentCulture, "{0}\r\n", line));
             }
         }
         #endregion
