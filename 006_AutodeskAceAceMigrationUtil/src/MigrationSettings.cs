@@ -116,7 +116,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 			{
 				// Only the first version in the file decides the selected product; a null first
 				// version returns early and leaves the maps from the previous call in place.
-				var version = m_defaultSettings.Versions[0] as Version;
+				var version = m_defaultSettings.Versions[0];
 				if (version == null)
 					return;
 
@@ -177,7 +177,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 			if (m_defaultSettings == null || m_defaultSettings.Versions.Count == 0 )
 				return ;
 
-			var selectedVersion = m_defaultSettings.Versions[0] as Version;
+			var selectedVersion = m_defaultSettings.Versions[0];
 			if (selectedVersion == null)
 				return;
 			Dictionary<string, string> updatedAlisasDictionary = new Dictionary<string, string>();
@@ -742,7 +742,7 @@ namespace Autodesk.Ace.AceMigrationUtil
 					string entryName = iter.Key.ToString();
 
 					//get the entry info
-					EntryInfo entryInfo = (EntryInfo)m_entriesMap[iter.Value.ToString()].entryData[entryName];
+					EntryInfo entryInfo = m_entriesMap[iter.Value.ToString()].entryData[entryName];
 
 					if (null == entryInfo)
 						continue;
@@ -976,7 +976,6 @@ namespace Autodesk.Ace.AceMigrationUtil
 		Settings ExportSettings()
 		{
 			Settings settings = new Settings();
-			ArrayList versions = new ArrayList();
 			var version = new Version();
 			IDictionaryEnumerator iter = (IDictionaryEnumerator)Instance.SettingData.GetEnumerator();
 			version.VersionName = ProductInfo.SelectedProduct;
@@ -1158,7 +1157,6 @@ namespace Autodesk.Ace.AceMigrationUtil
 					version.AllEntries.Add(entries);
 				}
 			}
-			versions.Add(version);
 			settings.Versions.Add(version);
 
 			return settings;

@@ -85,7 +85,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
                     this.itemsProgressLabel.Refresh();
 
                     // update title to show the item in process
-                    this.Text = this.Text.Substring(0, (Int32)(this.Text.IndexOf('-'))+1) + " " + Common.GetElementName(text);
+                    this.Text = this.Text.Substring(0, this.Text.IndexOf('-')+1) + " " + Common.GetElementName(text);
 
                     //clear the labels
                     this.fromFileLabel.Text = string.Empty;

@@ -132,7 +132,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
 
                 if (completeProcessNumber == processCount)
                 {
-                    ((Label)labelList[1]).Visible = true;
+                    labelList[1].Visible = true;
 
                     // Appends one dot for each value from the name length up to the label width in
                     // pixels. Example: a 20-character name in the 275-pixel label gets 255 dots,
