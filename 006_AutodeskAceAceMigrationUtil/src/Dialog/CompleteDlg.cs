@@ -35,7 +35,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
             // The label shows a shortened form of the path; the full path is still used for
             // saving.
             logFileLabel.Text = string.Format(CultureInfo.CurrentCulture,
-                Resources.IDS_LOG_FILE, Common.SquishPath(file, 60, 38, 22));
+                Resources.IDS_LOG_FILE, Common.SquishPath(file, Common.DISPLAY_PATH_LEN, 38, 22));
             // Initial it's value
             InitTextBoxValue();
             // Save it to log file

@@ -26,7 +26,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
             InitializeComponent();
             // The title is the designer caption plus the destination path shortened by
             // Common.SquishPath.
-            this.Text = this.Text + " " + Common.SquishPath(dstFile, 60, 38, 22);
+            this.Text = this.Text + " " + Common.SquishPath(dstFile, Common.DISPLAY_PATH_LEN, 38, 22);
             SetPreviewTextBox(previewText);
         }
 

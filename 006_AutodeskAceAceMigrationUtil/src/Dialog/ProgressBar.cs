@@ -115,9 +115,9 @@ namespace Autodesk.Ace.AceMigrationUtil.Dialog
                     // update progress bar display
                     processProgressBar.Maximum = totalStep;
                     processProgressBar.Value = currentStep;
-                    fromFileLabel.Text = Common.SquishPath(source, 60, 38, 22);
+                    fromFileLabel.Text = Common.SquishPath(source, Common.DISPLAY_PATH_LEN, 38, 22);
                     fromFileLabel.Refresh();
-                    toFileLabel.Text = Common.SquishPath(dest, 60, 38, 22);
+                    toFileLabel.Text = Common.SquishPath(dest, Common.DISPLAY_PATH_LEN, 38, 22);
                     toFileLabel.Refresh();
                 }
             }
