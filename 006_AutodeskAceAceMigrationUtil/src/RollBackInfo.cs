@@ -6,7 +6,7 @@ namespace Autodesk.Ace.AceMigrationUtil;
 public class RollBackInfo
 {
     /// <summary>
-    /// Path to wire_db.env file.
+    /// Customized folder read from wd.env.
     /// </summary>
     public string envCustomizedPath;
 
@@ -18,7 +18,7 @@ public class RollBackInfo
     /// <summary>
     /// Initializes a new instance of the <see cref="RollBackInfo"/> class.
     /// </summary>
-    /// <param name="envPath">Path to wire_db.env file.</param>
+    /// <param name="envPath">Customized folder read from wd.env.</param>
     /// <param name="installPath">Path to default install folder.</param>
     public RollBackInfo(string envPath, string installPath)
     {
