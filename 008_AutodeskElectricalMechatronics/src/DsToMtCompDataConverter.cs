@@ -110,17 +110,17 @@ namespace Autodesk.Electrical.Mechatronics
 
     protected virtual bool IsCreatePanelOnlyData()
     {
-      bool flag1 = this.IsCreateSchematicData();
-      bool flag2 = false;
+      bool hasSchematicParents = this.IsCreateSchematicData();
+      bool hasPanelOccs = false;
       if (this._panelCompOccs != null && this._panelCompOccs.Count > 0)
-        flag2 = true;
-      bool flag3 = false;
+        hasPanelOccs = true;
+      bool isTagEmpty = false;
       if (this._compTag != null && string.IsNullOrEmpty(this._compTag.Tag))
-        flag3 = true;
+        isTagEmpty = true;
       // Panel-only data is produced when there are panel occurrences and either no schematic
       // parent exists or the tag text is empty. Example: parents 2, panels 1, tag "K1" gives
       // false; with an empty tag it gives true, so both schematic and panel data are emitted.
-      return (!flag1 || flag3) & flag2;
+      return (!hasSchematicParents || isTagEmpty) & hasPanelOccs;
     }
 
     protected virtual bool CreateSchematicData(ref OrderedDictionary compDataGrpByDwgName)
@@ -147,7 +147,7 @@ namespace Autodesk.Electrical.Mechatronics
       int pinIndex,
       ComponentPinOcc pO)
     {
-      bool flag = true;
+      bool addedWithHandle = true;
       // Pins whose term code did not parse, or parsed to zero or less, are dropped and false is
       // returned; callers ignore this result.
       if (pinIndex > 0)
@@ -163,14 +163,14 @@ namespace Autodesk.Electrical.Mechatronics
         if (pO.ID.HexEntityHandle != 0L)
           element.AddDocHdlToCol(new Autodesk.Mechatronics.Core.DocHdlData(pO.ID.DrawingIndex, pO.ID.HexEntityHandle));
         else
-          flag = false;
+          addedWithHandle = false;
         if (pDataCollection == null)
           pDataCollection = new Collection<Autodesk.Mechatronics.Core.ComponentPinData>();
         pDataCollection.Add(element);
       }
       else
-        flag = false;
-      return flag;
+        addedWithHandle = false;
+      return addedWithHandle;
     }
 
     protected virtual Collection<Autodesk.Mechatronics.Core.ComponentPinData> CreateMtComponentPinData(
@@ -185,12 +185,12 @@ namespace Autodesk.Electrical.Mechatronics
           // when no pin qualifies.
           if (pO != null && !string.IsNullOrEmpty(pO.TermCode) && pO.ID != null && pO.ID.DrawingIndex > 0)
           {
-            int result = -1;
+            int pinIndex = -1;
             // A term code that is not an integer becomes -1, which AddPinInfoToDataCollection then
             // rejects.
-            if (!int.TryParse(pO.TermCode, out result))
-              result = -1;
-            this.AddPinInfoToDataCollection(ref pDataCollection, result, pO);
+            if (!int.TryParse(pO.TermCode, out pinIndex))
+              pinIndex = -1;
+            this.AddPinInfoToDataCollection(ref pDataCollection, pinIndex, pO);
           }
         }
       }
@@ -237,18 +237,18 @@ namespace Autodesk.Electrical.Mechatronics
       ComponentTag tag = ((Occurrence) compOcc).Tag;
       if (tag != null)
       {
-        string tag1 = tag.Tag;
-        if (!string.IsNullOrEmpty(tag1))
-          compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.NAME, (object) tag1);
+        string tagText = tag.Tag;
+        if (!string.IsNullOrEmpty(tagText))
+          compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.NAME, (object) tagText);
         Occurrence occurrence = (Occurrence) compOcc;
         // The display name is only taken for arrow and wire generic types, and it also sets
         // ISDISPLACEID.
         if (occurrence.OccurrenceGenericType == OccGenericType.Arrow || occurrence.OccurrenceGenericType == OccGenericType.Wire)
         {
-          string str = ((DataObject) compOcc).Attributes[(object) "DISPNAME"] as string;
-          if (!string.IsNullOrEmpty(str))
+          string displayName = ((DataObject) compOcc).Attributes[(object) "DISPNAME"] as string;
+          if (!string.IsNullOrEmpty(displayName))
           {
-            compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.DISPNAME, (object) str);
+            compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.DISPNAME, (object) displayName);
             compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.ISDISPLACEID, (object) true);
           }
         }
@@ -274,36 +274,36 @@ namespace Autodesk.Electrical.Mechatronics
         return false;
       // Only non-empty string attributes are copied; missing keys or non-string values leave the
       // target attribute unset.
-      string str1 = compAttributes[(object) "CAT"] as string;
-      if (!string.IsNullOrEmpty(str1))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.CATALOGNUM, (object) str1);
-      string str2 = compAttributes[(object) "MFG"] as string;
-      if (!string.IsNullOrEmpty(str2))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.MFG, (object) str2);
-      string str3 = compAttributes[(object) "ASSYCODE"] as string;
-      if (!string.IsNullOrEmpty(str3))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.ASSMCODE, (object) str3);
-      string str4 = compAttributes[(object) "*CATALOGCATEGORY"] as string;
-      if (!string.IsNullOrEmpty(str4))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.CATEGORY, (object) str4);
-      string str5 = compAttributes[(object) "DESC1"] as string;
-      if (!string.IsNullOrEmpty(str5))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.DESC1, (object) str5);
-      string str6 = compAttributes[(object) "DESC2"] as string;
-      if (!string.IsNullOrEmpty(str6))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.DESC2, (object) str6);
-      string str7 = compAttributes[(object) "DESC3"] as string;
-      if (!string.IsNullOrEmpty(str7))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.DESC3, (object) str7);
-      string str8 = compAttributes[(object) "ITEM"] as string;
-      if (!string.IsNullOrEmpty(str8))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.ITEM, (object) str8);
-      string str9 = compAttributes[(object) "RATING1"] as string;
-      if (!string.IsNullOrEmpty(str9))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.RATING1, (object) str9);
-      string str10 = compAttributes[(object) "RATING2"] as string;
-      if (!string.IsNullOrEmpty(str10))
-        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.RATING2, (object) str10);
+      string catalog = compAttributes[(object) "CAT"] as string;
+      if (!string.IsNullOrEmpty(catalog))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.CATALOGNUM, (object) catalog);
+      string mfg = compAttributes[(object) "MFG"] as string;
+      if (!string.IsNullOrEmpty(mfg))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.MFG, (object) mfg);
+      string assyCode = compAttributes[(object) "ASSYCODE"] as string;
+      if (!string.IsNullOrEmpty(assyCode))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.ASSMCODE, (object) assyCode);
+      string catalogCategory = compAttributes[(object) "*CATALOGCATEGORY"] as string;
+      if (!string.IsNullOrEmpty(catalogCategory))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.CATEGORY, (object) catalogCategory);
+      string desc1 = compAttributes[(object) "DESC1"] as string;
+      if (!string.IsNullOrEmpty(desc1))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.DESC1, (object) desc1);
+      string desc2 = compAttributes[(object) "DESC2"] as string;
+      if (!string.IsNullOrEmpty(desc2))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.DESC2, (object) desc2);
+      string desc3 = compAttributes[(object) "DESC3"] as string;
+      if (!string.IsNullOrEmpty(desc3))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.DESC3, (object) desc3);
+      string item = compAttributes[(object) "ITEM"] as string;
+      if (!string.IsNullOrEmpty(item))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.ITEM, (object) item);
+      string rating1 = compAttributes[(object) "RATING1"] as string;
+      if (!string.IsNullOrEmpty(rating1))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.RATING1, (object) rating1);
+      string rating2 = compAttributes[(object) "RATING2"] as string;
+      if (!string.IsNullOrEmpty(rating2))
+        compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.RATING2, (object) rating2);
       return true;
     }
 
@@ -381,14 +381,14 @@ namespace Autodesk.Electrical.Mechatronics
       if (srcPinData != null && srcPinData.Count > 0)
       {
         OrderedDictionary orderedDictionary = new OrderedDictionary();
-        foreach (Autodesk.Mechatronics.Core.ComponentPinData componentPinData1 in srcPinData)
+        foreach (Autodesk.Mechatronics.Core.ComponentPinData srcPin in srcPinData)
         {
-          if (componentPinData1 != null)
+          if (srcPin != null)
           {
             // The cast assumes INDEX was always set as an int; pins built by
             // AddPinInfoToDataCollection always carry a positive INDEX, because non-positive
             // indices are never added.
-            int key = (int) componentPinData1.GetAttributeValue(Autodesk.Mechatronics.Core.ComponentPinData.INDEX);
+            int key = (int) srcPin.GetAttributeValue(Autodesk.Mechatronics.Core.ComponentPinData.INDEX);
             if (key > 0)
             {
               // A repeated pin index keeps the first pin data object and merges the later one's
@@ -396,11 +396,11 @@ namespace Autodesk.Electrical.Mechatronics
               // order.
               if (orderedDictionary.Contains((object) key))
               {
-                if (orderedDictionary[(object) key] is Autodesk.Mechatronics.Core.ComponentPinData componentPinData2)
-                  this.AddDocHdlColToPinData(componentPinData2, componentPinData1.DocHdlCol);
+                if (orderedDictionary[(object) key] is Autodesk.Mechatronics.Core.ComponentPinData keptPin)
+                  this.AddDocHdlColToPinData(keptPin, srcPin.DocHdlCol);
               }
               else
-                orderedDictionary.Add((object) key, (object) componentPinData1);
+                orderedDictionary.Add((object) key, (object) srcPin);
             }
           }
         }
@@ -430,10 +430,10 @@ namespace Autodesk.Electrical.Mechatronics
     {
       if (parentComps == null)
         return false;
-      bool combineDictionaryLists = true;
-      bool flag = false;
+      bool allAdded = true;
+      bool hasChildComps = false;
       if (childComps != null && childComps.Count > 0)
-        flag = true;
+        hasChildComps = true;
       foreach (ComponentOcc parentComp in parentComps)
       {
         // Parents need both a positive drawing index and a drawing path, because the path is the
@@ -445,17 +445,17 @@ namespace Autodesk.Electrical.Mechatronics
           {
             // Child pins are appended after the parent's own pins, with regenerated indices, so
             // child pin numbers cannot collide with the parent's.
-            if (flag)
+            if (hasChildComps)
               this.AddMtChildPinData(compData, childComps);
             if (!DsToMtCompDataConverter.AddMtCompDataToDict(ref compDataGrpByDwgName, ((Occurrence) parentComp).ID.DrawingPath, compData))
-              combineDictionaryLists = false;
+              allAdded = false;
             // Caching is attempted even when adding to the dictionary failed; its result does not
             // affect the return value.
             this.CacheCompData(compData, childComps);
           }
         }
       }
-      return combineDictionaryLists;
+      return allAdded;
     }
 
     private bool CreateMtPanelComponentData(
@@ -464,7 +464,7 @@ namespace Autodesk.Electrical.Mechatronics
     {
       if (panelComps == null)
         return false;
-      bool combineDictionaryLists = true;
+      bool allAdded = true;
       foreach (ComponentOcc panelComp in panelComps)
       {
         // Unlike parents, panel occurrences need only a drawing path; no drawing index check is
@@ -478,11 +478,11 @@ namespace Autodesk.Electrical.Mechatronics
             // grouped under the same drawing.
             cData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.ISPANEL, (object) true);
             if (!DsToMtCompDataConverter.AddMtCompDataToDict(ref compDataGrpByDwgName, ((Occurrence) panelComp).ID.DrawingPath, cData))
-              combineDictionaryLists = false;
+              allAdded = false;
           }
         }
       }
-      return combineDictionaryLists;
+      return allAdded;
     }
 
     private Autodesk.Mechatronics.Core.ComponentData CreateMtComponentData(
