@@ -157,11 +157,11 @@ namespace Autodesk.Electrical.Mechatronics
         {
             if (null != aceProject)
             {
-                string aceProjectName = aceProject.GetProjectID();
-                if (!string.IsNullOrEmpty(mtProjectName) && !string.IsNullOrEmpty(mtProjectPath) && !string.IsNullOrEmpty(aceProjectName))
+                string aceProjectId = aceProject.GetProjectID();
+                if (!string.IsNullOrEmpty(mtProjectName) && !string.IsNullOrEmpty(mtProjectPath) && !string.IsNullOrEmpty(aceProjectId))
                 {
                     string mtProjectGUID = string.Empty;
-                    ErrorCode errorCode = LinkMtProject(mtProjectName, mtProjectPath, aceProjectName, ref mtProjectGUID);
+                    ErrorCode errorCode = LinkMtProject(mtProjectName, mtProjectPath, aceProjectId, ref mtProjectGUID);
                     if (errorCode == ErrorCode.OK)
                     {
                         if (aceProject.UpdateProjectData(Path.Combine(mtProjectPath, mtProjectName), mtProjectGUID, false))
@@ -210,17 +210,17 @@ namespace Autodesk.Electrical.Mechatronics
         {
             if (null != aceProject && !string.IsNullOrEmpty(mtLinkFile))
             {
-                string aceProjectGUID = aceProject.GetProjectID();
+                string aceProjectId = aceProject.GetProjectID();
 
                 string mtprojName = Path.GetFileNameWithoutExtension(mtLinkFile);
                 string mtprojPath = Path.GetDirectoryName(mtLinkFile);
-                if (!string.IsNullOrEmpty(mtprojName) && !string.IsNullOrEmpty(mtprojPath) && !string.IsNullOrEmpty(aceProjectGUID))
+                if (!string.IsNullOrEmpty(mtprojName) && !string.IsNullOrEmpty(mtprojPath) && !string.IsNullOrEmpty(aceProjectId))
                 {
-                    string oldAceProjectFullPath = string.Empty;
-                    string origACeProjectGuid = string.Empty;
-                    if (aceProject.GetProjectData(ref oldAceProjectFullPath, ref origACeProjectGuid,false))
+                    string oldMtLinkFile = string.Empty;
+                    string mtProjectGuid = string.Empty;
+                    if (aceProject.GetProjectData(ref oldMtLinkFile, ref mtProjectGuid,false))
                     {
-                        if (!string.IsNullOrEmpty(origACeProjectGuid))
+                        if (!string.IsNullOrEmpty(mtProjectGuid))
                         {
                             using (ACEApplication tempApp = GetMtProject(mtprojName, mtprojPath))
                             {
@@ -231,9 +231,9 @@ namespace Autodesk.Electrical.Mechatronics
                                     // GUID equals the GUID stored in the ACE project.
                                     if (tempApp.GetProjectGUID(ref linkedProjectGUID)
                                         && !string.IsNullOrEmpty(linkedProjectGUID)
-                                        && string.Compare(linkedProjectGUID, origACeProjectGuid, StringComparison.Ordinal) == 0)
+                                        && string.Compare(linkedProjectGUID, mtProjectGuid, StringComparison.Ordinal) == 0)
                                     {
-                                        if (aceProject.UpdateProjectData(Path.Combine(mtprojPath, mtprojName), origACeProjectGuid,false))
+                                        if (aceProject.UpdateProjectData(Path.Combine(mtprojPath, mtprojName), mtProjectGuid,false))
                                         {
                                             return ErrorCode.OK;
                                         }
@@ -501,12 +501,12 @@ namespace Autodesk.Electrical.Mechatronics
             }
         }
 
-        internal static bool IsMatchingMtApp(ACEApplication mtApp, string aceProjectGUID)
+        internal static bool IsMatchingMtApp(ACEApplication mtApp, string expectedMtProjectGuid)
         {
             string mtProjectGUID = null;
             if (null != mtApp
                 && mtApp.GetProjectGUID(ref mtProjectGUID)
-                && string.Compare(mtProjectGUID, aceProjectGUID, StringComparison.Ordinal) == 0)
+                && string.Compare(mtProjectGUID, expectedMtProjectGuid, StringComparison.Ordinal) == 0)
             {
                 return true;
             }
@@ -1053,7 +1053,7 @@ namespace Autodesk.Electrical.Mechatronics
             string emxFile = string.Empty;
             string emxPath = string.Empty;
             int localSetting = -1;
-            int onlieSetting = -1;
+            int onlineSetting = -1;
             activeApp.GetProjectName(ref emxFile);
             activeApp.GetProjectPath(ref emxPath);
 
@@ -1063,11 +1063,11 @@ namespace Autodesk.Electrical.Mechatronics
                 if (null != app && null != activeApp)
                 {
                     localSetting = activeApp.GetSyncSetting();
-                    onlieSetting = app.GetSyncSetting();
+                    onlineSetting = app.GetSyncSetting();
                     // When the local sync setting differs from the one saved online, the local
                     // project is reloaded and the properties dialog is shown before syncing.
                     if (localSetting != (int)SyncSetting.SYNCSetting_Undefined &&
-                        onlieSetting != localSetting)
+                        onlineSetting != localSetting)
                     {
                         activeApp.ReloadProject();
 
@@ -1508,11 +1508,11 @@ namespace Autodesk.Electrical.Mechatronics
                 return false;
             }
 
-            string emxFile = null;
-            string aceGUID = null;
-            currentProject.GetProjectData(ref aceGUID, ref emxFile,true);
+            string localProjGuid = null;
+            string localProjPath = null;
+            currentProject.GetProjectData(ref localProjPath, ref localProjGuid,true);
 
-            if (!String.Equals(aceGUID, sProjPath, StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(aceGUID))
+            if (!String.Equals(localProjPath, sProjPath, StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(localProjPath))
                 return true;
             else
                 return false;
@@ -1525,12 +1525,12 @@ namespace Autodesk.Electrical.Mechatronics
             if (currentProject == null)
                 return;
 
-            string aceDrvFile = null;
+            string mtProjectGuid = null;
             string mtLinkFile = null;
             Dictionary<string, string> paramList = new Dictionary<string, string>();
 
             // Check if there is an EMX Link file; if so indicate the same to user
-            currentProject.GetProjectData(ref mtLinkFile, ref aceDrvFile, false);
+            currentProject.GetProjectData(ref mtLinkFile, ref mtProjectGuid, false);
             if (string.IsNullOrEmpty(mtLinkFile))
             {
                 return;
@@ -1633,13 +1633,13 @@ namespace Autodesk.Electrical.Mechatronics
 
                     if (null != mtApp && mtApp.OpenProject(mtProjectName, mtProjectPath))
                     {
-                        string projectGUID = string.Empty;
-                        if (mtApp.GetLogicalProjectName(ref projectGUID))
+                        string logicalProjectName = string.Empty;
+                        if (mtApp.GetLogicalProjectName(ref logicalProjectName))
                         {
                             // An existing project can only be linked when it is not yet linked to
                             // a logical project. Otherwise the call reports that the file is
                             // already linked.
-                            if (string.IsNullOrEmpty(projectGUID))
+                            if (string.IsNullOrEmpty(logicalProjectName))
                             {
                                 UpdateLocalProjectId();
                                 // Link an existing MtProject to given ACE project
@@ -2545,13 +2545,13 @@ namespace Autodesk.Electrical.Mechatronics
                 return false;
             }
 
-            string aceProjectGuid = ClientApp.GetActiveProjectPath();
-            if (string.IsNullOrEmpty(aceProjectGuid))
+            string aceProjectPath = ClientApp.GetActiveProjectPath();
+            if (string.IsNullOrEmpty(aceProjectPath))
             {
                 return false;
             }
 
-            return currentProject.UpdateProjectData(aceProjectGuid, localProjectId.ToString(), true);
+            return currentProject.UpdateProjectData(aceProjectPath, localProjectId.ToString(), true);
         }
 
         public static Guid GetAceLocalProjectGuid()

@@ -48,12 +48,12 @@ namespace Autodesk.Electrical.Mechatronics
                     // through this block must reach that unlock.
                     ClientApp.LockProjectFiles(ref lockedProjectFiles);
 
-                    String projectStatusFile = String.Empty;
-                    String syncFiles = String.Empty;
-                    // A failed read or an empty status file both count as "not linked yet" and
+                    String mtLinkFile = String.Empty;
+                    String mtProjectGuid = String.Empty;
+                    // A failed read or an empty link file both count as "not linked yet" and
                     // lead to the setup dialog.
-                    if (!activePj.GetProjectData(ref projectStatusFile, ref syncFiles, false) ||
-                        String.IsNullOrEmpty(projectStatusFile))
+                    if (!activePj.GetProjectData(ref mtLinkFile, ref mtProjectGuid, false) ||
+                        String.IsNullOrEmpty(mtLinkFile))
                     {
                         //for the project is not linked yet,  try relink
                         var result = Autodesk.Electrical.Mechatronics.UIUtils.ShowModalDialog(new ProjectSetupWindow() { ACEProject = activePj });
@@ -62,15 +62,15 @@ namespace Autodesk.Electrical.Mechatronics
                         if (result == true)
                         {
                             //prompt to link project props
-                            projectStatusFile = String.Empty;
+                            mtLinkFile = String.Empty;
                             // Both values are reset so the re-read after setup does not inherit
                             // anything from the first read.
-                            syncFiles = String.Empty;
-                            if (activePj.GetProjectData(ref projectStatusFile, ref syncFiles, false) &&
-                                !String.IsNullOrEmpty(projectStatusFile))
+                            mtProjectGuid = String.Empty;
+                            if (activePj.GetProjectData(ref mtLinkFile, ref mtProjectGuid, false) &&
+                                !String.IsNullOrEmpty(mtLinkFile))
                             {
                                 // get MT link details
-                                using (ACEApplication mtApp = ClientApp.GetMtProject(projectStatusFile))
+                                using (ACEApplication mtApp = ClientApp.GetMtProject(mtLinkFile))
                                 {
                                     ProjectPropertiesWindow window = new ProjectPropertiesWindow();
                                     window.ACEProject = activePj;
@@ -97,10 +97,10 @@ namespace Autodesk.Electrical.Mechatronics
 
                         // The mechanical project is disposed when this block ends, before the
                         // properties window is shown, so the window only keeps a reference to it.
-                        using (ACEApplication mtApp = ClientApp.GetMtProject(projectStatusFile))
+                        using (ACEApplication mtApp = ClientApp.GetMtProject(mtLinkFile))
                         {
                             // user creates a new project mapping -> prompt project props
-                            if (ClientApp.IsMatchingMtApp(mtApp, syncFiles) &&
+                            if (ClientApp.IsMatchingMtApp(mtApp, mtProjectGuid) &&
                                 !ClientApp.IsOffline())
                             {
                                 // Only a matching project reached while online has its details
@@ -131,10 +131,10 @@ namespace Autodesk.Electrical.Mechatronics
                             else
                             {
                                 // user deletes the project in MT or deletes project folder -> set the original/new project path in message windows.
-                                window.MtProjectPath = Path.GetDirectoryName(projectStatusFile);
-                                // For a status file such as "C:\P\a.ipj" the window shows the path
+                                window.MtProjectPath = Path.GetDirectoryName(mtLinkFile);
+                                // For a link file such as "C:\P\a.ipj" the window shows the path
                                 // "C:\P" and the name "a.ipj".
-                                window.MtProjectName = Path.GetFileName(projectStatusFile);
+                                window.MtProjectName = Path.GetFileName(mtLinkFile);
                                 
                                 String aceProjFile = activePj.GetProjectID();
                                 // An empty project ID leaves the electrical path and name fields
