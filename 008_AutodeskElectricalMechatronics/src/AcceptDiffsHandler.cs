@@ -175,20 +175,20 @@ namespace Autodesk.Electrical.Mechatronics
             {
                 // Looked up by local id; its native id carries the drawing number and entity
                 // handle.
-                var peerComp = ClientApp.GetComponent(item.LocalId, UIntPtr.Zero);
-                if (peerComp == null)
+                var localComp = ClientApp.GetComponent(item.LocalId, UIntPtr.Zero);
+                if (localComp == null)
                     continue;
 
-                var srcPinIdData = (peerComp as DesignElement).NativeId as DocHdlData;
-                if (srcPinIdData == null)
+                var compDocHdl = (localComp as DesignElement).NativeId as DocHdlData;
+                if (compDocHdl == null)
                     continue;
 
                 string docName = null;
                 // Drawing numbers are 1-based, so zero, negative or unknown indexes are skipped
                 // along with their element.
-                if (srcPinIdData.DocIndex > 0 && docNumToDocFullName.ContainsKey(srcPinIdData.DocIndex))
+                if (compDocHdl.DocIndex > 0 && docNumToDocFullName.ContainsKey(compDocHdl.DocIndex))
                 {
-                    docName = docNumToDocFullName[srcPinIdData.DocIndex];
+                    docName = docNumToDocFullName[compDocHdl.DocIndex];
                     docName = docName.ToUpper(); //make sure same caps, otherwise the docs would be differential if some dwgs are in lowercase, some in upper
                 }
 
@@ -203,7 +203,7 @@ namespace Autodesk.Electrical.Mechatronics
                 }
                 if (ctxs != null)
                 {
-                    var handles = new Collection<Handle> { new Handle(srcPinIdData.Handle) };
+                    var handles = new Collection<Handle> { new Handle(compDocHdl.Handle) };
                     var ctx = new ElemDiffsContext() { MtIdPair = item, Handles = handles, Mode = mode };
                     ctxs.Add(ctx);
                 }

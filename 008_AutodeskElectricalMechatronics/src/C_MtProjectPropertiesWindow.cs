@@ -722,15 +722,15 @@ namespace Autodesk.Electrical.Mechatronics
                 // retrieve logical project information
                 if (mtApp.GetLogicalProjectName(ref strLogicalProjectName) && !string.IsNullOrEmpty(strLogicalProjectName))
                 {
-                    // GetFileName keeps any extension despite the variable name. For example
-                    // "C:\P\Plant.wdp" gives name "Plant.wdp" and path "C:\P".
-                    string strLogicalProjectNameNoExt = Path.GetFileName(strLogicalProjectName);
+                    // GetFileName keeps any extension. For example "C:\P\Plant.wdp" gives name
+                    // "Plant.wdp" and path "C:\P".
+                    string strLogicalProjectFileName = Path.GetFileName(strLogicalProjectName);
                     string strLogicalProjectPath = Path.GetDirectoryName(strLogicalProjectName);
                     // A bare file name with no folder has an empty directory, so neither field is
                     // set in that case.
-                    if (!string.IsNullOrEmpty(strLogicalProjectNameNoExt) && !string.IsNullOrEmpty(strLogicalProjectPath))
+                    if (!string.IsNullOrEmpty(strLogicalProjectFileName) && !string.IsNullOrEmpty(strLogicalProjectPath))
                     {
-                        this.AceProjectName = strLogicalProjectNameNoExt;
+                        this.AceProjectName = strLogicalProjectFileName;
                         this.AceProjectPath = strLogicalProjectPath;
                     }
                 }
@@ -738,11 +738,11 @@ namespace Autodesk.Electrical.Mechatronics
                 // retrieve physical project information
                 if (mtApp.GetPhysicalProjectName(ref strPhysicalProjectName) && !string.IsNullOrEmpty(strPhysicalProjectName))
                 {
-                    string strPhysicalProjectNameNoExt = Path.GetFileName(strPhysicalProjectName);
+                    string strPhysicalProjectFileName = Path.GetFileName(strPhysicalProjectName);
                     string strPhysicalProjectPath = Path.GetDirectoryName(strPhysicalProjectName);
-                    if (!string.IsNullOrEmpty(strPhysicalProjectNameNoExt) && !string.IsNullOrEmpty(strPhysicalProjectPath))
+                    if (!string.IsNullOrEmpty(strPhysicalProjectFileName) && !string.IsNullOrEmpty(strPhysicalProjectPath))
                     {
-                        this.InvProjectName = strPhysicalProjectNameNoExt;
+                        this.InvProjectName = strPhysicalProjectFileName;
                         this.InvProjectPath = strPhysicalProjectPath;
                     }
                 }
@@ -758,9 +758,9 @@ namespace Autodesk.Electrical.Mechatronics
                         // FileName.
                         if (!string.IsNullOrEmpty(asm))
                         {
-                            string strAssemblyNameNoExt = Path.GetFileName(asm);
+                            string strAssemblyFileName = Path.GetFileName(asm);
                             string strAssemblyPath = Path.GetDirectoryName(asm);
-                            this._inv_assemblies.Add(new InvAssemblyInfo(strAssemblyNameNoExt, strAssemblyPath));
+                            this._inv_assemblies.Add(new InvAssemblyInfo(strAssemblyFileName, strAssemblyPath));
                         }
                     }
                 }

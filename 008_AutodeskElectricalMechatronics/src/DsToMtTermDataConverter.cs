@@ -127,7 +127,7 @@ namespace Autodesk.Electrical.Mechatronics
             if (null != schTerms && schTerms.Count > 0)
             {
                 TerminalSchOcc firstTerm = null;
-                int termIndexs = -1;
+                int lowestLevelIndex = -1;
                 Dictionary<int, string> termNumberCache = new Dictionary<int, string>();
                 // Every element is cast to TerminalSchOcc, so any other non-null occurrence type
                 // in schTerms throws.
@@ -139,9 +139,9 @@ namespace Autodesk.Electrical.Mechatronics
                     {
                         termNumberCache.Add(termOcc.LevelIndex, termOcc.Number);
                         
-                        if (termIndexs < 0 || termOcc.LevelIndex < termIndexs)
+                        if (lowestLevelIndex < 0 || termOcc.LevelIndex < lowestLevelIndex)
                         {
-                            termIndexs = termOcc.LevelIndex;
+                            lowestLevelIndex = termOcc.LevelIndex;
                             firstTerm = termOcc;
                         }
                     }

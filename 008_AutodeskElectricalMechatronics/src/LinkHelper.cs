@@ -68,9 +68,9 @@ namespace Autodesk.Electrical.Mechatronics
         {
             compDataResults = null;
             bool ret = false;
-            string ProjectInPlantFile = LispUtil.getCatalogFile();
-            string ProjectPath = ProjectUtil.GetAltCatalogFile();
-            using (ProjectStoreHelper projHlp = ProjectStoreHelper.CreateInstance(ProjectInPlantFile, ProjectPath))
+            string catalogDbPath = LispUtil.getCatalogFile();
+            string altCatalogDbPath = ProjectUtil.GetAltCatalogFile();
+            using (ProjectStoreHelper projHlp = ProjectStoreHelper.CreateInstance(catalogDbPath, altCatalogDbPath))
             {
                 if (projHlp == null || projHlp.ProjectStore == null)
                 {
@@ -95,10 +95,10 @@ namespace Autodesk.Electrical.Mechatronics
             compDataResults = null;
 
             // The -1 is passed as the third OccID value alongside the drawing and handle.
-            OccID occs = new OccID(dwg, handle, -1);
+            OccID occId = new OccID(dwg, handle, -1);
             FinderDataItem compData = null;
             FinderDataItem panelData = null;
-            Collection<ComponentOcc> mtCompOccs = projStore.getRelatedComponentOccs(OccType.COMPONENT | OccType.PARENT | OccType.CHILD, occs, true, true, DsToMtDataConverter.ComponentProperties);
+            Collection<ComponentOcc> mtCompOccs = projStore.getRelatedComponentOccs(OccType.COMPONENT | OccType.PARENT | OccType.CHILD, occId, true, true, DsToMtDataConverter.ComponentProperties);
             // An entity that is not a component occurrence ends up here, which lets the caller try
             // the terminal search.
             if (mtCompOccs.Count == 0)
@@ -164,7 +164,7 @@ namespace Autodesk.Electrical.Mechatronics
         {
             compDataResults = null;
 
-            OccID occs = new OccID(dwg, handle, -1);
+            OccID occId = new OccID(dwg, handle, -1);
             FinderDataItem termData = null;
             FinderDataItem panelData = null;
             // Finds every occurrence of the same terminal across marker panel, routing harness and
@@ -172,7 +172,7 @@ namespace Autodesk.Electrical.Mechatronics
             Collection<TerminalOcc> mtTOccs = projStore.getTerminalOccsForSameTerminal(OccType.MARKER_PANEL |
                                                    OccType.ROUTING_HARNESS |
                                                    OccType.GUIDE
-                                                   , occs, DsToMtDataConverter.ComponentProperties);
+                                                   , occId, DsToMtDataConverter.ComponentProperties);
             if (mtTOccs.Count == 0)
             {
                 return false;
