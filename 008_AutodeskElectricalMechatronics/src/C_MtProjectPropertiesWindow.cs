@@ -871,7 +871,7 @@ namespace Autodesk.Electrical.Mechatronics
                 Nullable<bool> ret = createWindow.ShowDialog();
                 // Only an explicit true from the child dialog closes this one. Cancel or closing
                 // the window leaves setup open.
-                if (ret != null && (((Nullable<bool>)ret).GetValueOrDefault() == true))
+                if (ret != null && (ret.GetValueOrDefault() == true))
                 {
                     this.DialogResult = true;
                     this.Close();

@@ -69,7 +69,7 @@ namespace Autodesk.Electrical.Mechatronics
             }            
             Func<ComponentFinder> creator = null;            
             //Perform inheritance check
-            for (Type t = comp.GetType(); (Type)null != t; t = t.BaseType)
+            for (Type t = comp.GetType(); t != null; t = t.BaseType)
             {
                 if (_finderCreators.TryGetValue(t, out creator))
                 {

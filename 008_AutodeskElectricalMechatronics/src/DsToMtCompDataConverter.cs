@@ -10,14 +10,14 @@ namespace Autodesk.Electrical.Mechatronics
   {
     protected DsToMtCompDataConverter()
     {
-      this._mtCache = (MtDataCacheHelper) null;
+      this._mtCache = null;
     }
 
     protected DsToMtCompDataConverter(MtDataCacheHelper cache) => this._mtCache = cache;
 
     public static DsToMtDataConverter CreateInstance(MtDataCacheHelper cache)
     {
-      return (DsToMtDataConverter) new DsToMtCompDataConverter(cache);
+      return new DsToMtCompDataConverter(cache);
     }
 
     public override bool Convert(
@@ -69,9 +69,9 @@ namespace Autodesk.Electrical.Mechatronics
     {
       // The buckets are reset on every call, so state from a previous Convert on this instance
       // never leaks into the next one.
-      this._parentCompOccs = (Collection<ComponentOcc>) null;
-      this._panelCompOccs = (Collection<ComponentOcc>) null;
-      this._childCompOccs = (Collection<ComponentOcc>) null;
+      this._parentCompOccs = null;
+      this._panelCompOccs = null;
+      this._childCompOccs = null;
       // An empty input aborts Convert before any data is produced.
       if (compOccs == null || compOccs.Count <= 0)
         return false;
@@ -176,7 +176,7 @@ namespace Autodesk.Electrical.Mechatronics
     protected virtual Collection<Autodesk.Mechatronics.Core.ComponentPinData> CreateMtComponentPinData(
       Collection<ComponentPinOcc> pinOccs)
     {
-      Collection<Autodesk.Mechatronics.Core.ComponentPinData> pDataCollection = (Collection<Autodesk.Mechatronics.Core.ComponentPinData>) null;
+      Collection<Autodesk.Mechatronics.Core.ComponentPinData> pDataCollection = null;
       if (pinOccs != null)
       {
         foreach (ComponentPinOcc pO in pinOccs)
@@ -234,18 +234,18 @@ namespace Autodesk.Electrical.Mechatronics
     {
       if (compOcc == null || compData == null)
         return false;
-      ComponentTag tag = ((Occurrence) compOcc).Tag;
+      ComponentTag tag = compOcc.Tag;
       if (tag != null)
       {
         string tagText = tag.Tag;
         if (!string.IsNullOrEmpty(tagText))
           compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.NAME, (object) tagText);
-        Occurrence occurrence = (Occurrence) compOcc;
+        Occurrence occurrence = compOcc;
         // The display name is only taken for arrow and wire generic types, and it also sets
         // ISDISPLACEID.
         if (occurrence.OccurrenceGenericType == OccGenericType.Arrow || occurrence.OccurrenceGenericType == OccGenericType.Wire)
         {
-          string displayName = ((DataObject) compOcc).Attributes[(object) "DISPNAME"] as string;
+          string displayName = compOcc.Attributes[(object) "DISPNAME"] as string;
           if (!string.IsNullOrEmpty(displayName))
           {
             compData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.DISPNAME, (object) displayName);
@@ -377,7 +377,7 @@ namespace Autodesk.Electrical.Mechatronics
     protected Collection<Autodesk.Mechatronics.Core.ComponentPinData> ExtractPinDataWithUniqueIndex(
       Collection<Autodesk.Mechatronics.Core.ComponentPinData> srcPinData)
     {
-      Collection<Autodesk.Mechatronics.Core.ComponentPinData> componentPinDataList = (Collection<Autodesk.Mechatronics.Core.ComponentPinData>) null;
+      Collection<Autodesk.Mechatronics.Core.ComponentPinData> componentPinDataList = null;
       if (srcPinData != null && srcPinData.Count > 0)
       {
         OrderedDictionary orderedDictionary = new OrderedDictionary();
@@ -438,7 +438,7 @@ namespace Autodesk.Electrical.Mechatronics
       {
         // Parents need both a positive drawing index and a drawing path, because the path is the
         // grouping key.
-        if (parentComp != null && ((Occurrence) parentComp).ID != null && ((Occurrence) parentComp).ID.DrawingIndex > 0 && !string.IsNullOrEmpty(((Occurrence) parentComp).ID.DrawingPath))
+        if (parentComp != null && parentComp.ID != null && parentComp.ID.DrawingIndex > 0 && !string.IsNullOrEmpty(parentComp.ID.DrawingPath))
         {
           Autodesk.Mechatronics.Core.ComponentData compData = this.CreateData(parentComp, true);
           if (compData != null)
@@ -447,7 +447,7 @@ namespace Autodesk.Electrical.Mechatronics
             // child pin numbers cannot collide with the parent's.
             if (hasChildComps)
               this.AddMtChildPinData(compData, childComps);
-            if (!DsToMtCompDataConverter.AddMtCompDataToDict(ref compDataGrpByDwgName, ((Occurrence) parentComp).ID.DrawingPath, compData))
+            if (!DsToMtCompDataConverter.AddMtCompDataToDict(ref compDataGrpByDwgName, parentComp.ID.DrawingPath, compData))
               allAdded = false;
             // Caching is attempted even when adding to the dictionary failed; its result does not
             // affect the return value.
@@ -469,7 +469,7 @@ namespace Autodesk.Electrical.Mechatronics
       {
         // Unlike parents, panel occurrences need only a drawing path; no drawing index check is
         // made here.
-        if (panelComp != null && ((Occurrence) panelComp).ID != null && !string.IsNullOrEmpty(((Occurrence) panelComp).ID.DrawingPath))
+        if (panelComp != null && panelComp.ID != null && !string.IsNullOrEmpty(panelComp.ID.DrawingPath))
         {
           Autodesk.Mechatronics.Core.ComponentData cData = this.CreateData(panelComp, false);
           if (cData != null)
@@ -477,7 +477,7 @@ namespace Autodesk.Electrical.Mechatronics
             // ISPANEL marks each entry as panel data so it can be told apart from schematic data
             // grouped under the same drawing.
             cData.SetAttributeValue(Autodesk.Mechatronics.Core.ComponentData.ISPANEL, (object) true);
-            if (!DsToMtCompDataConverter.AddMtCompDataToDict(ref compDataGrpByDwgName, ((Occurrence) panelComp).ID.DrawingPath, cData))
+            if (!DsToMtCompDataConverter.AddMtCompDataToDict(ref compDataGrpByDwgName, panelComp.ID.DrawingPath, cData))
               allAdded = false;
           }
         }
@@ -490,10 +490,10 @@ namespace Autodesk.Electrical.Mechatronics
       bool bInsertPinOccs)
     {
       if (compOcc == null)
-        return (Autodesk.Mechatronics.Core.ComponentData) null;
+        return null;
       Autodesk.Mechatronics.Core.ComponentData compData = this.InstantiateCompData();
       DsToMtCompDataConverter.PopulateMtComponentDataFromOcc(compOcc, compData);
-      DsToMtCompDataConverter.PopulateMtComponentDataFromAttDict(((DataObject) compOcc).Attributes, compData);
+      DsToMtCompDataConverter.PopulateMtComponentDataFromAttDict(compOcc.Attributes, compData);
       if (bInsertPinOccs)
         this.AddMtPinData(compData, this.CreateMtComponentPinData(compOcc.Pins));
       return compData;
