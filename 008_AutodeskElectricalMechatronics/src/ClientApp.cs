@@ -2881,8 +2881,8 @@ namespace Autodesk.Electrical.Mechatronics
                         // Only certain object types are accepted as link targets. The first
                         // accepted block reference wins. Other block references flag an invalid
                         // symbol, which is reported only when no accepted one is found.
-                        if (entityType == (AceMgdUtils.EntityType)2 || entityType == (AceMgdUtils.EntityType)3
-                            || entityType == (AceMgdUtils.EntityType)8 || entityType == (AceMgdUtils.EntityType)14)
+                        if (entityType == AceMgdUtils.EntityType.SchematicParent || entityType == AceMgdUtils.EntityType.PanelComponent
+                            || entityType == AceMgdUtils.EntityType.SchematicTerminal || entityType == AceMgdUtils.EntityType.PanelTerminal)
                         {
                             m_insertedSymboldId = symbolId;
                         }

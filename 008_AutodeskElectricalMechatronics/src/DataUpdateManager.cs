@@ -169,10 +169,10 @@ namespace Autodesk.Electrical.Mechatronics
 
             if (mgr.CommandQueue.Count == (int)CommandStatus.Queued)
             {
-                EMXDataUpdateCommand updateCmd = mgr.CommandQueue[0];
+                EMXDataUpdateCommand updateCmd = mgr.CommandQueue[(int)CommandStatus.Active];
                 if (updateCmd == null) return;
 
-                mgr.CommandQueue.RemoveAt(0);
+                mgr.CommandQueue.RemoveAt((int)CommandStatus.Active);
 
                 // This is read by the loop of this same instance after its await returns. It is
                 // never cleared, because the instance is discarded.
@@ -395,7 +395,7 @@ namespace Autodesk.Electrical.Mechatronics
             if (!IsBackgroundInProgress()) return;
             if (CommandQueue.Count <= (int)CommandStatus.Active) return;
 
-            EMXDataUpdateCommand foregroundCmd = CommandQueue[0];
+            EMXDataUpdateCommand foregroundCmd = CommandQueue[(int)CommandStatus.Active];
             if (foregroundCmd == null) return;
 
             // A foreground change during a background run re-queues a copy of the active command
