@@ -1487,12 +1487,12 @@ namespace Autodesk.Mechatronics.CommonCtrls
 
             if (isCompSetting)
             {
-                CompState automatic = viewModel.BrowserSettings.ActiveProjectSettings.ComponentStates;
+                CompState componentStates = viewModel.BrowserSettings.ActiveProjectSettings.ComponentStates;
                 // Order is important!
-                settings.Add(new CompFilterSettingData(CompState.LocalOnly, (automatic & CompState.LocalOnly) == CompState.LocalOnly));
-                settings.Add(new CompFilterSettingData(CompState.PeerOnly, (automatic & CompState.PeerOnly) == CompState.PeerOnly));
-                settings.Add(new CompFilterSettingData(CompState.Linked, (automatic & CompState.Linked) == CompState.Linked));
-                settings.Add(new CompFilterSettingData(CompState.LinkedModified, (automatic & CompState.LinkedModified) == CompState.LinkedModified));
+                settings.Add(new CompFilterSettingData(CompState.LocalOnly, (componentStates & CompState.LocalOnly) == CompState.LocalOnly));
+                settings.Add(new CompFilterSettingData(CompState.PeerOnly, (componentStates & CompState.PeerOnly) == CompState.PeerOnly));
+                settings.Add(new CompFilterSettingData(CompState.Linked, (componentStates & CompState.Linked) == CompState.Linked));
+                settings.Add(new CompFilterSettingData(CompState.LinkedModified, (componentStates & CompState.LinkedModified) == CompState.LinkedModified));
             }
             else
             {
