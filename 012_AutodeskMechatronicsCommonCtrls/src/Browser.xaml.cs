@@ -94,7 +94,8 @@ namespace Autodesk.Mechatronics.CommonCtrls
 
         #region Hide and Show Detail TabControl
 
-        // Fix the bug MANU2-3382 & MANU2-3380
+        // Sets the tree and detail column widths when the detail tab is shown or hidden, keeping the
+        // detail width, and asks the host frame to grow or shrink by that width.
         private void FixupDetailTabWidth(bool isInit = false)
         {
             BrowserViewModel viewModel = this.DataContext as BrowserViewModel;
