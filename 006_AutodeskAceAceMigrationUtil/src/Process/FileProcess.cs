@@ -434,8 +434,8 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
         /// <summary>
         /// Copies the file next to itself as "name.bak". If that already exists, it uses the first
         /// free "name.bak1", "name.bak2" and so on. It returns the backup path, or empty when
-        /// backups are off. If the file is missing it also returns empty. On failure it returns the
-        /// attempted path, with ErrMsg set.
+        /// backups are off. If the file is missing it also returns empty. On failure ErrMsg is set and
+        /// the exception is passed on, so the caller does not overwrite a file it could not back up.
         /// </summary>
         public virtual string BackupFile(string file)
         {
@@ -480,6 +480,7 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
             catch (Exception ex)
             {
                 ErrMsg = ex.Message;
+                throw;
             }
 
             return backupPath;
@@ -517,10 +518,6 @@ namespace Autodesk.Ace.AceMigrationUtil.Process
                                 // The backup is taken before the overwrite, so the previous
                                 // content survives under a .bak name.
                                 string backupFile = BackupFile(dstFile);
-                                if (IsBackup && !File.Exists(backupFile))
-                                {
-                                    throw new IOException(ErrMsg);
-                                }
                                 if (isRecordBackupFile && !string.IsNullOrEmpty(backupFile))
                                 {
                                     // The first recorded backup is prefixed with the folder path.
